@@ -206,7 +206,7 @@ public class AssetManager : Singleton<AssetManager>
     /// Only one load runs at a time. A call made while a load is running gets back the running
     /// coroutine, and its arguments are ignored.
     /// </summary>
-    public Coroutine ReleaseAndLoadScene(string sceneName, List<LoadResourceAssetData> resourceList, List<string> assetBundleList)
+    public Coroutine ReleaseAndLoadScene(string sceneName, List<LoadResourceAssetData> resourceList, List<string> assetBundleList = null)
     {
         if (_loadingSceneCoroutine == null)
         {

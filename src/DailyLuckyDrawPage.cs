@@ -207,7 +207,7 @@ public class DailyLuckyDrawPage : SubPage, IRequestCallBack
                 PopupPayment popupPayment = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupPayment", 0.3f, PopupPage.PopupTag.DoesNotGetDestroy) as PopupPayment;
                 // A redirect target containing "gem" opens the gift tab, any other payment target
                 // opens the coin tab.
-                popupPayment.popuptab = popupYesNo.redirectPage.Contains("gem") ? PopupPayment.PopupTab.Gift : PopupPayment.PopupTab.Coin;
+                popupPayment.popuptab = popupYesNo.redirectPage.Contains("gem") ? PopupPayment.PopupTab.Gem : PopupPayment.PopupTab.Coin;
             }
         }
     }

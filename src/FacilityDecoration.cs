@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using SolneNo.UI_Page;
 using SolneNo.Localization;
+using SolneNo.Audio;
 
 public class FacilityDecoration : Decoration
 {

@@ -143,7 +143,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 		// its duration.
 		double tempFinishTime = Singleton<GameDataManager>.Instance.serverTime;
 		foreach(ProductionSlot slot in _listProductionSlot){
-			if(slot.status == ProductionSlot.Status.kUnProduced){
+			if(slot.status == ProductionSlot.Status.Empty){
 				// Requirement images are numbered from 1, in the enumeration order of
 				// dictRequirement.
 				int spriteIndex = 1;
@@ -393,7 +393,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 					// The redirect page name chooses the payment tab: "gem" opens GEM and any
 					// other payment name opens COIN.
 					PopupPayment paymentPopup = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupPayment", 0.3f, PopupPage.PopupTag.DoesNotGetDestroy) as PopupPayment;
-					paymentPopup.popuptab = tempPopup.redirectPage.Contains("gem") ? PopupPayment.PopupTab.GEM : PopupPayment.PopupTab.COIN;
+					paymentPopup.popuptab = tempPopup.redirectPage.Contains("gem") ? PopupPayment.PopupTab.Gem : PopupPayment.PopupTab.Coin;
 				}
 			}
 			else{

@@ -355,7 +355,7 @@ public class FridgePage : SubPage, IRequestCallBack
                 if(pr.redirectPage.Contains("payment"))
                 {
                     PopupPayment pp = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupPayment", 0.3f, PopupPage.PopupTag.DoesNotGetDestroy) as PopupPayment;
-                    pp.popuptab = pr.redirectPage.Contains("gem") ? PopupPayment.PopupTab.kGem : PopupPayment.PopupTab.kCoin;
+                    pp.popuptab = pr.redirectPage.Contains("gem") ? PopupPayment.PopupTab.Gem : PopupPayment.PopupTab.Coin;
                 }
             }
         }

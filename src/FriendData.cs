@@ -20,6 +20,7 @@ public class FriendData : BaseData
         kFriend,
         kRequestFrom,
         kRequestTo,
+        kDefaultFriend,
     }
 
     public FriendData() : base() { }

@@ -674,7 +674,7 @@ public class FurniturePage : SubPage, IRequestCallBack
             if (button.name == "ButtonRedirect" && p.redirectPage.Contains("payment"))
             {
                 var paymentPopup = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupPayment", 0.3f, PopupPage.PopupTag.DoesNotGetDestroy) as PopupPayment;
-                paymentPopup.popuptab = p.redirectPage.Contains("gem") ? PopupPayment.PopupTab.Diamonds : PopupPayment.PopupTab.Coins;
+                paymentPopup.popuptab = p.redirectPage.Contains("gem") ? PopupPayment.PopupTab.Gem : PopupPayment.PopupTab.Coin;
             }
         }
     }

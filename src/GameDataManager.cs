@@ -1,5 +1,6 @@
 using UnityEngine;
 using SolneNo.Util;
+using Stores;
 using SimpleJSON;
 using System.Collections.Generic;
 using System.Linq;

@@ -921,7 +921,7 @@ public class InputController : MonoBehaviour
             Destroy(currentHoldObject.gameObject);
             _currentHoldObject = null;
             mapController.FreeAll();
-            mapController.mainScene.SetEditButtonActive(true);
+            SetEditButtonActive(true);
         }
     }
 

@@ -351,7 +351,7 @@ public class InventoryPage : SubPage, IRequestCallBack
                         {
                             // The payment popup is tagged so that it is not destroyed.
                             PopupPayment popupPayment = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupPayment", 0.3f, PopupPage.PopupTag.DoesNotGetDestroy) as PopupPayment;
-                            popupPayment.popuptab = popupRedirect.redirectPage.Contains("gem") ? PopupPayment.PopupTab.kRealCoin : PopupPayment.PopupTab.kCoin;
+                            popupPayment.popuptab = popupRedirect.redirectPage.Contains("gem") ? PopupPayment.PopupTab.Gem : PopupPayment.PopupTab.Coin;
                         }
 
                         break;

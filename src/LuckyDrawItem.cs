@@ -131,7 +131,7 @@ public class LuckyDrawItem : MonoBehaviour
                 {
                     uiCharacter.gameObject.SetActive(true);
                     StaffData staffData = Singleton<GameDataManager>.Instance.GetStaffDataById(data.id);
-                    uiCharacter.UpdateCharacter(staffData.id);
+                    uiCharacter.UpdateCharacter(staffData.id, staffData.defaultClothId);
 
                     // The literal word "name" in the notice text is replaced with the prize name.
                     // This works only once per object, because the placeholder is gone after the

@@ -316,7 +316,7 @@ public class LuckyDrawPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 				if (popupRedirect.redirectPage.Contains("payment"))
 				{
 					var popupPayment = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupPayment", 0.3f, PopupPage.PopupTag.DoesNotGetDestroy) as PopupPayment;
-					popupPayment.popuptab = popupRedirect.redirectPage.Contains("gem") ? PopupPayment.PopupTab.kGem : PopupPayment.PopupTab.kCoin;
+					popupPayment.popuptab = popupRedirect.redirectPage.Contains("gem") ? PopupPayment.PopupTab.Gem : PopupPayment.PopupTab.Coin;
 				}
 			}
 		}

@@ -252,7 +252,7 @@ public class MailItem : MonoBehaviour
             }
             else if (_friendData != null)
             {
-                if (_friendData.status == FriendData.FriendStatus.kBeingFriends)
+                if (_friendData.status == FriendData.FriendStatus.kAcceptMail)
                 {
                     buttonReject.gameObject.SetActive(false);
                     textTitle.text = _friendData.name + "答應成為你的好友";

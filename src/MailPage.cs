@@ -207,7 +207,7 @@ public class MailPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 		else if(mailItem.friendData != null)
 		{
 			// 按拒絕或是確認
-			if(mailItem.friendData.status == FriendData.FriendStatus.kAccept || mailItem.friendData.status == FriendData.FriendStatus.kReject)
+			if(mailItem.friendData.status == FriendData.FriendStatus.kAcceptMail || mailItem.friendData.status == FriendData.FriendStatus.kReject)
 			{
 				apiUrl = "https://restaurant.example/api/friend/confirm";
 				parameters.Add("to_game_user_id", mailItem.friendData.id.ToString());

@@ -196,7 +196,7 @@ public class MissionItem : MonoBehaviour
 		canServe = true;
 		// Elapsed seconds since the order starts. A negative value means the order has not opened
 		// yet.
-		remainTime = Singleton<GameDataManager>.Instance.serverTime - _missionData.startAt;
+		remainTime = (float)(Singleton<GameDataManager>.Instance.serverTime - _missionData.startAt);
 		if (remainTime < 0) {
 			// For a future start the countdown is the time until opening. For example, starting 30
 			// s after server time shows 30.

@@ -71,7 +71,7 @@ public class NewsPage : SubPage {
                     case "app_store":
                         // The rating reward is requested before the store opens, with the main
                         // scene handling the reply.
-                        Singleton<RestaurantRequest>.Instance.CallAPI("https://api.example/api/user/claim-rating-reward", new System.Collections.Generic.Dictionary<string, string>(), ((MainScene)mainPage), true, true, true);
+                        Singleton<RestaurantRequest>.Instance.CallAPI(RestaurantURL.USER_CLAIM_RATING_REWARD, new System.Collections.Generic.Dictionary<string, string>(), ((MainScene)mainPage), true, true, true);
                         Application.OpenURL(Dorretra.Util.Util.GetAppStoreUrl());
                         break;
                 }

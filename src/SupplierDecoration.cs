@@ -126,7 +126,7 @@ public class SupplierDecoration : Decoration
         base.OnClick();
 
         // During the tutorial, only the ingredient-purchase step may open the supplier page.
-        if (Singleton<TutorialManager>.Instance.IsTutorial() && Singleton<TutorialManager>.Instance.tutorialStep != (int)TutorialManager.TutorialStep.kPurchaseIngredient)
+        if (Singleton<TutorialManager>.Instance.IsTutorial() && Singleton<TutorialManager>.Instance.tutorialStep != (int)TutorialManager.TutorialStep.Supplier)
             return;
 
         if (!mapController.isEditMode)
@@ -134,7 +134,7 @@ public class SupplierDecoration : Decoration
             if (soundName.Length > 0)
                 RestaurantAudio.Instance.PlaySound(soundName);
 
-            if (Singleton<TutorialManager>.Instance.IsTutorial() && Singleton<TutorialManager>.Instance.tutorialStep == (int)TutorialManager.TutorialStep.kPurchaseIngredient)
+            if (Singleton<TutorialManager>.Instance.IsTutorial() && Singleton<TutorialManager>.Instance.tutorialStep == (int)TutorialManager.TutorialStep.Supplier)
             {
                 // Sub-step 2 moves on and opens the page; at sub-step 8 the page stays closed so
                 // the player has to tap the delivery unit.

@@ -499,7 +499,7 @@ public class SupplierPage : SubPage, IRequestCallBack
     {
         foreach (var productionSlot in _listProductionSlot)
         {
-            if (productionSlot.status == ProductionSlot.SlotStatus.kEmpty)
+            if (productionSlot.status == ProductionSlot.Status.Empty)
             {
                 // The end time is the server time plus the duration.
                 ProductionData productionData = new ProductionData(supplierData.produceItemId, duration, Singleton<GameDataManager>.Instance.serverTime + duration, supplierData.produceAmount, productionSlot.productionIndex);

@@ -155,7 +155,7 @@ public class SupplierUnit : Unit
             // The scripted tutorial delivery skips the server call and the capacity check, and
             // empties supplier index 2's productions locally.
             if (Singleton<TutorialManager>.Instance.IsTutorial() 
-                 && Singleton<TutorialManager>.Instance.tutorialStep == (int)TutorialManager.TutorialStep.kPurchaseIngredient
+                 && Singleton<TutorialManager>.Instance.tutorialStep == (int)TutorialManager.TutorialStep.Supplier
                  && Singleton<TutorialManager>.Instance.CurrentStep() == 8)
             {
                 Singleton<TutorialManager>.Instance.TutorialNext();
@@ -168,7 +168,7 @@ public class SupplierUnit : Unit
                 SupplierInstanceData supplierInstanceData = Singleton<GameDataManager>.Instance.userData.GetSupplierInstanceDataByIndex(2);
                 supplierInstanceData.dictProductionData.Clear();
 
-                Singleton<TutorialManager>.Instance.FinishTutorialStep((int)TutorialManager.TutorialStep.kPurchaseIngredient);
+                Singleton<TutorialManager>.Instance.FinishTutorialStep((int)TutorialManager.TutorialStep.Supplier);
             }
             else
             {

@@ -301,7 +301,7 @@ public class TransactionPage : SubPage, IRequestCallBack
         // a top-up prompt. On other stalls only kOnSale slots react.
         if (myUserData.id==_userId) {
             if (tItem.marketSlotData!=null) {
-                if (tItem.marketSlotData.status == MarketSlotData.SlotStatus.kNoItem) {
+                if (tItem.marketSlotData.status == MarketSlotData.SlotStatus.kEmpty) {
                     tempIndex=tItem.marketSlotData.index;
                     PopupTransactionSetItem popup = PageManager.OpenPopup(PageManager.popupResourcesPath+"PopupTransactionSetItem",0.3f) as PopupTransactionSetItem;
                     popup.popupResultButton = OnPopupButtonClick;
@@ -410,7 +410,7 @@ public class TransactionPage : SubPage, IRequestCallBack
                 // any other "payment" value opens the coin tab.
                 if (popup.redirectPage.Contains("payment")) {
                     PopupPayment popupWin = PageManager.OpenPopup(PageManager.popupResourcesPath+"PopupPayment",0.3f, PopupPage.PopupTag.DoesNotGetDestroy) as PopupPayment;
-                    popupWin.popuptab = popup.redirectPage.Contains("gem")? PopupPayment.PopupTab.kListGem : PopupPayment.PopupTab.kListCoin;
+                    popupWin.popuptab = popup.redirectPage.Contains("gem")? PopupPayment.PopupTab.Gem : PopupPayment.PopupTab.Coin;
                 } else if (popup.redirectPage.Contains("inventory")) {
                     InventoryPage inventoryPage = OpenPage(PageManager.pageResourcesPath+"InventoryPage",PageTransitionAniType.PlayTogether, false) as InventoryPage;
                     inventoryPage.type = InventoryPage.ToggleType.kMeat;
