@@ -1,0 +1,2 @@
+// Imported by LuckyDrawItem; nothing in it is used.
+namespace Dorretra.ResourceManager { }

@@ -1,0 +1,236 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing), the billing stand-in: it lists the products it is given and answers every purchase unpaid.
+using System;
+using System.Security.Cryptography;
+using System.Text;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType { Consumable, NonConsumable, Subscription }
+
+    public enum PurchaseProcessingResult { Complete, Pending }
+
+    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+
+    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+
+    public static class AppleAppStore { public const string Name = "AppleAppStore"; }
+
+    public static class GooglePlay { public const string Name = "GooglePlay"; }
+
+    public interface IPurchasingModule { }
+
+    public class StandardPurchasingModule : IPurchasingModule
+    {
+        static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
+
+        public static StandardPurchasingModule Instance() { return instance; }
+    }
+
+    /// <summary>Store-specific product ids: id -> store names (AppleAppStore.Name, GooglePlay.Name).</summary>
+    public class IDs : IEnumerable<KeyValuePair<string, string>>
+    {
+        readonly Dictionary<string, string> storeToId = new Dictionary<string, string>();
+
+        public void Add(string id, params string[] stores)
+        {
+            foreach (string store in stores) storeToId[store] = id;
+        }
+
+        public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return storeToId.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    public class ProductDefinition
+    {
+        public ProductDefinition(string id, string storeSpecificId, ProductType type)
+        {
+            this.id = id;
+            this.storeSpecificId = storeSpecificId;
+            this.type = type;
+        }
+
+        public string id { get; private set; }
+        public string storeSpecificId { get; private set; }
+        public ProductType type { get; private set; }
+    }
+
+    public class ConfigurationBuilder
+    {
+        readonly List<ProductDefinition> definitions = new List<ProductDefinition>();
+
+        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest)
+        {
+            return new ConfigurationBuilder();
+        }
+
+        public IEnumerable<ProductDefinition> products { get { return definitions; } }
+
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            return AddProduct(id, type, null);
+        }
+
+        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
+        {
+            string storeSpecificId = storeIDs == null ? id : storeIDs.Select(p => p.Value).FirstOrDefault() ?? id;
+            definitions.RemoveAll(d => d.id == id);
+            definitions.Add(new ProductDefinition(id, storeSpecificId, type));
+            return this;
+        }
+    }
+
+    public class ProductMetadata
+    {
+        public string localizedPriceString = "$0.99";
+        public string localizedTitle = "";
+        public string localizedDescription = "";
+        public string isoCurrencyCode = "USD";
+        public decimal localizedPrice = 0.99m;
+    }
+
+    public class Product
+    {
+        internal Product(ProductDefinition definition)
+        {
+            this.definition = definition;
+            metadata = new ProductMetadata { localizedTitle = definition.id };
+        }
+
+        public ProductDefinition definition { get; private set; }
+        public ProductMetadata metadata { get; private set; }
+        public bool availableToPurchase { get; internal set; }
+        /// <summary>After a purchase: JSON {"Store","TransactionID","ProductId","Payload"}.</summary>
+        public string receipt { get; internal set; }
+        public string transactionID { get; internal set; }
+        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
+    }
+
+    public class ProductCollection
+    {
+        readonly Product[] products;
+
+        internal ProductCollection(Product[] products) { this.products = products; }
+
+        public Product[] all { get { return products; } }
+
+        public Product WithID(string id) { return products.FirstOrDefault(p => p.definition.id == id); }
+    }
+
+    public class PurchaseEventArgs
+    {
+        internal PurchaseEventArgs(Product purchasedProduct) { this.purchasedProduct = purchasedProduct; }
+
+        public Product purchasedProduct { get; private set; }
+    }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(Product product);
+        void InitiatePurchase(string productId);
+        void ConfirmPendingPurchase(Product product);
+    }
+
+    public interface IExtensionProvider { }
+
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+        void OnInitializeFailed(InitializationFailureReason error);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+        void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
+    }
+
+    /// <summary>
+    /// Initialize answers OnInitialized with the builder's products, all available, on the next tick of the frame loop
+    /// (OnInitializeFailed(NoProductsAvailable) when there are none). Every InitiatePurchase answers, on the next tick,
+    /// OnPurchaseFailed(product, PaymentDeclined): nothing is paid. Only TestApproveNextPurchase() makes the next one
+    /// succeed: ProcessPurchase gets the product with a receipt whose Payload the store signs (HMAC-SHA256 of
+    /// product_id + "|" + transaction_id under the setting BILLING_SECRET), so the game's server can tell a paid one.
+    /// </summary>
+    public static class UnityPurchasing
+    {
+        static bool approveNext;
+
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            Later(() =>
+            {
+                Product[] products = builder.products.Select(d => new Product(d) { availableToPurchase = true }).ToArray();
+                if (products.Length == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+                else listener.OnInitialized(new StoreController(listener, new ProductCollection(products)), new ExtensionProvider());
+            });
+        }
+
+        /// <summary>For tests only: the next InitiatePurchase is paid.</summary>
+        public static void TestApproveNextPurchase()
+        {
+            approveNext = true;
+        }
+
+        sealed class ExtensionProvider : IExtensionProvider { }
+
+        sealed class StoreController : IStoreController
+        {
+            readonly IStoreListener listener;
+
+            public StoreController(IStoreListener listener, ProductCollection products)
+            {
+                this.listener = listener;
+                this.products = products;
+            }
+
+            public ProductCollection products { get; private set; }
+
+            public void InitiatePurchase(string productId)
+            {
+                Product product = products.WithID(productId);
+                if (product == null)
+                {
+                    product = new Product(new ProductDefinition(productId, productId, ProductType.Consumable));
+                    Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable));
+                    return;
+                }
+                InitiatePurchase(product);
+            }
+
+            public void InitiatePurchase(Product product)
+            {
+                if (!approveNext)
+                {
+                    Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
+                    return;
+                }
+                approveNext = false;
+                string transactionId = "test-" + Guid.NewGuid().ToString("N");
+                product.transactionID = transactionId;
+                string payload = "{\"product_id\":\"" + product.definition.id + "\",\"transaction_id\":\"" + transactionId
+                    + "\",\"signature\":\"" + Sign(product.definition.id + "|" + transactionId) + "\"}";
+                product.receipt = "{\"Store\":\"TestStore\",\"TransactionID\":\"" + transactionId + "\",\"ProductId\":\"" + product.definition.id
+                    + "\",\"Payload\":\"" + payload.Replace("\"", "\\\"") + "\"}";
+                Later(() => listener.ProcessPurchase(new PurchaseEventArgs(product)));
+            }
+
+            public void ConfirmPendingPurchase(Product product)
+            {
+            }
+        }
+
+        static string Sign(string text)
+        {
+            string secret = Environment.GetEnvironmentVariable("BILLING_SECRET");
+            if (string.IsNullOrEmpty(secret)) secret = "billing-stand-in-secret";
+            byte[] mac = HMACSHA256.HashData(Encoding.UTF8.GetBytes(secret), Encoding.UTF8.GetBytes(text));
+            return Convert.ToHexString(mac).ToLowerInvariant();
+        }
+
+        /// <summary>Runs the action on the frame loop, as the SDK answers later (the frame loop reports an exception in it).</summary>
+        static void Later(Action action)
+        {
+            Player.After(0f, action);
+        }
+    }
+}
