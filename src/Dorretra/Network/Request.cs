@@ -266,7 +266,7 @@ namespace Dorretra.Network
             }
             catch (Exception e)
             {
-                Debug.LogError(e.ToString());
+                Debug.LogException(e);
             }
         }
 

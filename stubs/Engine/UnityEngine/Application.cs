@@ -31,7 +31,8 @@ namespace UnityEngine
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
-        public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+        // A logged exception is kept in Player.exceptions, as one thrown by a game callback is.
+        public static void LogException(Exception exception) { Player.exceptions.Add(exception); Write(LogType.Exception, exception); }
         public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }

@@ -283,9 +283,10 @@ namespace UnityEngine
             RemoveRef(objects, g);
         }
 
-        // Destroys everything without callbacks (Player.Reset).
+        // Destroys everything, as the app quitting does: OnDisable and OnDestroy run (Player.Reset).
         internal static void Clear()
         {
+            foreach (GameObject g in objects.ToArray()) if (g.tr.parentT == null) DestroyNow(g);
             foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
             objects.Clear();
             behaviours.Clear();

@@ -109,7 +109,6 @@ namespace UnityEngine
         internal static void Report(Exception e)
         {
             while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-            exceptions.Add(e);
             Debug.LogException(e);
             // env ENGINE_TRACE=1: also print where the callback was called from
             if (Environment.GetEnvironmentVariable("ENGINE_TRACE") != null) Console.Error.WriteLine(Environment.StackTrace);

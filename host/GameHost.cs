@@ -1,0 +1,200 @@
+// The start: does the Unity player's part. It gives the engine stand-in the scene table, loads the opening scene,
+// runs frames, and turns typed commands into what a player's taps would do.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using SolneNo.UI_Page;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public class GameHost
+    {
+        // The scenes are not written: each builds the root objects that the game's code looks for.
+        public static void SetupScenes()
+        {
+            Player.scenes["Opening"] = () => new GameObject("OpeningController").AddComponent<OpeningController>();
+            Player.scenes["Landing"] = () =>
+            {
+                new GameObject("Canvas").AddComponent<Canvas>();
+                new GameObject("LandingScene").AddComponent<LandingScene>();
+            };
+            Player.scenes["Loading"] = () => new GameObject("LoadingScene").AddComponent<LoadingScene>();
+            Player.scenes["Main"] = () => BuildMap<MainScene>("MainScene");
+            Player.scenes["FriendMain"] = () => BuildMap<FriendMainScene>("FriendMainScene");
+        }
+
+        // A restaurant scene: the camera, the map root, the tram and the car, and the page on the canvas.
+        static void BuildMap<T>(string name) where T : MainPage
+        {
+            new GameObject("Main Camera").AddComponent<Camera>().orthographic = true;
+            new GameObject("Map");
+            new GameObject("tram").AddComponent<AnimationCallback>();
+            new GameObject("car").AddComponent<AnimationCallback>();
+            GameObject canvas = new GameObject("Canvas");
+            canvas.AddComponent<Canvas>();
+            GameObject page = new GameObject(name);
+            page.transform.SetParent(canvas.transform, false);
+            page.AddComponent<T>();
+        }
+
+        public void Start()
+        {
+            SetupScenes();
+            SceneManager.LoadScene("Opening");
+        }
+
+        public void Frames(int n)
+        {
+            Player.Frames(n);
+        }
+
+        // Presses the named button of the topmost open popup or page (or of the scene's own page), through the handler
+        // that the prefab wires to it. "name" may be a path below the page, and "index" picks among rows with that name.
+        public string Click(string name, int index = 0)
+        {
+            Component target = TopTarget();
+            if (target == null) return "nothing open";
+            string buttonName = name.Substring(name.LastIndexOf('/') + 1);
+            Button button = FindAll(target.transform, name).Select(t => t.GetComponent<Button>()).Where(b => b != null).Skip(index).FirstOrDefault();
+            Component handlerOwner = null;
+            MethodInfo handler = null;
+            if (button != null)
+            {
+                for (Transform t = button.transform; t != null && handler == null; t = t.parent)
+                    foreach (Component c in t.GetComponents<Component>())
+                        if ((handler = Handler(c, buttonName, true)) != null) { handlerOwner = c; break; }
+            }
+            else
+            {
+                // The prefab had the button: it sits on the part whose handler knows its name.
+                foreach (Component c in target.GetComponentsInChildren<Component>())
+                    if ((handler = Handler(c, buttonName, true)) != null) { handlerOwner = c; break; }
+                Transform parent = handlerOwner != null ? handlerOwner.transform : target.transform;
+                GameObject go = new GameObject(buttonName);
+                go.transform.SetParent(parent, false);
+                button = go.AddComponent<Button>();
+            }
+            if (handler == null)
+            {
+                for (Transform t = button.transform; t != null && handler == null; t = t.parent)
+                    foreach (Component c in t.GetComponents<Component>())
+                        if ((handler = Handler(c, buttonName, false)) != null) { handlerOwner = c; break; }
+            }
+            if (handler == null) return "no handler for " + name;
+            handler.Invoke(handlerOwner, new object[] { button });
+            return handlerOwner.GetType().Name + "." + handler.Name + "(" + buttonName + ")";
+        }
+
+        // A tap on a map object: a touch on its screen position, released on the next frame.
+        public string Tap(string name, int index = 0)
+        {
+            GameObject go = Live<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(index).FirstOrDefault();
+            if (go == null) return "no " + name;
+            Camera camera = Camera.main;
+            Vector3 screen = camera.WorldToScreenPoint(go.transform.position);
+            Input.SimulateTouch(0, TouchPhase.Began, screen, Vector2.zero);
+            Player.Frame();
+            Input.SimulateTouch(0, TouchPhase.Ended, screen, Vector2.zero);
+            Player.Frame();
+            return "tapped " + name;
+        }
+
+        // The open scene, popups and pages with their visible texts, and the player's counters.
+        public string Show()
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine("scene: " + SceneManager.GetActiveScene().name);
+            UserData user = Singleton<GameDataManager>.Instance.userData;
+            if (user != null)
+                sb.AppendLine("player: " + user.name + " level " + user.level + ", coins " + user.coin + ", gems " + user.realCoin + ", exp " + user.exp);
+            MainPage main = Singleton<PageManager>.Instance.currMainPage;
+            List<Component> open = new List<Component>();
+            if (main != null) open.Add(main);
+            if (main != null) open.AddRange(main.subPageList.Where(p => p != null).Cast<Component>());
+            open.AddRange(PageManager.popupList.Where(p => p != null).Cast<Component>());
+            if (main == null) open.AddRange(Live<LandingScene>().Cast<Component>());
+            foreach (Component page in open)
+            {
+                string texts = string.Join(" | ", page.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text));
+                sb.AppendLine(page.GetType().Name + (texts.Length > 0 ? ": " + texts : ""));
+            }
+            return sb.ToString().TrimEnd();
+        }
+
+        // What a tap would reach: the topmost popup, else the open sub page, else the scene's page.
+        static Component TopTarget()
+        {
+            PopupPage popup = PageManager.popupList.LastOrDefault(p => p != null && p.gameObject.activeInHierarchy);
+            if (popup != null) return popup;
+            MainPage main = Singleton<PageManager>.Instance.currMainPage;
+            if (main != null)
+            {
+                SubPage sub = main.subPageList.LastOrDefault(p => p != null && p.gameObject.activeInHierarchy);
+                return sub != null ? (Component)sub : main;
+            }
+            return Live<LandingScene>().FirstOrDefault();
+        }
+
+        static IEnumerable<T> Live<T>() where T : UnityEngine.Object
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>();
+        }
+
+        static IEnumerable<Transform> FindAll(Transform root, string path)
+        {
+            string[] parts = path.Split('/');
+            foreach (Transform t in root.GetComponentsInChildren<Transform>())
+            {
+                if (!t.gameObject.activeInHierarchy || t.name != parts[parts.Length - 1]) continue;
+                Transform p = t;
+                bool match = true;
+                for (int i = parts.Length - 2; i >= 0 && match; i--)
+                {
+                    p = p.parent;
+                    match = p != null && p.name == parts[i];
+                }
+                if (match) yield return t;
+            }
+        }
+
+        // The game's button handlers: public methods taking a Button. With "named", only one whose code names the button
+        // (a switch on button.name); otherwise the one a prefab wires by default (a popup's closing OutputButtonClick, a
+        // page's PageBtnClick, a row's only handler).
+        static MethodInfo Handler(Component c, string buttonName, bool named)
+        {
+            if (c.GetType().Assembly != typeof(MainScene).Assembly) return null;
+            List<MethodInfo> methods = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .Where(m => m.ReturnType == typeof(void) && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(Button)).ToList();
+            if (named) return methods.FirstOrDefault(m => NamesString(m, buttonName));
+            if (c is PopupPage) return methods.FirstOrDefault(m => m.Name == "OutputButtonClick");
+            if (c is Page) return methods.FirstOrDefault(m => m.Name == "PageBtnClick");
+            return methods.Count == 1 ? methods[0] : null;
+        }
+
+        // Whether the method or one it overrides loads the string (ldstr, 0x72, with a user-string token 0x70xxxxxx).
+        static bool NamesString(MethodInfo m, string s)
+        {
+            for (MethodInfo b = m; b != null; b = b.GetBaseDefinition() == b ? null : BaseOf(b))
+            {
+                byte[] il = b.GetMethodBody() != null ? b.GetMethodBody().GetILAsByteArray() : null;
+                for (int i = 0; il != null && i + 4 < il.Length; i++)
+                {
+                    if (il[i] != 0x72 || il[i + 4] != 0x70) continue;
+                    try { if (b.Module.ResolveString(BitConverter.ToInt32(il, i + 1)) == s) return true; } catch (ArgumentException) { }
+                }
+            }
+            return false;
+        }
+
+        static MethodInfo BaseOf(MethodInfo m)
+        {
+            Type t = m.DeclaringType.BaseType;
+            return t == null ? null : t.GetMethod(m.Name, BindingFlags.Public | BindingFlags.Instance, null, m.GetParameters().Select(p => p.ParameterType).ToArray(), null);
+        }
+    }
+}
