@@ -175,9 +175,30 @@ namespace UnityEngine
         public float speed = 1f;
         public RuntimeAnimatorController runtimeAnimatorController;
         public bool applyRootMotion;
-        public void Play(string stateName) { currentStateName = stateName; }
-        public void Play(string stateName, int layer) { currentStateName = stateName; }
-        public void Play(string stateName, int layer, float normalizedTime) { currentStateName = stateName; }
+        [NonSerialized] float m_StateTime;
+        [NonSerialized] int m_EventsSent;
+        public void Play(string stateName) { Play(stateName, 0, stateName == currentStateName ? float.NegativeInfinity : 0f); }
+        public void Play(string stateName, int layer) { Play(stateName); }
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            currentStateName = stateName;
+            if (normalizedTime != float.NegativeInfinity) { m_StateTime = 0f; m_EventsSent = 0; }
+        }
+        // The state's clip events (PrefabTable.clipEvents) reach the animator's object as SendMessage when their time comes.
+        internal override bool HasEngineUpdate { get { return true; } }
+        internal override void EngineUpdate()
+        {
+            string[] events;
+            if (currentStateName == null || !PrefabTable.clipEvents.TryGetValue(currentStateName, out events)) return;
+            m_StateTime += Time.deltaTime * speed;
+            while (m_EventsSent < events.Length)
+            {
+                string[] e = events[m_EventsSent].Split(' ');
+                if (float.Parse(e[0], System.Globalization.CultureInfo.InvariantCulture) > m_StateTime) break;
+                m_EventsSent++;
+                gameObject.SendMessage(e[1], e[2]);
+            }
+        }
         public void CrossFade(string stateName, float normalizedTransitionDuration) { currentStateName = stateName; }
         public void SetTrigger(string name) { triggers.Add(name); }
         public void ResetTrigger(string name) { triggers.Remove(name); }

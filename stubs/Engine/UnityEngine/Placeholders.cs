@@ -79,7 +79,14 @@ namespace UnityEngine
                         Type ft = f.FieldType;
                         object v = null;
                         if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
-                        else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                        else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                        {
+                            IList list = (IList)Activator.CreateInstance(ft);
+                            string entry;
+                            if (refs && PrefabTable.fields.TryGetValue(f.DeclaringType.Name + "." + f.Name, out entry))
+                                foreach (string path in entry.Split('|')) list.Add(FromTable(c, path, ft.GetGenericArguments()[0]));
+                            v = list;
+                        }
                         else if (typeof(Object).IsAssignableFrom(ft))
                         {
                             if (!refs) continue;
@@ -117,7 +124,7 @@ namespace UnityEngine
         static object FromTable(Component owner, string entry, Type ft)
         {
             if (entry.StartsWith("@")) return Resources.Load(entry.Substring(1), ft);
-            Transform t = owner.transform.Find(entry);
+            Transform t = entry == "" ? owner.transform : owner.transform.Find(entry);
             if (t == null) return null;
             if (ft == typeof(GameObject)) return t.go;
             return typeof(Transform).IsAssignableFrom(ft) ? (object)t : t.go.GetComponent(ft);

@@ -57,13 +57,39 @@ namespace UnityEngine
         static KeyValuePair<string, string> P(string a, string b) { return new KeyValuePair<string, string>(a, b); }
 
         // Serialized fields the scene or prefab had set although the code also assigns them (so they are not left for the
-        // code): "Type.field" -> a child path of the object ("Text"), or "@path" = Resources.Load(path, field type).
+        // code): "Type.field" -> a child path of the object ("Text"; "" the object itself), or "@path" = Resources.Load(path, field type); a list
+        // field's entry has one such part per element, separated by '|'.
         public static readonly Dictionary<string, string> fields = new Dictionary<string, string>
         {
             // NameDecoration.SetName runs before its Start assigns textMeshName (MapController.SpawnNameDecoration).
             { "NameDecoration.textMeshName", "Text" },
             // LoadingScene.Start needs tips (a LanguageData whose keys are tip texts).
             { "LoadingScene.tipData", "@Localization/TipLanguageData" },
+            // DailyLoginPage fills each day's cell (DailyLoginItem.UpdateContent) before the cell's Start runs.
+            { "DailyLoginItem.textDay", "TextDay" }, { "DailyLoginItem.rewardContent", "RewardContent" },
+            { "DailyLoginItem.imageDim", "ImageDim" }, { "DailyLoginItem.imageFinish", "ImageFinish" },
+            // A daily mission row gets its mission (DailyMissionItem.dailyMissionData) before its Start runs.
+            { "DailyMissionItem.imageBg", "" }, { "DailyMissionItem.imageLine", "ImageLine" }, { "DailyMissionItem.imageRequirementBg", "ImageRequirementBg" },
+            { "DailyMissionItem.imageProgressBg", "ImageProgressBg" }, { "DailyMissionItem.rewardContent", "RewardContent" },
+            { "DailyMissionItem.sliderProgressBar", "SliderProgressBarBg" }, { "DailyMissionItem.textTitle", "TextTitle" },
+            { "DailyMissionItem.textRequirement", "ImageRequirementBg/TextRequirement" }, { "DailyMissionItem.textProgress", "ImageProgressBg/TextProgress" },
+            { "DailyMissionItem.buttonClaim", "ButtonCliam" },
+            // Reward icons get their reward (RewardItem.rewardData) before their Start runs.
+            // The card machine's Animator sits on the object whose AnimationCallback receives its events.
+            { "DailyMissionPage.animator", "DailyMissionMachine" },
+            // Its six cards (by mission id): the flying card's title and the card at rest.
+            { "DailyMissionPage.listAnimCardTitle", "DailyMissionMachine/Card1/Text|DailyMissionMachine/Card2/Text|DailyMissionMachine/Card3/Text|DailyMissionMachine/Card4/Text|DailyMissionMachine/Card5/Text|DailyMissionMachine/Card6/Text" },
+            { "DailyMissionPage.listIdleCardTrans", "IdleCards/Card1|IdleCards/Card2|IdleCards/Card3|IdleCards/Card4|IdleCards/Card5|IdleCards/Card6" },
+            { "RewardItem.imageReward", "Image" }, { "RewardItem.textAmount", "Text" }, { "RewardItem.layoutElement", "Image" },
+        };
+
+        // The animator states' clip events: state name -> "time function parameter" in time order, sent to the animator's object.
+        public static readonly Dictionary<string, string[]> clipEvents = new Dictionary<string, string[]>
+        {
+            // A daily mission card flies to its place (DailyMissionPage.OnAnimationEvent).
+            { "OrangeCard", new[] { "1 OnAnimationEvent FinishDailyMission" } }, { "YellowCard", new[] { "1 OnAnimationEvent FinishDailyMission" } },
+            { "RedCard", new[] { "1 OnAnimationEvent FinishDailyMission" } }, { "GreenCard", new[] { "1 OnAnimationEvent FinishDailyMission" } },
+            { "BlueCard", new[] { "1 OnAnimationEvent FinishDailyMission" } }, { "PurpleCard", new[] { "1 OnAnimationEvent FinishDailyMission" } },
         };
 
         // The entry for a prefab name, or null when the table does not know it.
