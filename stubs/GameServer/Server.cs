@@ -35,6 +35,9 @@ namespace GameServer
 
         double Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 + clockOffset; } }
 
+        /// <summary>Test set-up: changes a stored user, as play that a test does not repeat would have; the client sees it in its next reply.</summary>
+        public void ChangeUser(int id, Action<JsonObject> change) { lock (game) game.ChangeUser(id, change); }
+
         public void Start()
         {
             listener.Start();
@@ -165,6 +168,8 @@ namespace GameServer
             root["time"] = now;
             return root.ToJsonString(Json);
         }
+
+        public void ChangeUser(int id, Action<JsonObject> change) { change(accounts[id].U); }
 
         void Register()
         {

@@ -7,14 +7,31 @@ namespace Restaurant.Tests
     public class RewardsTests
     {
         // Main entered and the start's pages (news, then the daily login) closed as a player would.
-        static Game Enter(Game game)
+        internal static Game Enter(Game game, bool facebook = false)
         {
-            game.ToMain();
+            if (!facebook) game.ToMain();
+            else
+            {
+                game.Frames(100);
+                game.Click("ImageBg");
+                game.Click("ImageBg");
+                game.Click("ButtonFacebook");
+                game.Frames(150);
+            }
             while (game.Top<NewsPage>() != null) game.Click("ButtonBack");
             game.Frames(60);
             if (game.Top<DailyLoginPage>() != null) game.Click("ButtonBack");
             Assert.Empty(game.Top<MainScene>().subPageList);
             return game;
+        }
+
+        // Play that these tests do not repeat (tips collected elsewhere, exp earned): "Happy guests" is done and its
+        // 30 exp will take the player to level 2; the client learns it on the next start.
+        static void NearLevelTwo(Game game)
+        {
+            game.server.ChangeUser(game.user.id, u => { u["e"] = 90; u["da"][0]["c"] = 1; u["da"][4]["p"] = 5; });
+            game.Restart();
+            Enter(game);
         }
 
         // J33: the login mission is done on entering; its claim pays the reward and its card goes to the rack.
@@ -59,6 +76,33 @@ namespace Restaurant.Tests
                 while (game.Top<NewsPage>() != null) game.Click("ButtonBack");
                 game.Frames(60);
                 Assert.Null(game.Top<DailyLoginPage>());
+                game.NoExceptions();
+            }
+        }
+    
+        // J40: a claim that brings the level up opens PopupLevelUp with the level's rewards and unlocks; ButtonShare
+        // posts through the Facebook stand-in.
+        [Fact]
+        public void LevelUpShowsTheRewardsAndWhatUnlockedAndShares()
+        {
+            using (Game game = Enter(new Game(), facebook: true))
+            {
+                NearLevelTwo(game);
+                long coins = game.user.coin;
+                game.Click("ButtonDailyMission");
+                game.Click("ButtonCliam");
+                PopupLevelUp popup = game.Top<PopupLevelUp>();
+                Assert.Equal(2, game.user.level);
+                Assert.Equal(coins + 200, game.user.coin);
+                Assert.Equal(new[] { "x200", "x2" }, popup.rewardContent.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).Where(t => t != ""));
+                Assert.NotEqual(0, popup.unlockContent.childCount);
+                string posted = null;
+                System.Action<UnityEngine.LogType, string> log = (type, message) => { if (message.StartsWith("FbShareLinkCallback")) posted = message; };
+                UnityEngine.Debug.onLog += log;
+                game.Click("ButtonShare");
+                UnityEngine.Debug.onLog -= log;
+                Assert.Matches("PostId: \\d+_\\d+", posted);
+                Assert.Null(game.Top<PopupLevelUp>());
                 game.NoExceptions();
             }
         }
