@@ -106,5 +106,30 @@ namespace Restaurant.Tests
                 game.NoExceptions();
             }
         }
+    
+        // J34: reaching level 2 finishes "Rising Star"; its claim pays two of item 30001, reports the achievement and
+        // the next of its kind ("Famous") takes its row.
+        [Fact]
+        public void AClaimedAchievementPaysAndTheNextOfItsKindTakesItsRow()
+        {
+            using (Game game = Enter(new Game()))
+            {
+                NearLevelTwo(game);
+                game.Click("ButtonDailyMission");
+                game.Click("ButtonCliam");
+                game.Click("ButtonClose");
+                game.Click("ButtonBack");
+                int items = game.user.listItemInstance.Where(i => i.id == 30001).Sum(i => i.amount);
+                game.Click("ButtonAchievement");
+                AchievementItem row = game.Top<AchievementPage>().GetComponentsInChildren<AchievementItem>()[0];
+                Assert.Equal("Rising Star", row.textTitle.text);
+                game.Click("ButtonCliam");
+                Assert.Equal(items + 2, game.user.listItemInstance.Where(i => i.id == 30001).Sum(i => i.amount));
+                Assert.Equal("Famous", row.textTitle.text);
+                Assert.Equal("2/5", row.textProgress.text);
+                Assert.True(Singleton<SocialManager>.Instance.IsAchievementCompleted("ach_level_1"));
+                game.NoExceptions();
+            }
+        }
     }
 }

@@ -74,6 +74,11 @@ namespace UnityEngine
             { "DailyMissionItem.sliderProgressBar", "SliderProgressBarBg" }, { "DailyMissionItem.textTitle", "TextTitle" },
             { "DailyMissionItem.textRequirement", "ImageRequirementBg/TextRequirement" }, { "DailyMissionItem.textProgress", "ImageProgressBg/TextProgress" },
             { "DailyMissionItem.buttonClaim", "ButtonCliam" },
+            // An achievement row gets its achievement (AchievementItem.achievementData) before its Start runs; three level stars.
+            { "AchievementItem.rewardContent", "RewardContent" }, { "AchievementItem.sliderProgressBar", "SliderProgressBarBg" },
+            { "AchievementItem.textTitle", "TextTitle" }, { "AchievementItem.textRequirement", "ImageRequirementBg/TextRequirement" },
+            { "AchievementItem.textProgress", "ImageProgressBg/TextProgress" }, { "AchievementItem.buttonClaim", "ButtonCliam" },
+            { "AchievementItem.listImageLevel", "Levels/1|Levels/2|Levels/3" },
             // Reward icons get their reward (RewardItem.rewardData) before their Start runs.
             // The card machine's Animator sits on the object whose AnimationCallback receives its events.
             { "DailyMissionPage.animator", "DailyMissionMachine" },
