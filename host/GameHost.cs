@@ -86,7 +86,7 @@ namespace Host
                         if ((handler = Handler(c, buttonName, false)) != null) { handlerOwner = c; break; }
             }
             if (handler == null) return "no handler for " + name;
-            handler.Invoke(handlerOwner, new object[] { button });
+            handler.Invoke(handlerOwner, handler.GetParameters().Length == 0 ? null : new object[] { button });
             return handlerOwner.GetType().Name + "." + handler.Name + "(" + buttonName + ")";
         }
 
@@ -170,10 +170,41 @@ namespace Host
             if (c.GetType().Assembly != typeof(MainScene).Assembly) return null;
             List<MethodInfo> methods = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .Where(m => m.ReturnType == typeof(void) && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(Button)).ToList();
-            if (named) return methods.FirstOrDefault(m => NamesString(m, buttonName));
+            if (named) return methods.FirstOrDefault(m => NamesString(m, buttonName)) ?? ClickMethod(c, buttonName);
             if (c is PopupPage) return methods.FirstOrDefault(m => m.Name == "OutputButtonClick");
             if (c is Page) return methods.FirstOrDefault(m => m.Name == "PageBtnClick");
             return methods.Count == 1 ? methods[0] : null;
+        }
+
+        // A handler without parameters that the prefab wires to the button: "ButtonFreeSpin" -> OnSpinButtonClick(), "Banner" -> OnBannerClick().
+        static MethodInfo ClickMethod(Component c, string buttonName)
+        {
+            string stem = buttonName.StartsWith("Button") ? buttonName.Substring(6) : buttonName;
+            return c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.ReturnType == typeof(void) && m.GetParameters().Length == 0
+                && System.Text.RegularExpressions.Regex.Match(m.Name, "^On(\\w+?)(Button)?Click$") is var x && x.Success && stem.EndsWith(x.Groups[1].Value));
+        }
+
+        // A tap on a toggle: it flips, and the handler that the prefab wires to its change (a public method taking a Toggle)
+        // gets it. A toggle the page does not hold is made, off, beside that handler.
+        public string Toggle(string name)
+        {
+            Component target = TopTarget();
+            if (target == null) return "nothing open";
+            Func<Component, MethodInfo> handlerOf = c => c.GetType().Assembly != typeof(MainScene).Assembly ? null : c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .FirstOrDefault(m => m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(Toggle));
+            Component owner = target.GetComponentsInChildren<Component>().FirstOrDefault(c => handlerOf(c) != null);
+            if (owner == null) return "no handler for " + name;
+            Toggle toggle = FindAll(target.transform, name).Select(t => t.GetComponent<Toggle>()).FirstOrDefault(t => t != null);
+            if (toggle == null)
+            {
+                GameObject go = new GameObject(name);
+                go.transform.SetParent(owner.transform, false);
+                toggle = go.AddComponent<Toggle>();
+                toggle.isOn = false;
+            }
+            toggle.isOn = !toggle.isOn;
+            handlerOf(owner).Invoke(owner, new object[] { toggle });
+            return owner.GetType().Name + "." + handlerOf(owner).Name + "(" + name + ")";
         }
 
         // Whether the method or one it overrides loads the string (ldstr, 0x72, with a user-string token 0x70xxxxxx).

@@ -13,7 +13,7 @@ namespace Host
             GameHost host = new GameHost();
             host.Start();
             host.Frames(framesAfterCommand);
-            Console.WriteLine("commands: click <Button> [n], tap <object> [n], frames <N>, show, quit");
+            Console.WriteLine("commands: click <Button> [n], toggle <Toggle>, tap <object> [n], frames <N>, show, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -26,6 +26,11 @@ namespace Host
                     case "click":
                         if (words.Length < 2) break;
                         Console.WriteLine(host.Click(words[1], n));
+                        host.Frames(framesAfterCommand);
+                        break;
+                    case "toggle":
+                        if (words.Length < 2) break;
+                        Console.WriteLine(host.Toggle(words[1]));
                         host.Frames(framesAfterCommand);
                         break;
                     case "tap":

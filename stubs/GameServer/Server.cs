@@ -37,6 +37,8 @@ namespace GameServer
 
         /// <summary>Test set-up: changes a stored user, as play that a test does not repeat would have; the client sees it in its next reply.</summary>
         public void ChangeUser(int id, Action<JsonObject> change) { lock (game) game.ChangeUser(id, change); }
+        /// <summary>Test set-up: changes this server's seed (e.g. the news it sends at login).</summary>
+        public void ChangeSeed(Action<JsonObject> change) { lock (game) game.ChangeSeed(change); }
 
         public void Start()
         {
@@ -170,6 +172,7 @@ namespace GameServer
         }
 
         public void ChangeUser(int id, Action<JsonObject> change) { change(accounts[id].U); }
+        public void ChangeSeed(Action<JsonObject> change) { change(seed.Root); }
 
         void Register()
         {

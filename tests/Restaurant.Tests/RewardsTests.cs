@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using SolneNo.UI_Page;
 using Xunit;
 
@@ -128,6 +129,75 @@ namespace Restaurant.Tests
                 Assert.Equal("Famous", row.textTitle.text);
                 Assert.Equal("2/5", row.textProgress.text);
                 Assert.True(Singleton<SocialManager>.Instance.IsAchievementCompleted("ach_level_1"));
+                game.NoExceptions();
+            }
+        }
+    
+        // The news the server sends at login: one per banner action (ids from 1).
+        static void News(Game game, params string[] actions)
+        {
+            game.server.ChangeSeed(s => s["daily_news_arr"] = new JsonArray(actions.Select((ru, i) => (JsonNode)new JsonObject { ["id"] = i + 1, ["bu"] = "", ["ru"] = ru }).ToArray()));
+        }
+
+        // J36: one NewsPage per news on entering Main, each banner doing its action; one marked "don't show today"
+        // stays away on the next start, the others come again.
+        [Fact]
+        public void NewsBannersRunTheirActionsAndDontShowTodayHolds()
+        {
+            using (Game game = new Game())
+            {
+                News(game, "action:lucky_draw", "action:payment", "action:play_ads", "action:app_store", "https://news.example/a");
+                game.ToMain();
+                game.Click("Banner");
+                Assert.NotNull(game.Top<LuckyDrawPage>());
+                game.Click("ButtonBack");
+                game.Click("ButtonBack");
+                game.Click("Banner");
+                Assert.Equal(PopupPayment.PopupTab.Gem, game.Top<PopupPayment>().popuptab);
+                game.Click("ButtonClose");
+                game.Click("ButtonBack");
+                game.Click("Banner");
+                Assert.Contains(game.user.listGift, g => g.reason == 16);
+                game.Click("ButtonClose");
+                game.Click("ButtonBack");
+                int gems = game.user.realCoin;
+                game.Click("Banner");
+                Assert.Equal(gems + 10, game.user.realCoin);
+                Assert.Equal("market://details?id=" + UnityEngine.Application.identifier, UnityEngine.Application.openedUrls.Last());
+                game.Click("ButtonClose");
+                game.Click("ButtonBack");
+                game.Click("Banner");
+                Assert.Equal("https://news.example/a", UnityEngine.Application.openedUrls.Last());
+                Assert.StartsWith("NewsPage", game.host.Toggle("ToggleNotShowToday"));
+                game.Click("ButtonBack");
+                Assert.Null(game.Top<NewsPage>());
+                Assert.NotNull(game.Top<DailyLoginPage>());
+
+                game.Restart();
+                game.ToMain();
+                int shown = 0;
+                for (; game.Top<NewsPage>() != null; shown++) game.Click("ButtonBack");
+                Assert.Equal(4, shown);
+                game.NoExceptions();
+            }
+        }
+
+        // J43: ButtonAds plays an ad; a finished one is rewarded (update-unity-ads: a gift of 50 coins), a skipped one
+        // only says so.
+        [Fact]
+        public void AFinishedAdIsRewardedAndASkippedOneIsNot()
+        {
+            using (Game game = Enter(new Game()))
+            {
+                game.Click("ButtonAds");
+                Assert.Contains("You got a reward", game.host.Show());
+                Assert.Single(game.user.listGift, g => g.reason == 16 && g.amount == 50);
+                game.Click("ButtonClose");
+
+                UnityEngine.Advertisements.Advertisement.TestSkipNextAd();
+                game.Click("ButtonAds");
+                Assert.Contains(SolneNo.Localization.Localization.Get("lbUnityAdsFailReward"), game.host.Show());
+                Assert.Single(game.user.listGift, g => g.reason == 16);
                 game.NoExceptions();
             }
         }

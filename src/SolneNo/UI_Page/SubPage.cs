@@ -10,6 +10,14 @@ namespace SolneNo.UI_Page
         [HideInInspector]
         public MainPage mainPage;
 
+        protected override void Awake()
+        {
+            // The page opens over the scene's main page and knows it from its Awake on (LuckyDrawPage.Awake reads it).
+            if (mainPage == null)
+                mainPage = Singleton<PageManager>.Instance.currMainPage;
+            base.Awake();
+        }
+
         protected override void OnDestroy()
         {
             base.OnDestroy();

@@ -24,10 +24,16 @@ namespace UnityEngine.Advertisements
             return isInitialized;
         }
 
-        /// <summary>"Shows" the ad: resultCallback gets Finished on the next tick of the frame loop (Failed when not initialised).</summary>
+        static bool skipNext;
+
+        /// <summary>For a test: the player skips the next ad.</summary>
+        public static void TestSkipNextAd() { skipNext = true; }
+
+        /// <summary>"Shows" the ad: resultCallback gets Finished on the next tick of the frame loop (Failed when not initialised, Skipped when a test said so).</summary>
         public static void Show(ShowOptions showOptions)
         {
-            ShowResult result = isInitialized ? ShowResult.Finished : ShowResult.Failed;
+            ShowResult result = !isInitialized ? ShowResult.Failed : skipNext ? ShowResult.Skipped : ShowResult.Finished;
+            skipNext = false;
             if (showOptions == null || showOptions.resultCallback == null) return;
             Action<float, float> once = null;
             once = (deltaTime, unscaledDeltaTime) =>
