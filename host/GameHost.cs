@@ -58,6 +58,9 @@ namespace Host
         public string Click(string name, int index = 0)
         {
             Component target = TopTarget();
+            // "Object/Button": a button of a live object outside the pages (a lucky draw's result card on the main page).
+            Transform named = name.Contains('/') ? Live<Transform>().FirstOrDefault(t => t.name == name.Split('/')[0] && t.gameObject.activeInHierarchy) : null;
+            if (named != null && (target == null || !named.IsChildOf(target.transform))) { target = named; name = name.Substring(name.IndexOf('/') + 1); }
             if (target == null) return "nothing open";
             string buttonName = name.Substring(name.LastIndexOf('/') + 1);
             Button button = FindAll(target.transform, name).Select(t => t.GetComponent<Button>()).Where(b => b != null).Skip(index).FirstOrDefault();

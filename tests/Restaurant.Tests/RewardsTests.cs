@@ -201,5 +201,53 @@ namespace Restaurant.Tests
                 game.NoExceptions();
             }
         }
+    
+        // J37: the lucky draw page steps through the draws, shows a draw's details, and a confirmed draw costs its price
+        // and shows the prize card until it is tapped away.
+        [Fact]
+        public void ALuckyDrawCostsItsPriceAndShowsThePrize()
+        {
+            using (Game game = Enter(new Game()))
+            {
+                int gems = game.user.realCoin;
+                game.Click("ButtonLuckyDraw");
+                LuckyDrawPage page = game.Top<LuckyDrawPage>();
+                Assert.Equal("50", page.textPrice.text);
+                game.Click("ButtonNext");
+                Assert.Equal("1000", page.textPrice.text);
+                game.Click("ButtonDetail");
+                Assert.NotNull(game.Top<PopupWebview>());
+                game.Click("ButtonClose");
+                game.Click("ButtonPrevious");
+                game.Click("ButtonDraw");
+                game.Click("ButtonConfirm");
+                Assert.Equal(gems - 50, game.user.realCoin);
+                game.Frames(30);
+                LuckyDrawItem card = game.Top<LuckyDrawItem>();
+                Assert.True(card.noticeContent.gameObject.activeSelf);
+                game.Click("LuckyDrawItem(Clone)/ButtonConfirm");
+                Assert.Null(game.Top<LuckyDrawItem>());
+                game.NoExceptions();
+            }
+        }
+
+        // J37: with fewer gems than the draw costs, nothing is drawn and the player is offered the shop's gem tab.
+        [Fact]
+        public void TooFewGemsForALuckyDrawLeadToTheShop()
+        {
+            using (Game game = Enter(new Game()))
+            {
+                game.server.ChangeUser(game.user.id, u => u["rc"] = 30);
+                game.Restart();
+                Enter(game);
+                game.Click("ButtonLuckyDraw");
+                game.Click("ButtonDraw");
+                Assert.Null(game.Top<PopupYesNo>());
+                game.Click("ButtonRedirect");
+                Assert.Equal(PopupPayment.PopupTab.Gem, game.Top<PopupPayment>().popuptab);
+                Assert.Equal(30, game.user.realCoin);
+                game.NoExceptions();
+            }
+        }
     }
 }

@@ -79,6 +79,15 @@ namespace UnityEngine
             { "AchievementItem.textTitle", "TextTitle" }, { "AchievementItem.textRequirement", "ImageRequirementBg/TextRequirement" },
             { "AchievementItem.textProgress", "ImageProgressBg/TextProgress" }, { "AchievementItem.buttonClaim", "ButtonCliam" },
             { "AchievementItem.listImageLevel", "Levels/1|Levels/2|Levels/3" },
+            { "LuckyDrawPage.luckyDrawItemGO", "@Prefabs/Pages/LuckyDrawItem" },
+            // A lucky draw's result card gets its prize (LuckyDrawItem.SetReward) before its Start runs.
+            { "LuckyDrawItem.animator", "LuckyDrawMachine" }, { "LuckyDrawItem.animationCallback", "LuckyDrawMachine" },
+            { "LuckyDrawItem.uiCharacter", "LuckyDrawMachine/Ball/WhatYouGet/UICharacter" }, { "LuckyDrawItem.itemIcon", "LuckyDrawMachine/Ball/WhatYouGet/IconBase" },
+            { "LuckyDrawItem.noticeContent", "NoticeContent" }, { "LuckyDrawItem.noticeGetRewardContent", "NoticeContent/TextGetReward" },
+            { "LuckyDrawItem.noticeDuplicatedContent", "NoticeContent/HLayoutGroup" }, { "LuckyDrawItem.textGetReward", "NoticeContent/TextGetReward" },
+            { "LuckyDrawItem.textDuplicated", "NoticeContent/HLayoutGroup/TextDuplicated" },
+            { "LuckyDrawItem.imageClothCoin", "NoticeContent/HLayoutGroup/RewardContent/ImageReward" },
+            { "LuckyDrawItem.textClothCoinAmount", "NoticeContent/HLayoutGroup/RewardContent/TextRewardAmount" },
             // Reward icons get their reward (RewardItem.rewardData) before their Start runs.
             // The card machine's Animator sits on the object whose AnimationCallback receives its events.
             { "DailyMissionPage.animator", "DailyMissionMachine" },
@@ -95,6 +104,9 @@ namespace UnityEngine
             { "OrangeCard", new[] { "1 OnAnimationEvent FinishDailyMission" } }, { "YellowCard", new[] { "1 OnAnimationEvent FinishDailyMission" } },
             { "RedCard", new[] { "1 OnAnimationEvent FinishDailyMission" } }, { "GreenCard", new[] { "1 OnAnimationEvent FinishDailyMission" } },
             { "BlueCard", new[] { "1 OnAnimationEvent FinishDailyMission" } }, { "PurpleCard", new[] { "1 OnAnimationEvent FinishDailyMission" } },
+            // The lucky draw machine drops the ball and shows what was won (LuckyDrawItem.OnAnimationEvent).
+            { "gold", new[] { "1.5 OnAnimationEvent GetReward" } }, { "silver", new[] { "1.5 OnAnimationEvent GetReward" } },
+            { "normal", new[] { "1.5 OnAnimationEvent GetReward" } },
         };
 
         // The entry for a prefab name, or null when the table does not know it.
