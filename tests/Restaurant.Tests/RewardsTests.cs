@@ -249,5 +249,37 @@ namespace Restaurant.Tests
                 game.NoExceptions();
             }
         }
+    
+        // J38: the day's first spin of the wheel is free, the next ones cost as many gems as spins made; the wheel stops
+        // on the slot the server drew and the popup names that prize.
+        [Fact]
+        public void TheWheelSpinsFreeOnceThenForGemsAndStopsOnTheDrawnSlot()
+        {
+            using (Game game = Enter(new Game()))
+            {
+                game.Click("ButtonLuckyWheel");
+                DailyLuckyDrawPage page = game.Top<DailyLuckyDrawPage>();
+                Assert.Equal("1", page.textFreeSpinTimes.text);
+                game.Click("ButtonFreeSpin");
+                AssertStopsOnThePrize(game, page);
+                Assert.True(page.buttonSpin.gameObject.activeSelf);
+                Assert.Equal("1", page.textPrice.text);
+                game.Click("ButtonSpin");
+                Assert.Equal("1", game.Top<PopupYesNo>().textPrice.text);
+                game.Click("ButtonConfirm");
+                AssertStopsOnThePrize(game, page);
+                Assert.Equal("2", page.textPrice.text);
+                Assert.Equal(2, game.user.dailyLuckyDrawNum);
+                game.NoExceptions();
+            }
+        }
+
+        static void AssertStopsOnThePrize(Game game, DailyLuckyDrawPage page)
+        {
+            game.Frames(90);
+            RewardItem slot = page.listItemIcon[UnityEngine.Mathf.RoundToInt(page.wheel.localEulerAngles.z / 36f) % 10];
+            Assert.EndsWith("]x" + slot.rewardData.amount, game.Top<ConfirmMessagePopupPage>().textTitle.text);
+            game.Click("ButtonClose");
+        }
     }
 }

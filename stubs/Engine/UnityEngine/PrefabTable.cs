@@ -88,6 +88,8 @@ namespace UnityEngine
             { "LuckyDrawItem.textDuplicated", "NoticeContent/HLayoutGroup/TextDuplicated" },
             { "LuckyDrawItem.imageClothCoin", "NoticeContent/HLayoutGroup/RewardContent/ImageReward" },
             { "LuckyDrawItem.textClothCoinAmount", "NoticeContent/HLayoutGroup/RewardContent/TextRewardAmount" },
+            // The daily wheel's ten slots.
+            { "DailyLuckyDrawPage.listItemIcon", string.Join("|", Array.ConvertAll(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, i => "WheelContent/ImageWheel/Slot" + i)) },
             // Reward icons get their reward (RewardItem.rewardData) before their Start runs.
             // The card machine's Animator sits on the object whose AnimationCallback receives its events.
             { "DailyMissionPage.animator", "DailyMissionMachine" },
