@@ -281,5 +281,38 @@ namespace Restaurant.Tests
             Assert.EndsWith("]x" + slot.rewardData.amount, game.Top<ConfirmMessagePopupPage>().textTitle.text);
             game.Click("ButtonClose");
         }
+    
+        // J42: sound and music switched off in the settings stay off on the next start (the music playing is muted);
+        // ButtonGameCenter shows the achievements, ButtonBack closes.
+        [Fact]
+        public void SoundAndMusicSettingsAreKeptAcrossStarts()
+        {
+            using (Game game = Enter(new Game()))
+            {
+                game.Click("ButtonSetting");
+                SettingsPage page = game.Top<SettingsPage>();
+                Assert.True(page.ButtonSoundOff.gameObject.activeSelf);
+                game.Click("ButtonSfxOff");
+                game.Click("ButtonBgmOff");
+                Assert.True(page.ButtonSoundOn.gameObject.activeSelf && page.ButtonBgmOn.gameObject.activeSelf);
+                string shown = null;
+                System.Action<UnityEngine.LogType, string> log = (type, message) => { if (message.StartsWith("SocialManager ShowAchievement")) shown = message; };
+                UnityEngine.Debug.onLog += log;
+                game.Click("ButtonGameCenter");
+                UnityEngine.Debug.onLog -= log;
+                Assert.NotNull(shown);
+                game.Click("ButtonBack");
+                Assert.Null(game.Top<SettingsPage>());
+
+                game.Restart();
+                Enter(game);
+                Assert.All(UnityEngine.Object.FindObjectsOfType<UnityEngine.AudioSource>().Where(a => a.isPlaying), a => Assert.True(a.mute));
+                Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<UnityEngine.AudioSource>().Where(a => a.isPlaying));
+                game.Click("ButtonSetting");
+                page = game.Top<SettingsPage>();
+                Assert.True(page.ButtonSoundOn.gameObject.activeSelf && page.ButtonBgmOn.gameObject.activeSelf);
+                game.NoExceptions();
+            }
+        }
     }
 }

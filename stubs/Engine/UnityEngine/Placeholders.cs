@@ -78,7 +78,20 @@ namespace UnityEngine
                         if (f.GetValue(c) != null) continue;
                         Type ft = f.FieldType;
                         object v = null;
-                        if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                        if (ft.IsArray)
+                        {
+                            // an array the table names: one part per element (a colour as "r g b a")
+                            string entry;
+                            Type et = ft.GetElementType();
+                            string[] parts = PrefabTable.fields.TryGetValue(f.DeclaringType.Name + "." + f.Name, out entry) ? entry.Split('|') : new string[0];
+                            Array a = Array.CreateInstance(et, parts.Length);
+                            for (int i = 0; i < parts.Length; i++)
+                            {
+                                float[] rgba = et == typeof(Color) ? Array.ConvertAll(parts[i].Split(' '), x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)) : null;
+                                a.SetValue(rgba != null ? new Color(rgba[0], rgba[1], rgba[2], rgba[3]) : FromTable(c, parts[i], et), i);
+                            }
+                            v = a;
+                        }
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                         {
                             IList list = (IList)Activator.CreateInstance(ft);

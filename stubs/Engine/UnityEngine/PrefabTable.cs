@@ -58,7 +58,7 @@ namespace UnityEngine
 
         // Serialized fields the scene or prefab had set although the code also assigns them (so they are not left for the
         // code): "Type.field" -> a child path of the object ("Text"; "" the object itself), or "@path" = Resources.Load(path, field type); a list
-        // field's entry has one such part per element, separated by '|'.
+        // or array field's entry has one such part per element, separated by '|' (a colour as "r g b a").
         public static readonly Dictionary<string, string> fields = new Dictionary<string, string>
         {
             // NameDecoration.SetName runs before its Start assigns textMeshName (MapController.SpawnNameDecoration).
@@ -90,6 +90,8 @@ namespace UnityEngine
             { "LuckyDrawItem.textClothCoinAmount", "NoticeContent/HLayoutGroup/RewardContent/TextRewardAmount" },
             // The daily wheel's ten slots.
             { "DailyLuckyDrawPage.listItemIcon", string.Join("|", Array.ConvertAll(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, i => "WheelContent/ImageWheel/Slot" + i)) },
+            // The settings' label colours: the chosen state's, the other's.
+            { "SettingsPage.color", "0.45 0.27 0.1 1|0.6 0.6 0.6 1" },
             // Reward icons get their reward (RewardItem.rewardData) before their Start runs.
             // The card machine's Animator sits on the object whose AnimationCallback receives its events.
             { "DailyMissionPage.animator", "DailyMissionMachine" },
