@@ -107,7 +107,7 @@ namespace GameServer
             {
                 if (c.A.RatingClaimed) throw new Refuse(Err.Claimed, "rating reward already claimed");
                 c.A.RatingClaimed = true;
-                GrantAll(c, seed.Rules["rating_reward"]);
+                GiftFromRule(c, seed.Rules["rating_reward"]);
             });
             On("user/update-unity-ads", c => GiftFromRule(c, seed.Rules["ads_reward"]));
         }

@@ -160,9 +160,8 @@ namespace Restaurant.Tests
                 Assert.Contains(game.user.listGift, g => g.reason == 16);
                 game.Click("ButtonClose");
                 game.Click("ButtonBack");
-                int gems = game.user.realCoin;
                 game.Click("Banner");
-                Assert.Equal(gems + 10, game.user.realCoin);
+                Assert.Contains(game.user.listGift, g => g.reason == 7);
                 Assert.Equal("market://details?id=" + UnityEngine.Application.identifier, UnityEngine.Application.openedUrls.Last());
                 game.Click("ButtonClose");
                 game.Click("ButtonBack");
@@ -311,6 +310,37 @@ namespace Restaurant.Tests
                 game.Click("ButtonSetting");
                 page = game.Top<SettingsPage>();
                 Assert.True(page.ButtonSoundOn.gameObject.activeSelf && page.ButtonBgmOn.gameObject.activeSelf);
+                game.NoExceptions();
+            }
+        }
+    
+        // J44: every daily mission claimed, closing the page asks for a rating; ButtonConfirm opens the store and the
+        // reward (10 gems) comes as a gift. A second claim (a news banner's) is told it was already claimed.
+        [Fact]
+        public void TheRatingRewardIsGrantedOnceAndASecondClaimIsRefused()
+        {
+            using (Game game = new Game())
+            {
+                News(game, "action:app_store");
+                Enter(game);
+                game.server.ChangeUser(game.user.id, u => { foreach (JsonNode m in u["da"].AsArray()) m["p"] = m["a"].DeepClone(); });
+                game.Restart();
+                Enter(game);
+                game.Click("ButtonDailyMission");
+                for (int i = 0; i < 6; i++) { game.Click("ButtonCliam"); game.Frames(10); }
+                game.Click("ButtonBack");
+                Assert.NotNull(game.Top<PopupAskRating>());
+                game.Click("ButtonConfirm");
+                Assert.Equal("market://details?id=" + UnityEngine.Application.identifier, UnityEngine.Application.openedUrls.Last());
+                Assert.Contains("Thank you for rating", game.host.Show());
+                Assert.Single(game.user.listGift, g => g.reason == 7 && g.amount == 10);
+                game.Click("ButtonClose");
+
+                game.Restart();
+                game.ToMain();
+                game.Click("Banner");
+                Assert.Contains("already been claimed", game.host.Show());
+                Assert.Single(game.user.listGift, g => g.reason == 7);
                 game.NoExceptions();
             }
         }
