@@ -62,6 +62,14 @@ namespace Host
             Transform named = name.Contains('/') ? Live<Transform>().FirstOrDefault(t => t.name == name.Split('/')[0] && t.gameObject.activeInHierarchy) : null;
             if (named != null && (target == null || !named.IsChildOf(target.transform))) { target = named; name = name.Substring(name.IndexOf('/') + 1); }
             if (target == null) return "nothing open";
+            // A part that takes taps itself rather than through a Button (a shop row, IPointerClickHandler).
+            Component tappable = FindAll(target.transform, name).SelectMany(t => t.GetComponents<Component>())
+                .FirstOrDefault(c => c is UnityEngine.EventSystems.IPointerClickHandler && !(c is Selectable));
+            if (tappable != null)
+            {
+                ((UnityEngine.EventSystems.IPointerClickHandler)tappable).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                return tappable.GetType().Name + ".OnPointerClick(" + name + ")";
+            }
             string buttonName = name.Substring(name.LastIndexOf('/') + 1);
             Button button = FindAll(target.transform, name).Select(t => t.GetComponent<Button>()).Where(b => b != null).Skip(index).FirstOrDefault();
             Component handlerOwner = null;
@@ -197,7 +205,7 @@ namespace Host
                 .FirstOrDefault(m => m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(Toggle));
             Component owner = target.GetComponentsInChildren<Component>().FirstOrDefault(c => handlerOf(c) != null);
             if (owner == null) return "no handler for " + name;
-            Toggle toggle = FindAll(target.transform, name).Select(t => t.GetComponent<Toggle>()).FirstOrDefault(t => t != null);
+            Toggle toggle = FindAll(target.transform, name).Select(t => t.GetComponents<Toggle>().FirstOrDefault()).FirstOrDefault(t => t != null);
             if (toggle == null)
             {
                 GameObject go = new GameObject(name);

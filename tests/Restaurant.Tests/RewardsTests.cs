@@ -344,5 +344,37 @@ namespace Restaurant.Tests
                 game.NoExceptions();
             }
         }
+    
+        // J45: the shop lists payment_arr's products in their tabs (packages on both); the billing stand-in leaves a
+        // purchase unpaid and nothing is granted, until the test approves one: the server checks its receipt and grants
+        // it, once.
+        [Fact]
+        public void TheShopGrantsOnlyAPaidPurchaseThatTheServerVerified()
+        {
+            using (Game game = Enter(new Game()))
+            {
+                game.Click("ButtonAddDiamond");
+                PopupPayment shop = game.Top<PopupPayment>();
+                Assert.Equal(new[] { "com.example.restaurant.package.starter", "com.example.restaurant.realcoin.small" }, shop.displayItemList.Select(i => i.data.productID));
+                Assert.StartsWith("PopupPayment", game.host.Toggle("coinsToggle"));
+                game.Frames();
+                Assert.Equal(new[] { "com.example.restaurant.package.starter", "com.example.restaurant.coin.small" }, shop.displayItemList.Select(i => i.data.productID));
+                long coins = game.user.coin;
+                System.Action buy = () =>
+                {
+                    game.Click("com_example_restaurant_coin_small(Clone)");
+                    game.Click("ButtonConfirm");
+                    game.Frames(30);
+                };
+                buy();
+                Assert.Equal(coins, game.user.coin);
+                UnityEngine.Purchasing.UnityPurchasing.TestApproveNextPurchase();
+                buy();
+                Assert.Equal(coins + 1000, game.user.coin);
+                buy();
+                Assert.Equal(coins + 1000, game.user.coin);
+                game.NoExceptions();
+            }
+        }
     }
 }

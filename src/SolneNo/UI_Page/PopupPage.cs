@@ -63,6 +63,15 @@ namespace SolneNo.UI_Page
             Init();
         }
 
+        /// <summary>
+        /// Fills the popup once its opener has set it up (PopupPayment sets its tab before base.Start).
+        /// </summary>
+        protected override void Start()
+        {
+            base.Start();
+            UpdateContent();
+        }
+
         protected override void Update()
         {
             base.Update();

@@ -155,6 +155,9 @@ namespace UnityEngine.Purchasing
     {
         static bool approveNext;
 
+        // An approval is the test's own, for the game it runs: a new start (Player.Reset) drops one not used.
+        static UnityPurchasing() { Player.onReset += () => approveNext = false; }
+
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             Later(() =>
