@@ -28,11 +28,12 @@ namespace Host
             Player.scenes["FriendMain"] = () => BuildMap<FriendMainScene>("FriendMainScene");
         }
 
-        // A restaurant scene: the camera, the map root, the tram and the car, and the page on the canvas.
+        // A restaurant scene: the camera, the map root, its iso world, the tram and the car, and the page on the canvas.
         static void BuildMap<T>(string name) where T : MainPage
         {
             new GameObject("Main Camera").AddComponent<Camera>().orthographic = true;
             new GameObject("Map");
+            new GameObject("IsoWorld").AddComponent<IsoTools.IsoWorld>();
             new GameObject("tram").AddComponent<AnimationCallback>();
             new GameObject("car").AddComponent<AnimationCallback>();
             GameObject canvas = new GameObject("Canvas");
@@ -107,7 +108,9 @@ namespace Host
             GameObject go = Live<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(index).FirstOrDefault();
             if (go == null) return "no " + name;
             Camera camera = Camera.main;
-            Vector3 screen = camera.WorldToScreenPoint(go.transform.position);
+            // An iso object is drawn where its (active) IsoObject is.
+            IsoTools.IsoObject iso = go.GetComponentsInChildren<IsoTools.IsoObject>().FirstOrDefault();
+            Vector3 screen = camera.WorldToScreenPoint((iso != null ? iso.transform : go.transform).position);
             Input.SimulateTouch(0, TouchPhase.Began, screen, Vector2.zero);
             Player.Frame();
             Input.SimulateTouch(0, TouchPhase.Ended, screen, Vector2.zero);

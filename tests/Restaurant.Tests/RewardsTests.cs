@@ -376,5 +376,24 @@ namespace Restaurant.Tests
                 game.NoExceptions();
             }
         }
+    
+        // J47: tapping the menu board opens the book with one dish per unlocked recipe, to look at only (no order
+        // button in one's own restaurant).
+        [Fact]
+        public void TheMenuBoardOpensTheBookOfTheUnlockedDishes()
+        {
+            using (Game game = Enter(new Game()))
+            {
+                game.Tap("Menu(Clone)");
+                BookPage page = game.Top<BookPage>();
+                int dishes = Singleton<GameDataManager>.Instance.GetUnlockRecipeList(game.user.listUnlockRecipe).Select(r => r.produceItemId).Distinct().Count();
+                Assert.NotEqual(0, dishes);
+                Assert.Equal(dishes, page.book.GetComponentsInChildren<IconBase>().Length);
+                Assert.False(page.buttonOrder.gameObject.activeSelf);
+                game.Click("ButtonBack");
+                Assert.Null(game.Top<BookPage>());
+                game.NoExceptions();
+            }
+        }
     }
 }
