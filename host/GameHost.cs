@@ -58,6 +58,14 @@ namespace Host
         // that the prefab wires to it. "name" may be a path below the page, and "index" picks among rows with that name.
         public string Click(string name, int index = 0)
         {
+            // "Tutorial": a tap on the tutorial overlay, which its prefab wires to TutorialNext(), while its panel takes taps.
+            if (name == "Tutorial")
+            {
+                TutorialPanel panel = Live<TutorialPanel>().FirstOrDefault(p => p.gameObject.activeInHierarchy);
+                if (panel == null || !panel.GetComponent<Button>().interactable) return "no tutorial panel takes taps";
+                panel.TutorialNext();
+                return panel.GetType().Name + ".TutorialNext()";
+            }
             Component target = TopTarget();
             // "Object/Button": a button of a live object outside the pages (a lucky draw's result card on the main page).
             Transform named = name.Contains('/') ? Live<Transform>().FirstOrDefault(t => t.name == name.Split('/')[0] && t.gameObject.activeInHierarchy) : null;
@@ -196,6 +204,17 @@ namespace Host
             string stem = buttonName.StartsWith("Button") ? buttonName.Substring(6) : buttonName;
             return c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.ReturnType == typeof(void) && m.GetParameters().Length == 0
                 && System.Text.RegularExpressions.Regex.Match(m.Name, "^On(\\w+?)(Button)?Click$") is var x && x.Success && stem.EndsWith(x.Groups[1].Value));
+        }
+
+        // Typing into the named input field of the topmost popup or page: its text, then the end of the edit.
+        public string Type(string name, string text)
+        {
+            Component target = TopTarget();
+            InputField field = target == null ? null : FindAll(target.transform, name).Select(t => t.GetComponents<InputField>().FirstOrDefault()).FirstOrDefault(f => f != null);
+            if (field == null) return "no input field " + name;
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+            return "typed into " + name;
         }
 
         // A tap on a toggle: it flips, and the handler that the prefab wires to its change (a public method taking a Toggle)

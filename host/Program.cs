@@ -1,5 +1,6 @@
 // The start: reads the player's typed commands on standard input and hands them to the host.
 using System;
+using System.Linq;
 
 namespace Host
 {
@@ -13,7 +14,7 @@ namespace Host
             GameHost host = new GameHost();
             host.Start();
             host.Frames(framesAfterCommand);
-            Console.WriteLine("commands: click <Button> [n], toggle <Toggle>, tap <object> [n], frames <N>, show, quit");
+            Console.WriteLine("commands: click <Button> [n], toggle <Toggle>, type <InputField> <text>, tap <object> [n], frames <N>, show, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -26,6 +27,11 @@ namespace Host
                     case "click":
                         if (words.Length < 2) break;
                         Console.WriteLine(host.Click(words[1], n));
+                        host.Frames(framesAfterCommand);
+                        break;
+                    case "type":
+                        if (words.Length < 3) break;
+                        Console.WriteLine(host.Type(words[1], string.Join(" ", words.Skip(2))));
                         host.Frames(framesAfterCommand);
                         break;
                     case "toggle":

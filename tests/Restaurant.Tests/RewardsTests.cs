@@ -28,7 +28,7 @@ namespace Restaurant.Tests
 
         // Play that these tests do not repeat (tips collected elsewhere, exp earned): "Happy guests" is done and its
         // 30 exp will take the player to level 2; the client learns it on the next start.
-        static void NearLevelTwo(Game game)
+        internal static void NearLevelTwo(Game game)
         {
             game.server.ChangeUser(game.user.id, u => { u["e"] = 90; u["da"][0]["c"] = 1; u["da"][4]["p"] = 5; });
             game.Restart();
