@@ -145,6 +145,8 @@ namespace Host
                 string texts = string.Join(" | ", page.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text));
                 sb.AppendLine(page.GetType().Name + (texts.Length > 0 ? ": " + texts : ""));
             }
+            foreach (TutorialPanel tutorial in Live<TutorialPanel>().Where(t => t.gameObject.activeInHierarchy))
+                sb.AppendLine(tutorial.GetType().Name + ": " + string.Join(" | ", tutorial.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text)));
             return sb.ToString().TrimEnd();
         }
 
