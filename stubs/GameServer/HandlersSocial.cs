@@ -12,6 +12,7 @@ namespace GameServer
         {
             // A request shows as "request" on both sides; the answer turns it into "confirm_friend" for the one who
             // answered and "accept" or "reject" for the one who asked, who then confirms it. The seeded players accept at once.
+            // fui/tui name who sent what the row says: the asker (request), the one who answered (accept, reject).
             On("friend/request", c =>
             {
                 Account other = Other(c.Int("to_game_user_id"));
@@ -19,7 +20,7 @@ namespace GameServer
                 if (Row(c.A, other.Id) != null) throw new Refuse(Err.Limit, "already a friend or asked");
                 if (other.Bot)
                 {
-                    SetRow(c.A, FriendRow(other, "accept", c.A.Id, other.Id));
+                    SetRow(c.A, FriendRow(other, "accept", other.Id, c.A.Id));
                     SetRow(other, FriendRow(c.A, "confirm_friend", c.A.Id, other.Id));
                 }
                 else
@@ -37,12 +38,12 @@ namespace GameServer
                 if (c.Int("answer") == 1)
                 {
                     SetRow(c.A, FriendRow(other, "confirm_friend", other.Id, c.A.Id));
-                    SetRow(other, FriendRow(c.A, "accept", other.Id, c.A.Id));
+                    SetRow(other, FriendRow(c.A, "accept", c.A.Id, other.Id));
                 }
                 else
                 {
                     DropRow(c.A, other.Id);
-                    SetRow(other, FriendRow(c.A, "reject", other.Id, c.A.Id));
+                    SetRow(other, FriendRow(c.A, "reject", c.A.Id, other.Id));
                 }
                 c.Payload = J.C(c.U["fa"]);
             });

@@ -60,6 +60,21 @@ namespace UnityEngine
         // code): "Type.field" -> a child path of the object ("Text"), or "@path" = Resources.Load(path, field type).
         public static readonly Dictionary<string, string> fields = new Dictionary<string, string>
         {
+            // MailPage fills each row (MailItem's data setters) before the row's Start finds its parts.
+            { "MailItem.imageFrame", "ImageIconFrame" }, { "MailItem.imageBg", "" }, { "MailItem.imageIcon", "ImageIconFrame/ImageIcon" },
+            { "MailItem.buttonReject", "ButtonReject" }, { "MailItem.textTitle", "ImageTitleBg/TextTitle" }, { "MailItem.textReason", "TextReason" },
+            { "MailItem.textAmount", "ImageIconFrame/TextAmount" }, { "MailItem.textButtonAcceptChinese", "ButtonAccept/TextChinese" },
+            { "MailItem.textButtonAcceptEnglish", "ButtonAccept/TextEnglish" },
+            // FriendMissionPage fills each card (MissionItem.friendMissionData) before the card's Start; the row's buttons.
+            { "MissionItem.textName", "TopContent/VLayout/TextName" }, { "MissionItem.textReward", "RewardContent/TextReward" },
+            { "MissionItem.textExp", "RewardContent/TextExp" }, { "MissionItem.textNextMissionTime", "TextNextMissionTime" },
+            { "MissionItem.requirementContent", "RequirementContent" }, { "MissionItem.buttonServe", "ButtonContent/ButtonServe" },
+            { "MissionItem.buttonCancel", "ButtonContent/ButtonCancel" },
+            // RankingPage fills each row (RankingItem's data setters) before the row's Start; its visit button.
+            { "RankingItem.imageBg", "" }, { "RankingItem.imageRanking", "Ranking/ImageRanking" }, { "RankingItem.textRanking", "Ranking/TextRanking" },
+            { "RankingItem.rawImageProfilePic", "RawImageProfilePic" }, { "RankingItem.textName", "VLayoutGroup/TextName" },
+            { "RankingItem.textScore", "VLayoutGroup/TextScore" }, { "RankingItem.buttonVisit", "ButtonVisit" },
+            { "RankingItem.spriteDefaultProfilePic", "@Texture/DefaultProfilePic" },
             // NameDecoration.SetName runs before its Start assigns textMeshName (MapController.SpawnNameDecoration).
             { "NameDecoration.textMeshName", "Text" },
             // LoadingScene.Start needs tips (a LanguageData whose keys are tip texts).
