@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using SolneNo.UI_Page;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -59,6 +60,10 @@ namespace Host
         {
             Component target = TopTarget();
             if (target == null) return "nothing open";
+            // A part that takes the pointer's click itself (an icon, a row without a Button) gets it directly.
+            IPointerClickHandler part = FindAll(target.transform, name).SelectMany(t => t.GetComponents<Component>()).OfType<IPointerClickHandler>()
+                .Where(c => c.GetType().Assembly == typeof(MainScene).Assembly).Skip(index).FirstOrDefault();
+            if (part != null) { part.OnPointerClick(new PointerEventData(EventSystem.current)); return part.GetType().Name + ".OnPointerClick(" + name + ")"; }
             string buttonName = name.Substring(name.LastIndexOf('/') + 1);
             Button button = FindAll(target.transform, name).Select(t => t.GetComponent<Button>()).Where(b => b != null).Skip(index).FirstOrDefault();
             Component handlerOwner = null;

@@ -131,7 +131,8 @@ namespace Facebook.Unity
             Answer(callback, result);
         }
 
-        /// <summary>Sends the request to the given ids (none when null) and answers a new request id.</summary>
+        /// <summary>Sends the request to the given ids and answers a new request id. With no ids the SDK's own dialog
+        /// would let the player pick: the player picks every friend of the account (env FB_TEST_FRIENDS, ids separated by commas).</summary>
         public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds,
             int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
         {
@@ -140,7 +141,7 @@ namespace Facebook.Unity
                 result.Error = "not logged in";
             else
             {
-                List<string> ids = to == null ? new List<string>() : to.ToList();
+                List<string> ids = to == null ? Friends.ToList() : to.ToList();
                 result.RequestID = NewId();
                 result.To = ids;
                 result.RawResult = "{\"request\":\"" + result.RequestID + "\",\"to\":[" + string.Join(",", ids.Select(id => "\"" + id + "\"")) + "]}";
@@ -166,6 +167,11 @@ namespace Facebook.Unity
         static string UserId
         {
             get { return Environment.GetEnvironmentVariable("FB_TEST_USER_ID") ?? "1000000000000001"; }
+        }
+
+        static string[] Friends
+        {
+            get { return (Environment.GetEnvironmentVariable("FB_TEST_FRIENDS") ?? "1000000000000002,1000000000000003").Split(',', StringSplitOptions.RemoveEmptyEntries); }
         }
 
         static string Token
