@@ -35,6 +35,13 @@ namespace GameServer
 
         double Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 + clockOffset; } }
 
+        /// <summary>For a test's setup: changes a player's stored user object (the client's field names), as the
+        /// player's earlier play would have left it. The next reply that carries the user shows it.</summary>
+        public void Edit(int userId, Action<JsonObject> change)
+        {
+            lock (game) change(game.User(userId));
+        }
+
         public void Start()
         {
             listener.Start();
@@ -114,6 +121,8 @@ namespace GameServer
         readonly Dictionary<string, Route> routes = new Dictionary<string, Route>();
 
         static readonly JsonSerializerOptions Json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+        public JsonObject User(int id) { return accounts[id].U; }
 
         void On(string endpoint, Action<Ctx> fn, bool noUser = false) { routes[endpoint] = new Route { Fn = fn, NoUser = noUser }; }
 
