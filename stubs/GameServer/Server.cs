@@ -35,12 +35,8 @@ namespace GameServer
 
         double Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 + clockOffset; } }
 
-        /// <summary>For a test's setup: changes a player's stored user object (the client's field names), as the
-        /// player's earlier play would have left it. The next reply that carries the user shows it.</summary>
-        public void Edit(int userId, Action<JsonObject> change)
-        {
-            lock (game) change(game.User(userId));
-        }
+        /// <summary>Test set-up: changes a stored user, as play that a test does not repeat would have; the client sees it in its next reply.</summary>
+        public void ChangeUser(int id, Action<JsonObject> change) { lock (game) game.ChangeUser(id, change); }
 
         public void Start()
         {
@@ -122,8 +118,6 @@ namespace GameServer
 
         static readonly JsonSerializerOptions Json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-        public JsonObject User(int id) { return accounts[id].U; }
-
         void On(string endpoint, Action<Ctx> fn, bool noUser = false) { routes[endpoint] = new Route { Fn = fn, NoUser = noUser }; }
 
         public static string Error(int code, string why, double now)
@@ -174,6 +168,8 @@ namespace GameServer
             root["time"] = now;
             return root.ToJsonString(Json);
         }
+
+        public void ChangeUser(int id, Action<JsonObject> change) { change(accounts[id].U); }
 
         void Register()
         {

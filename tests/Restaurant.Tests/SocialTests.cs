@@ -211,7 +211,7 @@ namespace Restaurant.Tests
         {
             using (Game game = Open(new Game()))
             {
-                game.server.Edit(game.user.id, u => { foreach (var i in u["iia"].AsArray()) if (i["id"].ToString() == "10020") i["a"] = 43; });
+                game.server.ChangeUser(game.user.id, u => { foreach (var i in u["iia"].AsArray()) if (i["id"].ToString() == "10020") i["a"] = 43; });
                 game.Restart();
                 Open(game);
                 int coins = game.user.coin;
@@ -239,7 +239,7 @@ namespace Restaurant.Tests
                 Assert.Null(game.Top<RankingPage>());
                 game.Click("ButtonConfirm");
 
-                game.server.Edit(game.user.id, u => u["l"] = 5);
+                game.server.ChangeUser(game.user.id, u => u["l"] = 5);
                 long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 game.server.clockOffset = 604800 - now % 604800 - 4;   // the week ends in 4 seconds
                 game.Restart();
@@ -250,6 +250,14 @@ namespace Restaurant.Tests
                 game.server.clockOffset += 10;
                 game.Frames(200);
                 Assert.Contains("6 days 23:59", game.host.Show());
+                game.Click("ButtonGlobalRankingReward");
+                RankingPage page = game.Top<RankingPage>();
+                Assert.Equal(2, page.listNo1To3RankingRewardItem[0].rewardContent.childCount);   // coins and gems for the first
+                Assert.Equal(new[] { "4-10", ">11" }, page.rewardContent.GetComponentsInChildren<RankingRewardItem>().Select(r => r.textRank.text));
+                game.Click("ButtonBack");
+                game.Click("ButtonFriendRankingReward");
+                Assert.Equal(new[] { ">4" }, page.rewardContent.GetComponentsInChildren<RankingRewardItem>().Select(r => r.textRank.text));
+                game.Click("ButtonBack");
 
                 game.Click("ButtonVisit");
                 game.Frames(200);
