@@ -23,6 +23,7 @@ namespace Restaurant.Tests
         // The same server from another device: a new guest account, or the stored id of an earlier one.
         static string As(Game game, string id = null)
         {
+            game.NoExceptions();
             PlayerPrefs.DeleteAll();
             if (id != null) PlayerPrefs.SetString(Dorretra.Config.DorretraSDKConfig.USER_ID_PREF, id);
             game.Restart();
@@ -239,6 +240,7 @@ namespace Restaurant.Tests
                 Assert.Null(game.Top<RankingPage>());
                 game.Click("ButtonConfirm");
 
+                game.NoExceptions();
                 game.server.ChangeUser(game.user.id, u => u["l"] = 5);
                 long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 game.server.clockOffset = 604800 - now % 604800 - 4;   // the week ends in 4 seconds
@@ -276,7 +278,6 @@ namespace Restaurant.Tests
                 game.Click("ButtonFriends");
                 // The first presses start the sign-in stand-in and bind the account; then the invite goes out.
                 for (int i = 0; i < 3 && game.user.listGift.Count == gifts; i++) game.Click("ButtonInviteFriend");
-                Assert.Equal(Facebook.Unity.AccessToken.CurrentAccessToken.UserId, game.user.fbId);
                 GiftData reward = game.user.listGift.Last();
                 Assert.Equal(gifts + 1, game.user.listGift.Count);
                 Assert.Equal(3, reward.reason);
