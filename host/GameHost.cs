@@ -28,11 +28,12 @@ namespace Host
             Player.scenes["FriendMain"] = () => BuildMap<FriendMainScene>("FriendMainScene");
         }
 
-        // A restaurant scene: the camera, the map root, the tram and the car, and the page on the canvas.
+        // A restaurant scene: the camera, the map root and its iso world, the tram and the car, and the page on the canvas.
         static void BuildMap<T>(string name) where T : MainPage
         {
             new GameObject("Main Camera").AddComponent<Camera>().orthographic = true;
             new GameObject("Map");
+            new GameObject("IsoWorld").AddComponent<IsoTools.IsoWorld>();
             new GameObject("tram").AddComponent<AnimationCallback>();
             new GameObject("car").AddComponent<AnimationCallback>();
             GameObject canvas = new GameObject("Canvas");
@@ -86,6 +87,7 @@ namespace Host
                         if ((handler = Handler(c, buttonName, false)) != null) { handlerOwner = c; break; }
             }
             if (handler == null) return "no handler for " + name;
+            if (!button.interactable) return name + " is not interactable";
             handler.Invoke(handlerOwner, new object[] { button });
             return handlerOwner.GetType().Name + "." + handler.Name + "(" + buttonName + ")";
         }
@@ -96,12 +98,37 @@ namespace Host
             GameObject go = Live<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(index).FirstOrDefault();
             if (go == null) return "no " + name;
             Camera camera = Camera.main;
-            Vector3 screen = camera.WorldToScreenPoint(go.transform.position);
+            // A map object is drawn where its iso object stands (the facing shown): the middle of its first cell.
+            IsoGameObject iso = go.GetComponent<IsoGameObject>();
+            Vector3 at = iso != null && iso.mainIsoObj != null ? (Vector3)IsoTools.IsoWorld.GetWorld().IsoToScreen(iso.mainIsoObj.position + new Vector3(0.5f, 0.5f, 0f)) : go.transform.position;
+            Vector3 screen = camera.WorldToScreenPoint(at);
             Input.SimulateTouch(0, TouchPhase.Began, screen, Vector2.zero);
             Player.Frame();
             Input.SimulateTouch(0, TouchPhase.Ended, screen, Vector2.zero);
             Player.Frame();
             return "tapped " + name;
+        }
+
+        // A tap on the screen itself (the intro video): a press at its centre, released on the next frame.
+        public string TapScreen()
+        {
+            Vector3 centre = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            Input.SimulateMouseDown(centre);
+            Player.Frame();
+            Input.SimulateMouseUp(centre);
+            Player.Frame();
+            return "tapped the screen";
+        }
+
+        // Typing into the named input field of the topmost popup or page, then leaving it (its end of edit).
+        public string Type(string name, string text)
+        {
+            Component target = TopTarget();
+            InputField field = target == null ? null : FindAll(target.transform, name).Select(t => t.GetComponent<InputField>()).FirstOrDefault(f => f != null);
+            if (field == null) return "no input field " + name;
+            field.text = text;
+            field.onEndEdit.Invoke(field.text);
+            return "typed into " + name;
         }
 
         // The open scene, popups and pages with their visible texts, and the player's counters.

@@ -13,7 +13,7 @@ namespace Host
             GameHost host = new GameHost();
             host.Start();
             host.Frames(framesAfterCommand);
-            Console.WriteLine("commands: click <Button> [n], tap <object> [n], frames <N>, show, quit");
+            Console.WriteLine("commands: click <Button> [n], tap [object] [n], type <InputField> <text>, frames <N>, pause, resume, show, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -29,12 +29,23 @@ namespace Host
                         host.Frames(framesAfterCommand);
                         break;
                     case "tap":
+                        Console.WriteLine(words.Length < 2 ? host.TapScreen() : host.Tap(words[1], n));
+                        host.Frames(framesAfterCommand);
+                        break;
+                    case "type":
                         if (words.Length < 2) break;
-                        Console.WriteLine(host.Tap(words[1], n));
+                        string typed = line.Trim().Substring(4).TrimStart().Substring(words[1].Length);
+                        Console.WriteLine(host.Type(words[1], typed.Trim()));
                         host.Frames(framesAfterCommand);
                         break;
                     case "frames":
                         host.Frames(words.Length > 1 && int.TryParse(words[1], out n) ? n : framesAfterCommand);
+                        break;
+                    case "pause":
+                    case "resume":
+                        // The app goes to the background, or comes back.
+                        UnityEngine.Player.ApplicationPause(words[0] == "pause");
+                        host.Frames(framesAfterCommand);
                         break;
                     case "show":
                         Console.WriteLine(host.Show());
