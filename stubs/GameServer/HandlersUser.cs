@@ -17,8 +17,9 @@ namespace GameServer
             On("user/re-login", c => { Rollover(c); Tick(c); Refresh(c); c.Data["user"] = J.C(c.U); });
             On("user/check-game-user-token", c =>
             {
-                string token = c.Str("game_user_token");
-                Account a = accounts.Values.FirstOrDefault(x => !x.Bot && token != "" && J.S(x.U["fb_id"]) == token);
+                string token = c.Str("game_user_token").Trim();
+                if (token == "") throw new Refuse(Err.Malformed, "empty game_user_token");
+                Account a = accounts.Values.FirstOrDefault(x => !x.Bot && J.S(x.U["fb_id"]) == token);
                 c.Data["result"] = a == null ? -1 : a.Id;
             }, noUser: true);
             On("user/update-game-user-token", c =>

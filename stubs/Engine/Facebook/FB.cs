@@ -72,6 +72,9 @@ namespace Facebook.Unity
         public const string TestUserName = "Test User";
         static long nextId = 9000000000000001;
 
+        // A fresh engine (Player.Reset) is an app that has not started the SDK nor signed in.
+        static FB() { Player.onReset += () => { IsInitialized = false; AccessToken.CurrentAccessToken = null; }; }
+
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }

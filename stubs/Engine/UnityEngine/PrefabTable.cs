@@ -11,8 +11,9 @@ namespace UnityEngine
         // Types by simple name: game or engine/plug-in. "" = a plain GameObject with nothing.
         // Decorations register one IsoObject child per facing (Decoration.Init: names containing LeftTop, RightTop,
         // LeftBottom, RightBottom; WallDecoration.Init: Left, Right) and IsoGameObject.Init needs one IsoObject at least.
-        const string Dec = "LeftTop:IsoObject;RightTop:IsoObject;LeftBottom:IsoObject;RightBottom:IsoObject";
-        const string WallDec = "Left:IsoObject;Right:IsoObject";
+        // Each facing has its box collider, which taps hit (MapController.SetDecorationColliderActive).
+        const string Dec = "LeftTop:IsoObject,IsoBoxCollider;RightTop:IsoObject,IsoBoxCollider;LeftBottom:IsoObject,IsoBoxCollider;RightBottom:IsoObject,IsoBoxCollider";
+        const string WallDec = "Left:IsoObject,IsoBoxCollider;Right:IsoObject,IsoBoxCollider";
         // A table and chair 2 cells long: cell 0,0 holds "Chair_<facing>" (the seat), cell 1,0 the "Table" with the
         // "Recipe_0,0" renderer for the dish (TableAndChairs.SetTableChairList).
         static string TableChair(string d) { return d + ":IsoObject{size=2 1 1};" + d + "/0,0/Chair_" + d + ":SpriteRenderer;" + d + "/1,0/Table/Recipe_0,0:SpriteRenderer"; }
@@ -36,6 +37,8 @@ namespace UnityEngine
             { "PopupStaffLevelUp", "ConfirmMessagePopupPage" },
             { "EffectCamera", "Camera" },
             { "EffectRenderTexture", "RenderTexture" },
+            // SettingsPage.color: the on/off labels' colours, [0] the active one, [1] the other.
+            { "SettingsPage", "SettingsPage{color=0.45 0.3 0.2 1 0.6 0.6 0.6 1}" },
         };
 
         // Name prefixes, checked in order: "Facility_12" -> FacilityDecoration.
@@ -62,6 +65,8 @@ namespace UnityEngine
         {
             // NameDecoration.SetName runs before its Start assigns textMeshName (MapController.SpawnNameDecoration).
             { "NameDecoration.textMeshName", "Text" },
+            // NamePage's confirm button (the code enables it by the name typed) is the one named "ButtonComfirm".
+            { "NamePage.buttonConfirm", "ButtonComfirm" },
             // LoadingScene.Start needs tips (a LanguageData whose keys are tip texts).
             { "LoadingScene.tipData", "@Localization/TipLanguageData" },
         };

@@ -322,6 +322,8 @@ namespace UnityEngine
             int eq = props.IndexOf('=');
             PropertyInfo p = t.GetProperty(props.Substring(0, eq).Trim());
             float[] v = props.Substring(eq + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+            // no such property: a serialized Color[] field, the colours as "r g b a" groups
+            if (p == null) { t.GetField(props.Substring(0, eq).Trim()).SetValue(c, Enumerable.Range(0, v.Length / 4).Select(i => new Color(v[4 * i], v[4 * i + 1], v[4 * i + 2], v[4 * i + 3])).ToArray()); return; }
             object value = p.PropertyType == typeof(Vector3) ? (object)new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0f)
                 : p.PropertyType == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : System.Convert.ChangeType(v[0], p.PropertyType, CultureInfo.InvariantCulture);
             p.SetValue(c, value);
