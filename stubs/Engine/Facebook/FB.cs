@@ -72,6 +72,11 @@ namespace Facebook.Unity
         public const string TestUserName = "Test User";
         static long nextId = 9000000000000001;
 
+        // A fresh engine (Player.Reset) is an app that has not started the SDK. The SDK keeps its sign-in on the device
+        // (here in PlayerPrefs), so Init signs in again after a restart of the same device.
+        const string SessionPref = "FBStandInSession";
+        static FB() { Player.onReset += () => { IsInitialized = false; AccessToken.CurrentAccessToken = null; }; }
+
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
@@ -81,6 +86,7 @@ namespace Facebook.Unity
             Later(() =>
             {
                 IsInitialized = true;
+                if (PlayerPrefs.GetString(SessionPref, "") == UserId) AccessToken.CurrentAccessToken = new AccessToken(UserId, Token);
                 if (onInitComplete != null) onInitComplete();
             });
         }
@@ -102,6 +108,7 @@ namespace Facebook.Unity
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
+            PlayerPrefs.DeleteKey(SessionPref);
         }
 
         /// <summary>
@@ -194,6 +201,7 @@ namespace Facebook.Unity
                 else
                 {
                     AccessToken.CurrentAccessToken = new AccessToken(UserId, Token);
+                    PlayerPrefs.SetString(SessionPref, UserId);
                     result.RawResult = "{\"user_id\":\"" + UserId + "\",\"access_token\":\"" + Token + "\"}";
                 }
                 if (callback != null) callback(result);
