@@ -28,11 +28,12 @@ namespace Host
             Player.scenes["FriendMain"] = () => BuildMap<FriendMainScene>("FriendMainScene");
         }
 
-        // A restaurant scene: the camera, the map root, the tram and the car, and the page on the canvas.
+        // A restaurant scene: the camera, the map root and its iso world, the tram and the car, and the page on the canvas.
         static void BuildMap<T>(string name) where T : MainPage
         {
             new GameObject("Main Camera").AddComponent<Camera>().orthographic = true;
             new GameObject("Map");
+            new GameObject("IsoWorld").AddComponent<IsoTools.IsoWorld>();
             new GameObject("tram").AddComponent<AnimationCallback>();
             new GameObject("car").AddComponent<AnimationCallback>();
             GameObject canvas = new GameObject("Canvas");
@@ -86,7 +87,10 @@ namespace Host
                         if ((handler = Handler(c, buttonName, false)) != null) { handlerOwner = c; break; }
             }
             if (handler == null) return "no handler for " + name;
-            handler.Invoke(handlerOwner, new object[] { button });
+            if (!button.IsInteractable()) return name + " is not interactable";
+            handler.Invoke(handlerOwner, handler.GetParameters().Length == 0 ? null : new object[] { button });
+            // The press was a touch, now ended: InputController keeps "a button was pressed during this touch" until then.
+            foreach (InputController input in Live<InputController>()) input.isClickingButton = false;
             return handlerOwner.GetType().Name + "." + handler.Name + "(" + buttonName + ")";
         }
 
@@ -102,6 +106,35 @@ namespace Host
             Input.SimulateTouch(0, TouchPhase.Ended, screen, Vector2.zero);
             Player.Frame();
             return "tapped " + name;
+        }
+
+        // A drag on a map object: a touch on the middle of its top, held still until the game picks the object up (a long
+        // press, or at once in edit mode), moved until the ground under the finger is dx, dy iso cells on, and released.
+        public string Drag(string name, float dx, float dy, int index = 0)
+        {
+            IsoGameObject iso = Live<IsoGameObject>().Where(o => o.name == name && o.gameObject.activeInHierarchy && o.mainIsoObj != null).Skip(index).FirstOrDefault();
+            if (iso == null) return "no " + name;
+            IsoTools.IsoObject box = iso.mainIsoObj;
+            float top = box.positionZ + box.sizeZ;
+            Vector3 middle = new Vector3(box.positionX + box.sizeX / 2, box.positionY + box.sizeY / 2, 0);
+            Vector2 start = Camera.main.WorldToScreenPoint(IsoTools.IsoWorld.GetWorld().IsoToScreen(middle + new Vector3(0, 0, top)));
+            Vector2 end = Camera.main.WorldToScreenPoint(IsoTools.IsoWorld.GetWorld().IsoToScreen(middle + new Vector3(dx, dy, 0)));
+            Input.SimulateTouch(0, TouchPhase.Began, start, Vector2.zero);
+            Player.Frame();
+            for (int i = 0; i < 40; i++)
+            {
+                Input.SimulateTouch(0, TouchPhase.Stationary, start, Vector2.zero);
+                Player.Frame();
+            }
+            const int steps = 10;
+            for (int i = 1; i <= steps; i++)
+            {
+                Input.SimulateTouch(0, TouchPhase.Moved, Vector2.Lerp(start, end, (float)i / steps), (end - start) / steps);
+                Player.Frame();
+            }
+            Input.SimulateTouch(0, TouchPhase.Ended, end, Vector2.zero);
+            Player.Frame();
+            return "dragged " + name;
         }
 
         // The open scene, popups and pages with their visible texts, and the player's counters.
@@ -173,7 +206,11 @@ namespace Host
             if (named) return methods.FirstOrDefault(m => NamesString(m, buttonName));
             if (c is PopupPage) return methods.FirstOrDefault(m => m.Name == "OutputButtonClick");
             if (c is Page) return methods.FirstOrDefault(m => m.Name == "PageBtnClick");
-            return methods.Count == 1 ? methods[0] : null;
+            if (methods.Count == 1) return methods[0];
+            // A row whose button the prefab wires to its own parameterless click method (FurnitureItem.OnButtonClicked).
+            List<MethodInfo> clicks = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                .Where(m => m.ReturnType == typeof(void) && m.GetParameters().Length == 0 && m.Name.StartsWith("On") && m.Name.Contains("Click")).ToList();
+            return methods.Count == 0 && clicks.Count == 1 ? clicks[0] : null;
         }
 
         // Whether the method or one it overrides loads the string (ldstr, 0x72, with a user-string token 0x70xxxxxx).

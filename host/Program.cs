@@ -13,7 +13,7 @@ namespace Host
             GameHost host = new GameHost();
             host.Start();
             host.Frames(framesAfterCommand);
-            Console.WriteLine("commands: click <Button> [n], tap <object> [n], frames <N>, show, quit");
+            Console.WriteLine("commands: click <Button> [n], tap <object> [n], drag <object> <dx> <dy> [n], frames <N>, show, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -31,6 +31,14 @@ namespace Host
                     case "tap":
                         if (words.Length < 2) break;
                         Console.WriteLine(host.Tap(words[1], n));
+                        host.Frames(framesAfterCommand);
+                        break;
+                    case "drag":
+                        float dx, dy;
+                        if (words.Length < 4 || !float.TryParse(words[2], out dx) || !float.TryParse(words[3], out dy)) break;
+                        n = 0;
+                        if (words.Length > 4) int.TryParse(words[4], out n);
+                        Console.WriteLine(host.Drag(words[1], dx, dy, n));
                         host.Frames(framesAfterCommand);
                         break;
                     case "frames":

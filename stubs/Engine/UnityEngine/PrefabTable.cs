@@ -11,13 +11,14 @@ namespace UnityEngine
         // Types by simple name: game or engine/plug-in. "" = a plain GameObject with nothing.
         // Decorations register one IsoObject child per facing (Decoration.Init: names containing LeftTop, RightTop,
         // LeftBottom, RightBottom; WallDecoration.Init: Left, Right) and IsoGameObject.Init needs one IsoObject at least.
-        const string Dec = "LeftTop:IsoObject;RightTop:IsoObject;LeftBottom:IsoObject;RightBottom:IsoObject";
-        const string WallDec = "Left:IsoObject;Right:IsoObject";
+        // Each facing carries the box collider that touches hit (InputController's ray casts, SetDecorationColliderActive).
+        const string Dec = "LeftTop:IsoObject,IsoBoxCollider;RightTop:IsoObject,IsoBoxCollider;LeftBottom:IsoObject,IsoBoxCollider;RightBottom:IsoObject,IsoBoxCollider";
+        const string WallDec = "Left:IsoObject,IsoBoxCollider;Right:IsoObject,IsoBoxCollider";
         // A table and chair 2 cells long: cell 0,0 holds "Chair_<facing>" (the seat), cell 1,0 the "Table" with the
         // "Recipe_0,0" renderer for the dish (TableAndChairs.SetTableChairList).
-        static string TableChair(string d) { return d + ":IsoObject{size=2 1 1};" + d + "/0,0/Chair_" + d + ":SpriteRenderer;" + d + "/1,0/Table/Recipe_0,0:SpriteRenderer"; }
+        static string TableChair(string d) { return d + ":IsoObject{size=2 1 1},IsoBoxCollider;" + d + "/0,0/Chair_" + d + ":SpriteRenderer;" + d + "/1,0/Table/Recipe_0,0:SpriteRenderer"; }
         // The supplier's counter: a "Staff_<facing>" spot in its cell (SupplierDecoration.SetStaffPositionList).
-        static string Supplier(string d) { return d + ":IsoObject;" + d + "/0,0/Staff_" + d + ":"; }
+        static string Supplier(string d) { return d + ":IsoObject,IsoBoxCollider;" + d + "/0,0/Staff_" + d + ":"; }
         static readonly string[] Facings = { "LeftTop", "RightTop", "LeftBottom", "RightBottom" };
 
         // Exact prefab names. The Unit prefab carries only its IsoObject: the code AddComponent's Staff, Customer, ... to it.
@@ -46,7 +47,7 @@ namespace UnityEngine
             P("WallDec_", "WallDecoration;" + WallDec),
             P("FDec_", "Decoration;" + Dec),
             P("Dec_", "Decoration;" + Dec),
-            P("Pet_", "PetDecoration;" + Dec),
+            P("Pet_", "PetDecoration;" + Dec + ";Pet:IsoObject,IsoBoxCollider"),   // the pet's own iso object (PetDecoration.SetupPet)
             P("Wallpaper_", "Wallpaper;" + WallDec),
             P("Floor_", "IsoObject,FloorTile"),
             P("Banner_", "NameDecoration;" + WallDec),
@@ -64,6 +65,13 @@ namespace UnityEngine
             { "NameDecoration.textMeshName", "Text" },
             // LoadingScene.Start needs tips (a LanguageData whose keys are tip texts).
             { "LoadingScene.tipData", "@Localization/TipLanguageData" },
+            // FurniturePage sets FurnitureItem.data, which fills the tile, right after Instantiate and before its Start.
+            { "FurnitureItem.buttonItem", "" }, { "FurnitureItem.textName", "TextName" }, { "FurnitureItem.imageItem", "ImageItem" },
+            { "FurnitureItem.imageLimitTime", "ImageLimitTime" }, { "FurnitureItem.imagePriceType", "PriceContent/ImagePrice" },
+            { "FurnitureItem.skeletonGraphic", "SkeletonGraphicPet" }, { "FurnitureItem.priceContent", "PriceContent" },
+            { "FurnitureItem.unlockLvContent", "UnlockLvContent" }, { "FurnitureItem.textReason", "TextReason" },
+            { "FurnitureItem.stockContent", "StockContent" }, { "FurnitureItem.textPrice", "PriceContent/TextPrice" },
+            { "FurnitureItem.textUnlockLv", "UnlockLvContent/TextUnlockLv" }, { "FurnitureItem.textStockQuantity", "StockContent/TextStockQuantity" },
         };
 
         // The entry for a prefab name, or null when the table does not know it.
