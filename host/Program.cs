@@ -13,7 +13,7 @@ namespace Host
             GameHost host = new GameHost();
             host.Start();
             host.Frames(framesAfterCommand);
-            Console.WriteLine("commands: click <Button> [n], tap [object] [n], type <InputField> <text>, frames <N>, pause, resume, show, quit");
+            Console.WriteLine("commands: click <Button> [n], tap [object] [n], drag <object> <dx> <dy> [n], type <InputField> <text>, frames <N>, pause, resume, show, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -36,6 +36,14 @@ namespace Host
                         if (words.Length < 2) break;
                         string typed = line.Trim().Substring(4).TrimStart().Substring(words[1].Length);
                         Console.WriteLine(host.Type(words[1], typed.Trim()));
+                        host.Frames(framesAfterCommand);
+                        break;
+                    case "drag":
+                        float dx, dy;
+                        if (words.Length < 4 || !float.TryParse(words[2], out dx) || !float.TryParse(words[3], out dy)) break;
+                        n = 0;
+                        if (words.Length > 4) int.TryParse(words[4], out n);
+                        Console.WriteLine(host.Drag(words[1], dx, dy, n));
                         host.Frames(framesAfterCommand);
                         break;
                     case "frames":

@@ -16,9 +16,9 @@ namespace UnityEngine
         const string WallDec = "Left:IsoObject,IsoBoxCollider;Right:IsoObject,IsoBoxCollider";
         // A table and chair 2 cells long: cell 0,0 holds "Chair_<facing>" (the seat), cell 1,0 the "Table" with the
         // "Recipe_0,0" renderer for the dish (TableAndChairs.SetTableChairList).
-        static string TableChair(string d) { return d + ":IsoObject{size=2 1 1};" + d + "/0,0/Chair_" + d + ":SpriteRenderer;" + d + "/1,0/Table/Recipe_0,0:SpriteRenderer"; }
+        static string TableChair(string d) { return d + ":IsoObject{size=2 1 1},IsoBoxCollider;" + d + "/0,0/Chair_" + d + ":SpriteRenderer;" + d + "/1,0/Table/Recipe_0,0:SpriteRenderer"; }
         // The supplier's counter: a "Staff_<facing>" spot in its cell (SupplierDecoration.SetStaffPositionList).
-        static string Supplier(string d) { return d + ":IsoObject;" + d + "/0,0/Staff_" + d + ":"; }
+        static string Supplier(string d) { return d + ":IsoObject,IsoBoxCollider;" + d + "/0,0/Staff_" + d + ":"; }
         static readonly string[] Facings = { "LeftTop", "RightTop", "LeftBottom", "RightBottom" };
 
         // Exact prefab names. The Unit prefab carries only its IsoObject: the code AddComponent's Staff, Customer, ... to it.
@@ -49,7 +49,7 @@ namespace UnityEngine
             P("WallDec_", "WallDecoration;" + WallDec),
             P("FDec_", "Decoration;" + Dec),
             P("Dec_", "Decoration;" + Dec),
-            P("Pet_", "PetDecoration;" + Dec),
+            P("Pet_", "PetDecoration;" + Dec + ";Pet:IsoObject,IsoBoxCollider"),   // the pet's own iso object (PetDecoration.SetupPet)
             P("Wallpaper_", "Wallpaper;" + WallDec),
             P("Floor_", "IsoObject,FloorTile"),
             P("Banner_", "NameDecoration;" + WallDec),
@@ -108,6 +108,13 @@ namespace UnityEngine
             { "DailyMissionPage.listAnimCardTitle", "DailyMissionMachine/Card1/Text|DailyMissionMachine/Card2/Text|DailyMissionMachine/Card3/Text|DailyMissionMachine/Card4/Text|DailyMissionMachine/Card5/Text|DailyMissionMachine/Card6/Text" },
             { "DailyMissionPage.listIdleCardTrans", "IdleCards/Card1|IdleCards/Card2|IdleCards/Card3|IdleCards/Card4|IdleCards/Card5|IdleCards/Card6" },
             { "RewardItem.imageReward", "Image" }, { "RewardItem.textAmount", "Text" }, { "RewardItem.layoutElement", "Image" },
+            // FurniturePage sets FurnitureItem.data, which fills the tile, right after Instantiate and before its Start.
+            { "FurnitureItem.buttonItem", "" }, { "FurnitureItem.textName", "TextName" }, { "FurnitureItem.imageItem", "ImageItem" },
+            { "FurnitureItem.imageLimitTime", "ImageLimitTime" }, { "FurnitureItem.imagePriceType", "PriceContent/ImagePrice" },
+            { "FurnitureItem.skeletonGraphic", "SkeletonGraphicPet" }, { "FurnitureItem.priceContent", "PriceContent" },
+            { "FurnitureItem.unlockLvContent", "UnlockLvContent" }, { "FurnitureItem.textReason", "TextReason" },
+            { "FurnitureItem.stockContent", "StockContent" }, { "FurnitureItem.textPrice", "PriceContent/TextPrice" },
+            { "FurnitureItem.textUnlockLv", "UnlockLvContent/TextUnlockLv" }, { "FurnitureItem.textStockQuantity", "StockContent/TextStockQuantity" },
         };
 
         // The animator states' clip events: state name -> "time function parameter" in time order, sent to the animator's object.
