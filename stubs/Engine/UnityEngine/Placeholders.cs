@@ -78,7 +78,8 @@ namespace UnityEngine
                         if (f.GetValue(c) != null) continue;
                         Type ft = f.FieldType;
                         object v = null;
-                        if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                        if (ft == typeof(string)) v = ""; // Unity's serializer leaves no serialized string null
+                        else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
                         else if (typeof(Object).IsAssignableFrom(ft))
                         {

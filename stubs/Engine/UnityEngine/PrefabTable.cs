@@ -11,7 +11,8 @@ namespace UnityEngine
         // Types by simple name: game or engine/plug-in. "" = a plain GameObject with nothing.
         // Decorations register one IsoObject child per facing (Decoration.Init: names containing LeftTop, RightTop,
         // LeftBottom, RightBottom; WallDecoration.Init: Left, Right) and IsoGameObject.Init needs one IsoObject at least.
-        const string Dec = "LeftTop:IsoObject;RightTop:IsoObject;LeftBottom:IsoObject;RightBottom:IsoObject";
+        // Each facing's part takes taps (IsoBoxCollider).
+        const string Dec = "LeftTop:IsoObject,IsoBoxCollider;RightTop:IsoObject,IsoBoxCollider;LeftBottom:IsoObject,IsoBoxCollider;RightBottom:IsoObject,IsoBoxCollider";
         const string WallDec = "Left:IsoObject;Right:IsoObject";
         // A table and chair 2 cells long: cell 0,0 holds "Chair_<facing>" (the seat), cell 1,0 the "Table" with the
         // "Recipe_0,0" renderer for the dish (TableAndChairs.SetTableChairList).
@@ -64,6 +65,9 @@ namespace UnityEngine
             { "NameDecoration.textMeshName", "Text" },
             // LoadingScene.Start needs tips (a LanguageData whose keys are tip texts).
             { "LoadingScene.tipData", "@Localization/TipLanguageData" },
+            // The storage pages' tab setter rebuilds the list before their Start looks the list up (Fridge/InventoryDecoration.OnClick).
+            { "FridgePage.content", "ImageBg/Content/ScrollView/Viewport/Content" },
+            { "InventoryPage.content", "ImageBg/Content/ScrollView/Viewport/Content" },
         };
 
         // The entry for a prefab name, or null when the table does not know it.
