@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using SolneNo.UI_Page;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -28,11 +29,12 @@ namespace Host
             Player.scenes["FriendMain"] = () => BuildMap<FriendMainScene>("FriendMainScene");
         }
 
-        // A restaurant scene: the camera, the map root, the tram and the car, and the page on the canvas.
+        // A restaurant scene: the camera, the map root and its iso world, the tram and the car, and the page on the canvas.
         static void BuildMap<T>(string name) where T : MainPage
         {
             new GameObject("Main Camera").AddComponent<Camera>().orthographic = true;
             new GameObject("Map");
+            new GameObject("IsoWorld").AddComponent<IsoTools.IsoWorld>();
             new GameObject("tram").AddComponent<AnimationCallback>();
             new GameObject("car").AddComponent<AnimationCallback>();
             GameObject canvas = new GameObject("Canvas");
@@ -60,6 +62,14 @@ namespace Host
             Component target = TopTarget();
             if (target == null) return "nothing open";
             string buttonName = name.Substring(name.LastIndexOf('/') + 1);
+            // An icon that takes the tap itself (the game's IPointerClickHandler, e.g. IconBase) rather than a Button.
+            IPointerClickHandler icon = FindAll(target.transform, name).SelectMany(t => t.GetComponents<IPointerClickHandler>())
+                .Where(h => h.GetType().Assembly == typeof(MainScene).Assembly).Skip(index).FirstOrDefault();
+            if (icon != null)
+            {
+                icon.OnPointerClick(new PointerEventData(EventSystem.current));
+                return icon.GetType().Name + ".OnPointerClick(" + buttonName + ")";
+            }
             Button button = FindAll(target.transform, name).Select(t => t.GetComponent<Button>()).Where(b => b != null).Skip(index).FirstOrDefault();
             Component handlerOwner = null;
             MethodInfo handler = null;
@@ -71,10 +81,11 @@ namespace Host
             }
             else
             {
-                // The prefab had the button: it sits on the part whose handler knows its name.
+                // The prefab had the button: it sits on the part whose handler knows its name, else where the path puts it.
                 foreach (Component c in target.GetComponentsInChildren<Component>())
                     if ((handler = Handler(c, buttonName, true)) != null) { handlerOwner = c; break; }
-                Transform parent = handlerOwner != null ? handlerOwner.transform : target.transform;
+                Transform holder = name.Contains("/") ? FindAll(target.transform, name.Substring(0, name.LastIndexOf('/'))).Skip(index).FirstOrDefault() : null;
+                Transform parent = handlerOwner != null ? handlerOwner.transform : holder ?? target.transform;
                 GameObject go = new GameObject(buttonName);
                 go.transform.SetParent(parent, false);
                 button = go.AddComponent<Button>();
@@ -96,7 +107,10 @@ namespace Host
             GameObject go = Live<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(index).FirstOrDefault();
             if (go == null) return "no " + name;
             Camera camera = Camera.main;
-            Vector3 screen = camera.WorldToScreenPoint(go.transform.position);
+            // A map object is drawn where its part for the facing in use stands (an active IsoObject): aim at that cell's middle.
+            IsoTools.IsoObject iso = go.GetComponentsInChildren<IsoTools.IsoObject>().FirstOrDefault();
+            Vector3 world = iso == null ? go.transform.position : (Vector3)iso.isoWorld.IsoToScreen(iso.position + new Vector3(0.5f, 0.5f, 0f));
+            Vector3 screen = camera.WorldToScreenPoint(world);
             Input.SimulateTouch(0, TouchPhase.Began, screen, Vector2.zero);
             Player.Frame();
             Input.SimulateTouch(0, TouchPhase.Ended, screen, Vector2.zero);
