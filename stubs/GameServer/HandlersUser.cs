@@ -136,7 +136,13 @@ namespace GameServer
         void Tick(Ctx c)
         {
             if (c.U["nm"] is JsonObject nm && c.Now > J.L(nm["ea"])) { c.U["nm"] = NewNpcMission(c); c.Touch("nm"); }
-            if (c.U["cm"] is JsonObject cm && c.Now > J.D(cm["ea"])) { c.U["cm"] = NewCarMission(c); c.Touch("cm"); }
+            CarMissionDue(c);
+        }
+
+        /// <summary>The car mission: none below its level, a new one once the last is past its end.</summary>
+        void CarMissionDue(Ctx c)
+        {
+            if (c.U["cm"] is JsonObject cm ? c.Now > J.D(cm["ea"]) : J.L(c.U["l"]) >= J.L(seed.Rules["car_mission_level"])) { c.U["cm"] = NewCarMission(c); c.Touch("cm"); }
         }
 
         void NextCandidate(Ctx c)

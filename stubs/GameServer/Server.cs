@@ -33,6 +33,9 @@ namespace GameServer
             listener.Prefixes.Add("http://localhost:" + port + "/");
         }
 
+        /// <summary>For tests: changes a user's stored state in place, as play the test skips would have (under the server's lock).</summary>
+        public void EditUser(long id, Action<JsonObject> edit) { lock (game) edit(game.UserState(id)); }
+
         double Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 + clockOffset; } }
 
         public void Start()
@@ -165,6 +168,8 @@ namespace GameServer
             root["time"] = now;
             return root.ToJsonString(Json);
         }
+
+        public JsonObject UserState(long id) { return Other(id).U; }
 
         void Register()
         {

@@ -362,6 +362,7 @@ namespace GameServer
                 c.LevelUps.Add(new JsonObject { ["id"] = lv, ["exp_from"] = 0, ["exp_to"] = req, ["exp_req"] = req, ["lv"] = lv, ["reward"] = reward });
                 c.Touch("l", "etnl");
                 UnlockRecipes(c);
+                CarMissionDue(c);
                 Progress(c, "level", 0);
             }
         }
@@ -564,7 +565,6 @@ namespace GameServer
             foreach (JsonObject g in J.Objs(seed.Rules["welcome_gifts"])) GiftFromRule(c, g);
             u["aa"] = J.Arr(J.Objs(seed.Rules["achievements"]).Where(r => J.L(r["l"]) == 1).Select(r => (JsonNode)AchievementRow(a, r)));
             u["dldia"] = J.C(seed.Rules["dldia"]);
-            u["cm"] = NewCarMission(c);
             u["nm"] = NewNpcMission(c);
             Rollover(c);
             accounts[a.Id] = a;
