@@ -91,14 +91,20 @@ public class PopupTransactionSetItem : PopupPage {
                 }
         }
 
-        ((MainScene)PageManager.Instance.currMainPage).itemDataTooltip.Hide();
+        // The market also opens over a friend's restaurant (FriendMainScene), which has no item tooltip.
+        MainScene mainScene = PageManager.Instance.currMainPage as MainScene;
+        if (mainScene != null)
+        {
+            mainScene.itemDataTooltip.Hide();
+        }
     }
 
     public void OnScrollRectChanged(Vector2 pos)
     {
-        if(((MainScene)PageManager.Instance.currMainPage).itemDataTooltip.isShown)
+        MainScene mainScene = PageManager.Instance.currMainPage as MainScene;
+        if(mainScene != null && mainScene.itemDataTooltip.isShown)
         {
-            ((MainScene)PageManager.Instance.currMainPage).itemDataTooltip.Hide();
+            mainScene.itemDataTooltip.Hide();
         }
     }
 

@@ -455,7 +455,10 @@ public class TransactionPage : SubPage, IRequestCallBack
     public void OnRequestCompleteSetup(string url) {
         if (url == "https://game-api.example/api/market/collect-money") {
             MainScene mainScene = mainPage as MainScene;
-            mainScene.startCoinPos = _tempRt.position;
+            // Over a friend's restaurant (FriendMainScene) no coin counter takes the fly-in.
+            if (mainScene != null) {
+                mainScene.startCoinPos = _tempRt.position;
+            }
             RestaurantAudio.Instance.PlaySound("sound_21",1);
         }
     }
