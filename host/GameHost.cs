@@ -77,10 +77,11 @@ namespace Host
             }
             else
             {
-                // The prefab had the button: it sits on the part whose handler knows its name.
+                // The prefab had the button: it sits on the part whose handler knows its name, else where the path puts it.
                 foreach (Component c in target.GetComponentsInChildren<Component>())
                     if ((handler = Handler(c, buttonName, true)) != null) { handlerOwner = c; break; }
-                Transform parent = handlerOwner != null ? handlerOwner.transform : target.transform;
+                Transform holder = name.Contains("/") ? FindAll(target.transform, name.Substring(0, name.LastIndexOf('/'))).Skip(index).FirstOrDefault() : null;
+                Transform parent = handlerOwner != null ? handlerOwner.transform : holder ?? target.transform;
                 GameObject go = new GameObject(buttonName);
                 go.transform.SetParent(parent, false);
                 button = go.AddComponent<Button>();

@@ -115,6 +115,9 @@ namespace UnityEngine
             { "FurnitureItem.unlockLvContent", "UnlockLvContent" }, { "FurnitureItem.textReason", "TextReason" },
             { "FurnitureItem.stockContent", "StockContent" }, { "FurnitureItem.textPrice", "PriceContent/TextPrice" },
             { "FurnitureItem.textUnlockLv", "UnlockLvContent/TextUnlockLv" }, { "FurnitureItem.textStockQuantity", "StockContent/TextStockQuantity" },
+            // The storage pages' tab setter rebuilds the list before their Start looks the list up (Fridge/InventoryDecoration.OnClick).
+            { "FridgePage.content", "ImageBg/Content/ScrollView/Viewport/Content" },
+            { "InventoryPage.content", "ImageBg/Content/ScrollView/Viewport/Content" },
         };
 
         // The animator states' clip events: state name -> "time function parameter" in time order, sent to the animator's object.
