@@ -28,10 +28,11 @@ namespace Host
             Player.scenes["FriendMain"] = () => BuildMap<FriendMainScene>("FriendMainScene");
         }
 
-        // A restaurant scene: the camera, the map root, the tram and the car, and the page on the canvas.
+        // A restaurant scene: the camera, the iso world, the map root, the tram and the car, and the page on the canvas.
         static void BuildMap<T>(string name) where T : MainPage
         {
             new GameObject("Main Camera").AddComponent<Camera>().orthographic = true;
+            new GameObject("IsoWorld").AddComponent<IsoTools.IsoWorld>();
             new GameObject("Map");
             new GameObject("tram").AddComponent<AnimationCallback>();
             new GameObject("car").AddComponent<AnimationCallback>();
@@ -86,7 +87,7 @@ namespace Host
                         if ((handler = Handler(c, buttonName, false)) != null) { handlerOwner = c; break; }
             }
             if (handler == null) return "no handler for " + name;
-            handler.Invoke(handlerOwner, new object[] { button });
+            handler.Invoke(handlerOwner, handler.GetParameters().Length == 0 ? null : new object[] { button });
             return handlerOwner.GetType().Name + "." + handler.Name + "(" + buttonName + ")";
         }
 
@@ -95,8 +96,20 @@ namespace Host
         {
             GameObject go = Live<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(index).FirstOrDefault();
             if (go == null) return "no " + name;
+            IsoTools.IsoObject iso = go.GetComponentsInChildren<IsoTools.IsoObject>().FirstOrDefault();
+            if (iso == null && go.GetComponentInParent<Canvas>() != null)
+            {
+                // A button on the canvas over the map (a CollectItem): the tap presses it, through the OnClick() its prefab wires.
+                Component ui = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Assembly == typeof(MainScene).Assembly && c.GetType().GetMethod("OnClick", Type.EmptyTypes) != null);
+                if (ui == null) return "no handler for " + name;
+                ui.GetType().GetMethod("OnClick", Type.EmptyTypes).Invoke(ui, null);
+                Player.Frame();
+                return "tapped " + name;
+            }
             Camera camera = Camera.main;
-            Vector3 screen = camera.WorldToScreenPoint(go.transform.position);
+            // On an iso object the finger lands on the middle of its footprint (a decoration's root stays at the origin).
+            Vector3 screen = camera.WorldToScreenPoint(iso == null ? go.transform.position
+                : (Vector3)iso.isoWorld.IsoToScreen(iso.position + new Vector3(iso.sizeX / 2f, iso.sizeY / 2f, 0f)));
             Input.SimulateTouch(0, TouchPhase.Began, screen, Vector2.zero);
             Player.Frame();
             Input.SimulateTouch(0, TouchPhase.Ended, screen, Vector2.zero);
@@ -164,7 +177,7 @@ namespace Host
 
         // The game's button handlers: public methods taking a Button. With "named", only one whose code names the button
         // (a switch on button.name); otherwise the one a prefab wires by default (a popup's closing OutputButtonClick, a
-        // page's PageBtnClick, a row's only handler).
+        // page's PageBtnClick, a row's only handler, or a row's OnButtonClick() without the button).
         static MethodInfo Handler(Component c, string buttonName, bool named)
         {
             if (c.GetType().Assembly != typeof(MainScene).Assembly) return null;
@@ -173,7 +186,7 @@ namespace Host
             if (named) return methods.FirstOrDefault(m => NamesString(m, buttonName));
             if (c is PopupPage) return methods.FirstOrDefault(m => m.Name == "OutputButtonClick");
             if (c is Page) return methods.FirstOrDefault(m => m.Name == "PageBtnClick");
-            return methods.Count == 1 ? methods[0] : null;
+            return methods.Count == 1 ? methods[0] : methods.Count == 0 ? c.GetType().GetMethod("OnButtonClick", Type.EmptyTypes) : null;
         }
 
         // Whether the method or one it overrides loads the string (ldstr, 0x72, with a user-string token 0x70xxxxxx).

@@ -79,7 +79,14 @@ namespace UnityEngine
                         Type ft = f.FieldType;
                         object v = null;
                         if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
-                        else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                        else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                        {
+                            IList list = (IList)Activator.CreateInstance(ft);
+                            string entry;
+                            if (refs && PrefabTable.fields.TryGetValue(f.DeclaringType.Name + "." + f.Name, out entry))
+                                foreach (string path in entry.Split('|')) list.Add(FromTable(c, path, ft.GetGenericArguments()[0]));
+                            v = list;
+                        }
                         else if (typeof(Object).IsAssignableFrom(ft))
                         {
                             if (!refs) continue;
@@ -87,7 +94,8 @@ namespace UnityEngine
                             if (PrefabTable.fields.TryGetValue(f.DeclaringType.Name + "." + f.Name, out entry)) v = FromTable(c, entry, ft);
                             else if (!AssignedInCode(f)) v = FillReference(c, f.Name, ft);
                         }
-                        else if (ft.IsClass && ft != typeof(string)) v = NewInstance(ft);
+                        else if (ft == typeof(string)) v = "";      // Unity serializes a string as "", never null
+                        else if (ft.IsClass) v = NewInstance(ft);
                         if (v != null) f.SetValue(c, v);
                     }
                     catch (Exception e) { Player.Report(new UnityException("filling " + type.Name + "." + f.Name + ": " + e.Message, e)); }

@@ -11,13 +11,14 @@ namespace UnityEngine
         // Types by simple name: game or engine/plug-in. "" = a plain GameObject with nothing.
         // Decorations register one IsoObject child per facing (Decoration.Init: names containing LeftTop, RightTop,
         // LeftBottom, RightBottom; WallDecoration.Init: Left, Right) and IsoGameObject.Init needs one IsoObject at least.
-        const string Dec = "LeftTop:IsoObject;RightTop:IsoObject;LeftBottom:IsoObject;RightBottom:IsoObject";
+        // Each facing carries the box collider that a tap's ray cast finds (InputController.Click).
+        const string Dec = "LeftTop:IsoObject,IsoBoxCollider;RightTop:IsoObject,IsoBoxCollider;LeftBottom:IsoObject,IsoBoxCollider;RightBottom:IsoObject,IsoBoxCollider";
         const string WallDec = "Left:IsoObject;Right:IsoObject";
         // A table and chair 2 cells long: cell 0,0 holds "Chair_<facing>" (the seat), cell 1,0 the "Table" with the
         // "Recipe_0,0" renderer for the dish (TableAndChairs.SetTableChairList).
         static string TableChair(string d) { return d + ":IsoObject{size=2 1 1};" + d + "/0,0/Chair_" + d + ":SpriteRenderer;" + d + "/1,0/Table/Recipe_0,0:SpriteRenderer"; }
         // The supplier's counter: a "Staff_<facing>" spot in its cell (SupplierDecoration.SetStaffPositionList).
-        static string Supplier(string d) { return d + ":IsoObject;" + d + "/0,0/Staff_" + d + ":"; }
+        static string Supplier(string d) { return d + ":IsoObject,IsoBoxCollider;" + d + "/0,0/Staff_" + d + ":"; }
         static readonly string[] Facings = { "LeftTop", "RightTop", "LeftBottom", "RightBottom" };
 
         // Exact prefab names. The Unit prefab carries only its IsoObject: the code AddComponent's Staff, Customer, ... to it.
@@ -60,6 +61,18 @@ namespace UnityEngine
         // code): "Type.field" -> a child path of the object ("Text"), or "@path" = Resources.Load(path, field type).
         public static readonly Dictionary<string, string> fields = new Dictionary<string, string>
         {
+            // A recipe row gets its recipe (FacilityItem.recipeData) before its Start runs.
+            { "FacilityItem.iconBase", "@Prefabs/Other/IconBase" }, { "FacilityItem.lockContent", "LockContent" }, { "FacilityItem.textName", "TextName" },
+            { "FacilityItem.iconBasePlaceHolder", "IconGroup/IconBasePlaceHolder" }, { "FacilityItem.textQuantity", "TextQuantity" },
+            { "FacilityItem.textStockQuantity", "TextStockQuantity" }, { "FacilityItem.textDuration", "DurationContent/TextDuration" },
+            { "FacilityItem.textUnlockLv", "LockContent/Text" }, { "FacilityItem.requirementContent", "RequirementContent" },
+            // The kitchen page's three slots, in order (FacilityPage.UpdateProductionContent); a list has one path per element, '|' between.
+            { "FacilityPage._listProductionSlot", "ProductionGroup/Slot1|ProductionGroup/Slot2|ProductionGroup/Slot3" },
+            // A supplier row gets its supplier (SupplierItem.supplierData) before its Start runs; the page has three slots.
+            { "SupplierItem.lockContent", "LockContent" }, { "SupplierItem.textQuantity", "TextQuantity" }, { "SupplierItem.textName", "TextName" },
+            { "SupplierItem.textStockQuantity", "TextStockQuantity" }, { "SupplierItem.textDeliveryTime", "TextDeliveryTime" },
+            { "SupplierItem.textCost", "TextCost" }, { "SupplierItem.imageIcon", "ImageIcon" }, { "SupplierItem.textUnlockLv", "LockContent/Text" },
+            { "SupplierPage._listProductionSlot", "ProductionGroup/Slot1|ProductionGroup/Slot2|ProductionGroup/Slot3" },
             // NameDecoration.SetName runs before its Start assigns textMeshName (MapController.SpawnNameDecoration).
             { "NameDecoration.textMeshName", "Text" },
             // LoadingScene.Start needs tips (a LanguageData whose keys are tip texts).
