@@ -395,9 +395,7 @@ public class FacilityPage : SubPage, IRequestCallBack
 					PopupPayment paymentPopup = PageManager.OpenPopup(PageManager.popupResourcesPath + "PopupPayment", 0.3f, PopupPage.PopupTag.DoesNotGetDestroy) as PopupPayment;
 					paymentPopup.popuptab = tempPopup.redirectPage.Contains("gem") ? PopupPayment.PopupTab.Gem : PopupPayment.PopupTab.Coin;
 				}
-			}
-			else{
-				if(tempPopup.redirectPage.Contains("inventory")){
+				else if(tempPopup.redirectPage.Contains("inventory")){
 					InventoryPage subpage = OpenPage(PageManager.pageResourcesPath + "InventoryPage", PageTransitionAniType.PlayTogether, false) as InventoryPage;
 					subpage.type = InventoryPage.ToggleType.kMeat;
 				}
