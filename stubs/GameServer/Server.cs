@@ -35,6 +35,13 @@ namespace GameServer
 
         double Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 + clockOffset; } }
 
+        /// <summary>Replaces top-level keys of a player's stored data (a JSON object), as play elsewhere would; the client
+        /// sees it at its next login. Tests start from a full storage or an empty purse this way.</summary>
+        public void EditUser(int id, string json)
+        {
+            lock (game) game.EditUser(id, (JsonObject)JsonNode.Parse(json));
+        }
+
         public void Start()
         {
             listener.Start();
@@ -164,6 +171,11 @@ namespace GameServer
             }
             root["time"] = now;
             return root.ToJsonString(Json);
+        }
+
+        public void EditUser(int id, JsonObject keys)
+        {
+            foreach (KeyValuePair<string, JsonNode> kv in keys) accounts[id].U[kv.Key] = J.C(kv.Value);
         }
 
         void Register()
