@@ -33,6 +33,7 @@ namespace Host
         static void BuildMap<T>(string name) where T : MainPage
         {
             new GameObject("Main Camera").AddComponent<Camera>().orthographic = true;
+            new GameObject("IsoWorld").AddComponent<IsoTools.IsoWorld>();
             new GameObject("Map");
             new GameObject("IsoWorld").AddComponent<IsoTools.IsoWorld>();
             new GameObject("tram").AddComponent<AnimationCallback>();
@@ -105,11 +106,21 @@ namespace Host
         {
             GameObject go = Live<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(index).FirstOrDefault();
             if (go == null) return "no " + name;
+            IsoTools.IsoObject iso = go.GetComponentsInChildren<IsoTools.IsoObject>().FirstOrDefault();
+            if (iso == null && go.GetComponentInParent<Canvas>() != null)
+            {
+                // A button on the canvas over the map (a CollectItem): the tap presses it, through the OnClick() its prefab wires.
+                Component ui = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Assembly == typeof(MainScene).Assembly && c.GetType().GetMethod("OnClick", System.Type.EmptyTypes) != null);
+                if (ui == null) return "no handler for " + name;
+                ui.GetType().GetMethod("OnClick", System.Type.EmptyTypes).Invoke(ui, null);
+                Player.Frame();
+                return "tapped " + name;
+            }
             Camera camera = Camera.main;
             // A map object is drawn where its iso object stands (the facing shown): the middle of its first cell.
-            IsoGameObject iso = go.GetComponent<IsoGameObject>();
-            Vector3 at = iso != null && iso.mainIsoObj != null ? (Vector3)IsoTools.IsoWorld.GetWorld().IsoToScreen(iso.mainIsoObj.position + new Vector3(0.5f, 0.5f, 0f)) : go.transform.position;
-            Vector3 screen = camera.WorldToScreenPoint(at);
+            IsoGameObject isoGameObject = go.GetComponent<IsoGameObject>();
+            if (isoGameObject != null && isoGameObject.mainIsoObj != null) iso = isoGameObject.mainIsoObj;
+            Vector3 screen = camera.WorldToScreenPoint(iso == null ? go.transform.position : (Vector3)iso.isoWorld.IsoToScreen(iso.position + new Vector3(0.5f, 0.5f, 0f)));
             Input.SimulateTouch(0, TouchPhase.Began, screen, Vector2.zero);
             Player.Frame();
             Input.SimulateTouch(0, TouchPhase.Ended, screen, Vector2.zero);
@@ -228,7 +239,7 @@ namespace Host
 
         // The game's button handlers: public methods taking a Button. With "named", only one whose code names the button
         // (a switch on button.name); otherwise the one a prefab wires by default (a popup's closing OutputButtonClick, a
-        // page's PageBtnClick, a row's only handler).
+        // page's PageBtnClick, a row's only handler, or a row's OnButtonClick() without the button).
         static MethodInfo Handler(Component c, string buttonName, bool named)
         {
             if (c.GetType().Assembly != typeof(MainScene).Assembly) return null;

@@ -95,7 +95,8 @@ namespace UnityEngine
                             if (PrefabTable.fields.TryGetValue(f.DeclaringType.Name + "." + f.Name, out entry)) v = FromTable(c, entry, ft);
                             else if (!AssignedInCode(f)) v = FillReference(c, f.Name, ft);
                         }
-                        else if (ft.IsClass && ft != typeof(string)) v = NewInstance(ft);
+                        else if (ft == typeof(string)) v = "";      // Unity serializes a string as "", never null
+                        else if (ft.IsClass) v = NewInstance(ft);
                         if (v != null) f.SetValue(c, v);
                     }
                     catch (Exception e) { Player.Report(new UnityException("filling " + type.Name + "." + f.Name + ": " + e.Message, e)); }

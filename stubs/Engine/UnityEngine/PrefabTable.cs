@@ -81,6 +81,18 @@ namespace UnityEngine
             { "RankingItem.spriteDefaultProfilePic", "@Texture/DefaultProfilePic" },
             // The reward page's three fixed slots for ranks 1 to 3.
             { "RankingPage.listNo1To3RankingRewardItem", "ImageRewardBg/No1|ImageRewardBg/No2|ImageRewardBg/No3" },
+            // A recipe row gets its recipe (FacilityItem.recipeData) before its Start runs.
+            { "FacilityItem.iconBase", "@Prefabs/Other/IconBase" }, { "FacilityItem.lockContent", "LockContent" }, { "FacilityItem.textName", "TextName" },
+            { "FacilityItem.iconBasePlaceHolder", "IconGroup/IconBasePlaceHolder" }, { "FacilityItem.textQuantity", "TextQuantity" },
+            { "FacilityItem.textStockQuantity", "TextStockQuantity" }, { "FacilityItem.textDuration", "DurationContent/TextDuration" },
+            { "FacilityItem.textUnlockLv", "LockContent/Text" }, { "FacilityItem.requirementContent", "RequirementContent" },
+            // The kitchen page's three slots, in order (FacilityPage.UpdateProductionContent); a list has one path per element, '|' between.
+            { "FacilityPage._listProductionSlot", "ProductionGroup/Slot1|ProductionGroup/Slot2|ProductionGroup/Slot3" },
+            // A supplier row gets its supplier (SupplierItem.supplierData) before its Start runs; the page has three slots.
+            { "SupplierItem.lockContent", "LockContent" }, { "SupplierItem.textQuantity", "TextQuantity" }, { "SupplierItem.textName", "TextName" },
+            { "SupplierItem.textStockQuantity", "TextStockQuantity" }, { "SupplierItem.textDeliveryTime", "TextDeliveryTime" },
+            { "SupplierItem.textCost", "TextCost" }, { "SupplierItem.imageIcon", "ImageIcon" }, { "SupplierItem.textUnlockLv", "LockContent/Text" },
+            { "SupplierPage._listProductionSlot", "ProductionGroup/Slot1|ProductionGroup/Slot2|ProductionGroup/Slot3" },
             // NameDecoration.SetName runs before its Start assigns textMeshName (MapController.SpawnNameDecoration).
             { "NameDecoration.textMeshName", "Text" },
             // NamePage's confirm button (the code enables it by the name typed) is the one named "ButtonComfirm".
