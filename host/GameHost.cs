@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using SolneNo.UI_Page;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -28,12 +29,12 @@ namespace Host
             Player.scenes["FriendMain"] = () => BuildMap<FriendMainScene>("FriendMainScene");
         }
 
-        // A restaurant scene: the camera, the map root, its iso world, the tram and the car, and the page on the canvas.
+        // A restaurant scene: the camera, the map root and its iso world, the tram and the car, and the page on the canvas.
         static void BuildMap<T>(string name) where T : MainPage
         {
             new GameObject("Main Camera").AddComponent<Camera>().orthographic = true;
-            new GameObject("Map");
             new GameObject("IsoWorld").AddComponent<IsoTools.IsoWorld>();
+            new GameObject("Map");
             new GameObject("tram").AddComponent<AnimationCallback>();
             new GameObject("car").AddComponent<AnimationCallback>();
             GameObject canvas = new GameObject("Canvas");
@@ -71,14 +72,10 @@ namespace Host
             Transform named = name.Contains('/') ? Live<Transform>().FirstOrDefault(t => t.name == name.Split('/')[0] && t.gameObject.activeInHierarchy) : null;
             if (named != null && (target == null || !named.IsChildOf(target.transform))) { target = named; name = name.Substring(name.IndexOf('/') + 1); }
             if (target == null) return "nothing open";
-            // A part that takes taps itself rather than through a Button (a shop row, IPointerClickHandler).
-            Component tappable = FindAll(target.transform, name).SelectMany(t => t.GetComponents<Component>())
-                .FirstOrDefault(c => c is UnityEngine.EventSystems.IPointerClickHandler && !(c is Selectable));
-            if (tappable != null)
-            {
-                ((UnityEngine.EventSystems.IPointerClickHandler)tappable).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
-                return tappable.GetType().Name + ".OnPointerClick(" + name + ")";
-            }
+            // A part that takes the pointer's click itself (an icon, a row without a Button) gets it directly.
+            IPointerClickHandler part = FindAll(target.transform, name).SelectMany(t => t.GetComponents<Component>()).OfType<IPointerClickHandler>()
+                .Where(c => c.GetType().Assembly == typeof(MainScene).Assembly).Skip(index).FirstOrDefault();
+            if (part != null) { part.OnPointerClick(new PointerEventData(EventSystem.current)); return part.GetType().Name + ".OnPointerClick(" + name + ")"; }
             string buttonName = name.Substring(name.LastIndexOf('/') + 1);
             Button button = FindAll(target.transform, name).Select(t => t.GetComponent<Button>()).Where(b => b != null).Skip(index).FirstOrDefault();
             Component handlerOwner = null;
@@ -91,10 +88,11 @@ namespace Host
             }
             else
             {
-                // The prefab had the button: it sits on the part whose handler knows its name.
+                // The prefab had the button: it sits on the part whose handler knows its name, else where the path puts it.
                 foreach (Component c in target.GetComponentsInChildren<Component>())
                     if ((handler = Handler(c, buttonName, true)) != null) { handlerOwner = c; break; }
-                Transform parent = handlerOwner != null ? handlerOwner.transform : target.transform;
+                Transform holder = name.Contains("/") ? FindAll(target.transform, name.Substring(0, name.LastIndexOf('/'))).Skip(index).FirstOrDefault() : null;
+                Transform parent = handlerOwner != null ? handlerOwner.transform : holder ?? target.transform;
                 GameObject go = new GameObject(buttonName);
                 go.transform.SetParent(parent, false);
                 button = go.AddComponent<Button>();
@@ -106,7 +104,10 @@ namespace Host
                         if ((handler = Handler(c, buttonName, false)) != null) { handlerOwner = c; break; }
             }
             if (handler == null) return "no handler for " + name;
+            if (!button.IsInteractable()) return name + " is not interactable";
             handler.Invoke(handlerOwner, handler.GetParameters().Length == 0 ? null : new object[] { button });
+            // The press was a touch, now ended: InputController keeps "a button was pressed during this touch" until then.
+            foreach (InputController input in Live<InputController>()) input.isClickingButton = false;
             return handlerOwner.GetType().Name + "." + handler.Name + "(" + buttonName + ")";
         }
 
@@ -115,15 +116,77 @@ namespace Host
         {
             GameObject go = Live<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(index).FirstOrDefault();
             if (go == null) return "no " + name;
-            Camera camera = Camera.main;
-            // An iso object is drawn where its (active) IsoObject is.
             IsoTools.IsoObject iso = go.GetComponentsInChildren<IsoTools.IsoObject>().FirstOrDefault();
-            Vector3 screen = camera.WorldToScreenPoint((iso != null ? iso.transform : go.transform).position);
+            if (iso == null && go.GetComponentInParent<Canvas>() != null)
+            {
+                // A button on the canvas over the map (a CollectItem): the tap presses it, through the OnClick() its prefab wires.
+                Component ui = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Assembly == typeof(MainScene).Assembly && c.GetType().GetMethod("OnClick", System.Type.EmptyTypes) != null);
+                if (ui == null) return "no handler for " + name;
+                ui.GetType().GetMethod("OnClick", System.Type.EmptyTypes).Invoke(ui, null);
+                Player.Frame();
+                return "tapped " + name;
+            }
+            Camera camera = Camera.main;
+            // A map object is drawn where its iso object stands (the facing shown): the middle of its first cell.
+            IsoGameObject isoGameObject = go.GetComponent<IsoGameObject>();
+            if (isoGameObject != null && isoGameObject.mainIsoObj != null) iso = isoGameObject.mainIsoObj;
+            Vector3 screen = camera.WorldToScreenPoint(iso == null ? go.transform.position : (Vector3)iso.isoWorld.IsoToScreen(iso.position + new Vector3(0.5f, 0.5f, 0f)));
             Input.SimulateTouch(0, TouchPhase.Began, screen, Vector2.zero);
             Player.Frame();
             Input.SimulateTouch(0, TouchPhase.Ended, screen, Vector2.zero);
             Player.Frame();
             return "tapped " + name;
+        }
+
+        // A tap on the screen itself (the intro video): a press at its centre, released on the next frame.
+        public string TapScreen()
+        {
+            Vector3 centre = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            Input.SimulateMouseDown(centre);
+            Player.Frame();
+            Input.SimulateMouseUp(centre);
+            Player.Frame();
+            return "tapped the screen";
+        }
+
+        // Typing into the named input field of the topmost popup or page, then leaving it (its end of edit).
+        public string Type(string name, string text)
+        {
+            Component target = TopTarget();
+            InputField field = target == null ? null : FindAll(target.transform, name).Select(t => t.GetComponent<InputField>()).FirstOrDefault(f => f != null);
+            if (field == null) return "no input field " + name;
+            field.text = text;
+            field.onEndEdit.Invoke(field.text);
+            return "typed into " + name;
+        }
+
+        // A drag on a map object: a touch on the middle of its top, held still until the game picks the object up (a long
+        // press, or at once in edit mode), moved until the ground under the finger is dx, dy iso cells on, and released.
+        public string Drag(string name, float dx, float dy, int index = 0)
+        {
+            IsoGameObject iso = Live<IsoGameObject>().Where(o => o.name == name && o.gameObject.activeInHierarchy && o.mainIsoObj != null).Skip(index).FirstOrDefault();
+            if (iso == null) return "no " + name;
+            IsoTools.IsoObject box = iso.mainIsoObj;
+            float top = box.positionZ + box.sizeZ;
+            Vector3 middle = new Vector3(box.positionX + box.sizeX / 2, box.positionY + box.sizeY / 2, 0);
+            Vector2 start = Camera.main.WorldToScreenPoint(IsoTools.IsoWorld.GetWorld().IsoToScreen(middle + new Vector3(0, 0, top)));
+            Vector2 end = Camera.main.WorldToScreenPoint(IsoTools.IsoWorld.GetWorld().IsoToScreen(middle + new Vector3(dx, dy, 0)));
+            Input.SimulateTouch(0, TouchPhase.Began, start, Vector2.zero);
+            Player.Frame();
+            for (int i = 0; i < 40; i++)
+            {
+                Input.SimulateTouch(0, TouchPhase.Stationary, start, Vector2.zero);
+                Player.Frame();
+            }
+            const int steps = 10;
+            for (int i = 1; i <= steps; i++)
+            {
+                Input.SimulateTouch(0, TouchPhase.Moved, Vector2.Lerp(start, end, (float)i / steps), (end - start) / steps);
+                Player.Frame();
+            }
+            Input.SimulateTouch(0, TouchPhase.Ended, end, Vector2.zero);
+            Player.Frame();
+            return "dragged " + name;
         }
 
         // The open scene, popups and pages with their visible texts, and the player's counters.
@@ -188,7 +251,7 @@ namespace Host
 
         // The game's button handlers: public methods taking a Button. With "named", only one whose code names the button
         // (a switch on button.name); otherwise the one a prefab wires by default (a popup's closing OutputButtonClick, a
-        // page's PageBtnClick, a row's only handler).
+        // page's PageBtnClick, a row's only handler, or a row's OnButtonClick() without the button).
         static MethodInfo Handler(Component c, string buttonName, bool named)
         {
             if (c.GetType().Assembly != typeof(MainScene).Assembly) return null;
@@ -197,7 +260,11 @@ namespace Host
             if (named) return methods.FirstOrDefault(m => NamesString(m, buttonName)) ?? ClickMethod(c, buttonName);
             if (c is PopupPage) return methods.FirstOrDefault(m => m.Name == "OutputButtonClick");
             if (c is Page) return methods.FirstOrDefault(m => m.Name == "PageBtnClick");
-            return methods.Count == 1 ? methods[0] : null;
+            if (methods.Count == 1) return methods[0];
+            // A row whose button the prefab wires to its own parameterless click method (FurnitureItem.OnButtonClicked).
+            List<MethodInfo> clicks = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                .Where(m => m.ReturnType == typeof(void) && m.GetParameters().Length == 0 && m.Name.StartsWith("On") && m.Name.Contains("Click")).ToList();
+            return methods.Count == 0 && clicks.Count == 1 ? clicks[0] : null;
         }
 
         // A handler without parameters that the prefab wires to the button: "ButtonFreeSpin" -> OnSpinButtonClick(), "Banner" -> OnBannerClick().
@@ -206,17 +273,6 @@ namespace Host
             string stem = buttonName.StartsWith("Button") ? buttonName.Substring(6) : buttonName;
             return c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.ReturnType == typeof(void) && m.GetParameters().Length == 0
                 && System.Text.RegularExpressions.Regex.Match(m.Name, "^On(\\w+?)(Button)?Click$") is var x && x.Success && stem.EndsWith(x.Groups[1].Value));
-        }
-
-        // Typing into the named input field of the topmost popup or page: its text, then the end of the edit.
-        public string Type(string name, string text)
-        {
-            Component target = TopTarget();
-            InputField field = target == null ? null : FindAll(target.transform, name).Select(t => t.GetComponents<InputField>().FirstOrDefault()).FirstOrDefault(f => f != null);
-            if (field == null) return "no input field " + name;
-            field.text = text;
-            field.onEndEdit.Invoke(text);
-            return "typed into " + name;
         }
 
         // A tap on a toggle: it flips, and the handler that the prefab wires to its change (a public method taking a Toggle)

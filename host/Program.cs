@@ -14,7 +14,7 @@ namespace Host
             GameHost host = new GameHost();
             host.Start();
             host.Frames(framesAfterCommand);
-            Console.WriteLine("commands: click <Button> [n], toggle <Toggle>, type <InputField> <text>, tap <object> [n], frames <N>, show, quit");
+            Console.WriteLine("commands: click <Button> [n], toggle <Toggle>, tap [object] [n], drag <object> <dx> <dy> [n], type <InputField> <text>, frames <N>, pause, resume, show, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -29,23 +29,37 @@ namespace Host
                         Console.WriteLine(host.Click(words[1], n));
                         host.Frames(framesAfterCommand);
                         break;
-                    case "type":
-                        if (words.Length < 3) break;
-                        Console.WriteLine(host.Type(words[1], string.Join(" ", words.Skip(2))));
-                        host.Frames(framesAfterCommand);
-                        break;
                     case "toggle":
                         if (words.Length < 2) break;
                         Console.WriteLine(host.Toggle(words[1]));
                         host.Frames(framesAfterCommand);
                         break;
                     case "tap":
+                        Console.WriteLine(words.Length < 2 ? host.TapScreen() : host.Tap(words[1], n));
+                        host.Frames(framesAfterCommand);
+                        break;
+                    case "type":
                         if (words.Length < 2) break;
-                        Console.WriteLine(host.Tap(words[1], n));
+                        string typed = line.Trim().Substring(4).TrimStart().Substring(words[1].Length);
+                        Console.WriteLine(host.Type(words[1], typed.Trim()));
+                        host.Frames(framesAfterCommand);
+                        break;
+                    case "drag":
+                        float dx, dy;
+                        if (words.Length < 4 || !float.TryParse(words[2], out dx) || !float.TryParse(words[3], out dy)) break;
+                        n = 0;
+                        if (words.Length > 4) int.TryParse(words[4], out n);
+                        Console.WriteLine(host.Drag(words[1], dx, dy, n));
                         host.Frames(framesAfterCommand);
                         break;
                     case "frames":
                         host.Frames(words.Length > 1 && int.TryParse(words[1], out n) ? n : framesAfterCommand);
+                        break;
+                    case "pause":
+                    case "resume":
+                        // The app goes to the background, or comes back.
+                        UnityEngine.Player.ApplicationPause(words[0] == "pause");
+                        host.Frames(framesAfterCommand);
                         break;
                     case "show":
                         Console.WriteLine(host.Show());

@@ -17,8 +17,9 @@ namespace GameServer
             On("user/re-login", c => { Rollover(c); Tick(c); Refresh(c); c.Data["user"] = J.C(c.U); });
             On("user/check-game-user-token", c =>
             {
-                string token = c.Str("game_user_token");
-                Account a = accounts.Values.FirstOrDefault(x => !x.Bot && token != "" && J.S(x.U["fb_id"]) == token);
+                string token = c.Str("game_user_token").Trim();
+                if (token == "") throw new Refuse(Err.Malformed, "empty game_user_token");
+                Account a = accounts.Values.FirstOrDefault(x => !x.Bot && J.S(x.U["fb_id"]) == token);
                 c.Data["result"] = a == null ? -1 : a.Id;
             }, noUser: true);
             On("user/update-game-user-token", c =>
@@ -136,7 +137,13 @@ namespace GameServer
         void Tick(Ctx c)
         {
             if (c.U["nm"] is JsonObject nm && c.Now > J.L(nm["ea"])) { c.U["nm"] = NewNpcMission(c); c.Touch("nm"); }
-            if (c.U["cm"] is JsonObject cm && c.Now > J.D(cm["ea"])) { c.U["cm"] = NewCarMission(c); c.Touch("cm"); }
+            CarMissionDue(c);
+        }
+
+        /// <summary>The car mission: none below its level, a new one once the last is past its end.</summary>
+        void CarMissionDue(Ctx c)
+        {
+            if (c.U["cm"] is JsonObject cm ? c.Now > J.D(cm["ea"]) : J.L(c.U["l"]) >= J.L(seed.Rules["car_mission_level"])) { c.U["cm"] = NewCarMission(c); c.Touch("cm"); }
         }
 
         void NextCandidate(Ctx c)

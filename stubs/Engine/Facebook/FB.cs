@@ -72,6 +72,11 @@ namespace Facebook.Unity
         public const string TestUserName = "Test User";
         static long nextId = 9000000000000001;
 
+        // A fresh engine (Player.Reset) is an app that has not started the SDK. The SDK keeps its sign-in on the device
+        // (here in PlayerPrefs), so Init signs in again after a restart of the same device.
+        const string SessionPref = "FBStandInSession";
+        static FB() { Player.onReset += () => { IsInitialized = false; AccessToken.CurrentAccessToken = null; }; }
+
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
@@ -81,6 +86,7 @@ namespace Facebook.Unity
             Later(() =>
             {
                 IsInitialized = true;
+                if (PlayerPrefs.GetString(SessionPref, "") == UserId) AccessToken.CurrentAccessToken = new AccessToken(UserId, Token);
                 if (onInitComplete != null) onInitComplete();
             });
         }
@@ -102,6 +108,7 @@ namespace Facebook.Unity
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
+            PlayerPrefs.DeleteKey(SessionPref);
         }
 
         /// <summary>
@@ -131,7 +138,8 @@ namespace Facebook.Unity
             Answer(callback, result);
         }
 
-        /// <summary>Sends the request to the given ids (none when null) and answers a new request id.</summary>
+        /// <summary>Sends the request to the given ids and answers a new request id. With no ids the SDK's own dialog
+        /// would let the player pick: the player picks every friend of the account (env FB_TEST_FRIENDS, ids separated by commas).</summary>
         public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds,
             int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
         {
@@ -140,7 +148,7 @@ namespace Facebook.Unity
                 result.Error = "not logged in";
             else
             {
-                List<string> ids = to == null ? new List<string>() : to.ToList();
+                List<string> ids = to == null ? Friends.ToList() : to.ToList();
                 result.RequestID = NewId();
                 result.To = ids;
                 result.RawResult = "{\"request\":\"" + result.RequestID + "\",\"to\":[" + string.Join(",", ids.Select(id => "\"" + id + "\"")) + "]}";
@@ -168,6 +176,11 @@ namespace Facebook.Unity
             get { return Environment.GetEnvironmentVariable("FB_TEST_USER_ID") ?? "1000000000000001"; }
         }
 
+        static string[] Friends
+        {
+            get { return (Environment.GetEnvironmentVariable("FB_TEST_FRIENDS") ?? "1000000000000002,1000000000000003").Split(',', StringSplitOptions.RemoveEmptyEntries); }
+        }
+
         static string Token
         {
             get { return Environment.GetEnvironmentVariable("FB_TEST_TOKEN") ?? "test-token"; }
@@ -188,6 +201,7 @@ namespace Facebook.Unity
                 else
                 {
                     AccessToken.CurrentAccessToken = new AccessToken(UserId, Token);
+                    PlayerPrefs.SetString(SessionPref, UserId);
                     result.RawResult = "{\"user_id\":\"" + UserId + "\",\"access_token\":\"" + Token + "\"}";
                 }
                 if (callback != null) callback(result);

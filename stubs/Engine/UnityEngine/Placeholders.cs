@@ -78,7 +78,8 @@ namespace UnityEngine
                         if (f.GetValue(c) != null) continue;
                         Type ft = f.FieldType;
                         object v = null;
-                        if (ft.IsArray)
+                        if (ft == typeof(string)) v = ""; // Unity's serializer leaves no serialized string null
+                        else if (ft.IsArray)
                         {
                             // an array the table names: one part per element (a colour as "r g b a")
                             string entry;
@@ -107,7 +108,8 @@ namespace UnityEngine
                             if (PrefabTable.fields.TryGetValue(f.DeclaringType.Name + "." + f.Name, out entry)) v = FromTable(c, entry, ft);
                             else if (!AssignedInCode(f)) v = FillReference(c, f.Name, ft);
                         }
-                        else if (ft.IsClass && ft != typeof(string)) v = NewInstance(ft);
+                        else if (ft == typeof(string)) v = "";      // Unity serializes a string as "", never null
+                        else if (ft.IsClass) v = NewInstance(ft);
                         if (v != null) f.SetValue(c, v);
                     }
                     catch (Exception e) { Player.Report(new UnityException("filling " + type.Name + "." + f.Name + ": " + e.Message, e)); }

@@ -11,14 +11,14 @@ namespace UnityEngine
         // Types by simple name: game or engine/plug-in. "" = a plain GameObject with nothing.
         // Decorations register one IsoObject child per facing (Decoration.Init: names containing LeftTop, RightTop,
         // LeftBottom, RightBottom; WallDecoration.Init: Left, Right) and IsoGameObject.Init needs one IsoObject at least.
-        // Each facing takes taps through its box collider (InputController ray casts).
+        // Each facing has its box collider, which taps hit (MapController.SetDecorationColliderActive).
         const string Dec = "LeftTop:IsoObject,IsoBoxCollider;RightTop:IsoObject,IsoBoxCollider;LeftBottom:IsoObject,IsoBoxCollider;RightBottom:IsoObject,IsoBoxCollider";
         const string WallDec = "Left:IsoObject,IsoBoxCollider;Right:IsoObject,IsoBoxCollider";
         // A table and chair 2 cells long: cell 0,0 holds "Chair_<facing>" (the seat), cell 1,0 the "Table" with the
         // "Recipe_0,0" renderer for the dish (TableAndChairs.SetTableChairList).
-        static string TableChair(string d) { return d + ":IsoObject{size=2 1 1};" + d + "/0,0/Chair_" + d + ":SpriteRenderer;" + d + "/1,0/Table/Recipe_0,0:SpriteRenderer"; }
+        static string TableChair(string d) { return d + ":IsoObject{size=2 1 1},IsoBoxCollider;" + d + "/0,0/Chair_" + d + ":SpriteRenderer;" + d + "/1,0/Table/Recipe_0,0:SpriteRenderer"; }
         // The supplier's counter: a "Staff_<facing>" spot in its cell (SupplierDecoration.SetStaffPositionList).
-        static string Supplier(string d) { return d + ":IsoObject;" + d + "/0,0/Staff_" + d + ":"; }
+        static string Supplier(string d) { return d + ":IsoObject,IsoBoxCollider;" + d + "/0,0/Staff_" + d + ":"; }
         static readonly string[] Facings = { "LeftTop", "RightTop", "LeftBottom", "RightBottom" };
 
         // Exact prefab names. The Unit prefab carries only its IsoObject: the code AddComponent's Staff, Customer, ... to it.
@@ -37,6 +37,8 @@ namespace UnityEngine
             { "PopupStaffLevelUp", "ConfirmMessagePopupPage" },
             { "EffectCamera", "Camera" },
             { "EffectRenderTexture", "RenderTexture" },
+            // SettingsPage.color: the on/off labels' colours, [0] the active one, [1] the other.
+            { "SettingsPage", "SettingsPage{color=0.45 0.3 0.2 1 0.6 0.6 0.6 1}" },
         };
 
         // Name prefixes, checked in order: "Facility_12" -> FacilityDecoration.
@@ -47,7 +49,7 @@ namespace UnityEngine
             P("WallDec_", "WallDecoration;" + WallDec),
             P("FDec_", "Decoration;" + Dec),
             P("Dec_", "Decoration;" + Dec),
-            P("Pet_", "PetDecoration;" + Dec),
+            P("Pet_", "PetDecoration;" + Dec + ";Pet:IsoObject,IsoBoxCollider"),   // the pet's own iso object (PetDecoration.SetupPet)
             P("Wallpaper_", "Wallpaper;" + WallDec),
             P("Floor_", "IsoObject,FloorTile"),
             P("Banner_", "NameDecoration;" + WallDec),
@@ -62,8 +64,39 @@ namespace UnityEngine
         // or array field's entry has one such part per element, separated by '|' (a colour as "r g b a").
         public static readonly Dictionary<string, string> fields = new Dictionary<string, string>
         {
+            // MailPage fills each row (MailItem's data setters) before the row's Start finds its parts.
+            { "MailItem.imageFrame", "ImageIconFrame" }, { "MailItem.imageBg", "" }, { "MailItem.imageIcon", "ImageIconFrame/ImageIcon" },
+            { "MailItem.buttonReject", "ButtonReject" }, { "MailItem.textTitle", "ImageTitleBg/TextTitle" }, { "MailItem.textReason", "TextReason" },
+            { "MailItem.textAmount", "ImageIconFrame/TextAmount" }, { "MailItem.textButtonAcceptChinese", "ButtonAccept/TextChinese" },
+            { "MailItem.textButtonAcceptEnglish", "ButtonAccept/TextEnglish" },
+            // FriendMissionPage fills each card (MissionItem.friendMissionData) before the card's Start; the row's buttons.
+            { "MissionItem.textName", "TopContent/VLayout/TextName" }, { "MissionItem.textReward", "RewardContent/TextReward" },
+            { "MissionItem.textExp", "RewardContent/TextExp" }, { "MissionItem.textNextMissionTime", "TextNextMissionTime" },
+            { "MissionItem.requirementContent", "RequirementContent" }, { "MissionItem.buttonServe", "ButtonContent/ButtonServe" },
+            { "MissionItem.buttonCancel", "ButtonContent/ButtonCancel" },
+            // RankingPage fills each row (RankingItem's data setters) before the row's Start; its visit button.
+            { "RankingItem.imageBg", "" }, { "RankingItem.imageRanking", "Ranking/ImageRanking" }, { "RankingItem.textRanking", "Ranking/TextRanking" },
+            { "RankingItem.rawImageProfilePic", "RawImageProfilePic" }, { "RankingItem.textName", "VLayoutGroup/TextName" },
+            { "RankingItem.textScore", "VLayoutGroup/TextScore" }, { "RankingItem.buttonVisit", "ButtonVisit" },
+            { "RankingItem.spriteDefaultProfilePic", "@Texture/DefaultProfilePic" },
+            // The reward page's three fixed slots for ranks 1 to 3.
+            { "RankingPage.listNo1To3RankingRewardItem", "ImageRewardBg/No1|ImageRewardBg/No2|ImageRewardBg/No3" },
+            // A recipe row gets its recipe (FacilityItem.recipeData) before its Start runs.
+            { "FacilityItem.iconBase", "@Prefabs/Other/IconBase" }, { "FacilityItem.lockContent", "LockContent" }, { "FacilityItem.textName", "TextName" },
+            { "FacilityItem.iconBasePlaceHolder", "IconGroup/IconBasePlaceHolder" }, { "FacilityItem.textQuantity", "TextQuantity" },
+            { "FacilityItem.textStockQuantity", "TextStockQuantity" }, { "FacilityItem.textDuration", "DurationContent/TextDuration" },
+            { "FacilityItem.textUnlockLv", "LockContent/Text" }, { "FacilityItem.requirementContent", "RequirementContent" },
+            // The kitchen page's three slots, in order (FacilityPage.UpdateProductionContent); a list has one path per element, '|' between.
+            { "FacilityPage._listProductionSlot", "ProductionGroup/Slot1|ProductionGroup/Slot2|ProductionGroup/Slot3" },
+            // A supplier row gets its supplier (SupplierItem.supplierData) before its Start runs; the page has three slots.
+            { "SupplierItem.lockContent", "LockContent" }, { "SupplierItem.textQuantity", "TextQuantity" }, { "SupplierItem.textName", "TextName" },
+            { "SupplierItem.textStockQuantity", "TextStockQuantity" }, { "SupplierItem.textDeliveryTime", "TextDeliveryTime" },
+            { "SupplierItem.textCost", "TextCost" }, { "SupplierItem.imageIcon", "ImageIcon" }, { "SupplierItem.textUnlockLv", "LockContent/Text" },
+            { "SupplierPage._listProductionSlot", "ProductionGroup/Slot1|ProductionGroup/Slot2|ProductionGroup/Slot3" },
             // NameDecoration.SetName runs before its Start assigns textMeshName (MapController.SpawnNameDecoration).
             { "NameDecoration.textMeshName", "Text" },
+            // NamePage's confirm button (the code enables it by the name typed) is the one named "ButtonComfirm".
+            { "NamePage.buttonConfirm", "ButtonComfirm" },
             // LoadingScene.Start needs tips (a LanguageData whose keys are tip texts).
             { "LoadingScene.tipData", "@Localization/TipLanguageData" },
             // DailyLoginPage fills each day's cell (DailyLoginItem.UpdateContent) before the cell's Start runs.
@@ -100,6 +133,16 @@ namespace UnityEngine
             { "DailyMissionPage.listAnimCardTitle", "DailyMissionMachine/Card1/Text|DailyMissionMachine/Card2/Text|DailyMissionMachine/Card3/Text|DailyMissionMachine/Card4/Text|DailyMissionMachine/Card5/Text|DailyMissionMachine/Card6/Text" },
             { "DailyMissionPage.listIdleCardTrans", "IdleCards/Card1|IdleCards/Card2|IdleCards/Card3|IdleCards/Card4|IdleCards/Card5|IdleCards/Card6" },
             { "RewardItem.imageReward", "Image" }, { "RewardItem.textAmount", "Text" }, { "RewardItem.layoutElement", "Image" },
+            // FurniturePage sets FurnitureItem.data, which fills the tile, right after Instantiate and before its Start.
+            { "FurnitureItem.buttonItem", "" }, { "FurnitureItem.textName", "TextName" }, { "FurnitureItem.imageItem", "ImageItem" },
+            { "FurnitureItem.imageLimitTime", "ImageLimitTime" }, { "FurnitureItem.imagePriceType", "PriceContent/ImagePrice" },
+            { "FurnitureItem.skeletonGraphic", "SkeletonGraphicPet" }, { "FurnitureItem.priceContent", "PriceContent" },
+            { "FurnitureItem.unlockLvContent", "UnlockLvContent" }, { "FurnitureItem.textReason", "TextReason" },
+            { "FurnitureItem.stockContent", "StockContent" }, { "FurnitureItem.textPrice", "PriceContent/TextPrice" },
+            { "FurnitureItem.textUnlockLv", "UnlockLvContent/TextUnlockLv" }, { "FurnitureItem.textStockQuantity", "StockContent/TextStockQuantity" },
+            // The storage pages' tab setter rebuilds the list before their Start looks the list up (Fridge/InventoryDecoration.OnClick).
+            { "FridgePage.content", "ImageBg/Content/ScrollView/Viewport/Content" },
+            { "InventoryPage.content", "ImageBg/Content/ScrollView/Viewport/Content" },
         };
 
         // The animator states' clip events: state name -> "time function parameter" in time order, sent to the animator's object.
