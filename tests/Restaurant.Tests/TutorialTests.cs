@@ -5,10 +5,21 @@ namespace Restaurant.Tests
 {
     public class TutorialTests
     {
-        // J46: a new user starts in the tutorial; its first step (the restaurant's name) goes from the overlay to the
-        // banner, the name page and its confirm, which the server records (tutorial/complete) before the next step shows.
+        // A player's presses, each once the tutorial's bubble text is out (a press while it types only completes it).
+        static void Press(Game game, params string[] buttons)
+        {
+            foreach (string b in buttons)
+            {
+                game.Click(b);
+                game.Frames(60);
+            }
+        }
+
+        // J46: a new user starts in the tutorial. Its first step (the restaurant's name) goes from the overlay to the
+        // banner, the name page and its confirm; the second (the shop) places a facility and a table and leaves edit mode.
+        // The server records each (tutorial/complete) before the next step shows.
         [Fact]
-        public void ANewUserNamesTheRestaurantInTheFirstTutorialStep()
+        public void ANewUserGoesThroughTheNameAndShopTutorialSteps()
         {
             using (Game game = new Game(pastTutorial: false))
             {
@@ -20,11 +31,17 @@ namespace Restaurant.Tests
                 Assert.NotNull(game.Top<NamePage>());
                 Assert.Equal("no tutorial panel takes taps", game.host.Click("Tutorial"));
                 Assert.Equal("typed into InputField", game.host.Type("InputField", "Bistro"));
-                game.Click("ButtonComfirm");
+                Press(game, "ButtonComfirm");
                 Assert.Equal("Bistro", game.user.name);
                 Assert.Equal(1, game.user.tutorialStep);
                 Assert.Null(game.Top<TutorialName>());
                 Assert.NotNull(game.Top<TutorialShop>());
+
+                Press(game, "ButtonFurniture", "FurnitureItem(Clone)", "Drop", "Tutorial", "ButtonFurniture", "ButtonFurniture", "FurnitureItem(Clone)", "Drop", "ButtonEndEditMode");
+                Assert.Equal(2, game.user.tutorialStep);
+                Assert.Null(game.Top<TutorialShop>());
+                Assert.NotNull(game.Top<TutorialSupplier>());
+                Assert.NotEmpty(game.user.listFacilityInstance);
                 game.NoExceptions();
             }
         }
