@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using SolneNo.UI_Page;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -28,11 +29,12 @@ namespace Host
             Player.scenes["FriendMain"] = () => BuildMap<FriendMainScene>("FriendMainScene");
         }
 
-        // A restaurant scene: the camera, the map root, the tram and the car, and the page on the canvas.
+        // A restaurant scene: the camera, the map root, the iso world, the tram and the car, and the page on the canvas.
         static void BuildMap<T>(string name) where T : MainPage
         {
             new GameObject("Main Camera").AddComponent<Camera>().orthographic = true;
             new GameObject("Map");
+            new GameObject("IsoWorld").AddComponent<IsoTools.IsoWorld>();
             new GameObject("tram").AddComponent<AnimationCallback>();
             new GameObject("car").AddComponent<AnimationCallback>();
             GameObject canvas = new GameObject("Canvas");
@@ -86,7 +88,7 @@ namespace Host
                         if ((handler = Handler(c, buttonName, false)) != null) { handlerOwner = c; break; }
             }
             if (handler == null) return "no handler for " + name;
-            handler.Invoke(handlerOwner, new object[] { button });
+            handler.Invoke(handlerOwner, handler.GetParameters().Length == 0 ? null : new object[] { button });
             return handlerOwner.GetType().Name + "." + handler.Name + "(" + buttonName + ")";
         }
 
@@ -96,12 +98,32 @@ namespace Host
             GameObject go = Live<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(index).FirstOrDefault();
             if (go == null) return "no " + name;
             Camera camera = Camera.main;
-            Vector3 screen = camera.WorldToScreenPoint(go.transform.position);
+            Vector3 at = go.transform.position;
+            // A unit with a tip or a drop is touched on the icon over its head, where its collider stands.
+            IsoTools.Physics.IsoBoxCollider box = go.GetComponents<IsoTools.Physics.IsoBoxCollider>().FirstOrDefault();
+            IsoTools.IsoObject iso = go.GetComponentInParent<IsoTools.IsoObject>();
+            if (box != null && iso != null && box.size != Vector3.zero) at = IsoTools.IsoWorld.GetWorld().IsoToScreen(iso.position + box.offset);
+            Vector3 screen = camera.WorldToScreenPoint(at);
             Input.SimulateTouch(0, TouchPhase.Began, screen, Vector2.zero);
             Player.Frame();
             Input.SimulateTouch(0, TouchPhase.Ended, screen, Vector2.zero);
             Player.Frame();
             return "tapped " + name;
+        }
+
+        // A swipe across the named part (a carousel) of the topmost popup or page: begin, a move by dx, end.
+        public string Drag(string name, int dx)
+        {
+            Component target = TopTarget();
+            Transform part = target == null ? null : FindAll(target.transform, name).FirstOrDefault(t => t.GetComponents<Component>().OfType<IDragHandler>().Any());
+            if (part == null) return "no " + name;
+            foreach (Component c in part.GetComponents<Component>())
+            {
+                (c as IBeginDragHandler)?.OnBeginDrag(new PointerEventData(EventSystem.current));
+                (c as IDragHandler)?.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(dx, 0) });
+                (c as IEndDragHandler)?.OnEndDrag(new PointerEventData(EventSystem.current));
+            }
+            return "dragged " + name;
         }
 
         // The open scene, popups and pages with their visible texts, and the player's counters.
@@ -173,10 +195,12 @@ namespace Host
             if (named) return methods.FirstOrDefault(m => NamesString(m, buttonName));
             if (c is PopupPage) return methods.FirstOrDefault(m => m.Name == "OutputButtonClick");
             if (c is Page) return methods.FirstOrDefault(m => m.Name == "PageBtnClick");
+            if (methods.Count == 0) return c.GetType().GetMethod("OnClick", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null); // a row's OnClick()
             return methods.Count == 1 ? methods[0] : null;
         }
 
-        // Whether the method or one it overrides loads the string (ldstr, 0x72, with a user-string token 0x70xxxxxx).
+        // Whether the method or one it overrides loads the string (ldstr, 0x72, with a user-string token 0x70xxxxxx), or
+        // the part after "Button" (a handler that tests button.name.Contains("Hire")).
         static bool NamesString(MethodInfo m, string s)
         {
             for (MethodInfo b = m; b != null; b = b.GetBaseDefinition() == b ? null : BaseOf(b))
@@ -185,7 +209,7 @@ namespace Host
                 for (int i = 0; il != null && i + 4 < il.Length; i++)
                 {
                     if (il[i] != 0x72 || il[i + 4] != 0x70) continue;
-                    try { if (b.Module.ResolveString(BitConverter.ToInt32(il, i + 1)) == s) return true; } catch (ArgumentException) { }
+                    try { string named = b.Module.ResolveString(BitConverter.ToInt32(il, i + 1)); if (named == s || "Button" + named == s) return true; } catch (ArgumentException) { }
                 }
             }
             return false;

@@ -13,7 +13,7 @@ namespace Host
             GameHost host = new GameHost();
             host.Start();
             host.Frames(framesAfterCommand);
-            Console.WriteLine("commands: click <Button> [n], tap <object> [n], frames <N>, show, quit");
+            Console.WriteLine("commands: click <Button> [n], tap <object> [n], drag <part> <dx>, frames <N>, show, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -31,6 +31,11 @@ namespace Host
                     case "tap":
                         if (words.Length < 2) break;
                         Console.WriteLine(host.Tap(words[1], n));
+                        host.Frames(framesAfterCommand);
+                        break;
+                    case "drag":
+                        if (words.Length < 3) break;
+                        Console.WriteLine(host.Drag(words[1], n));
                         host.Frames(framesAfterCommand);
                         break;
                     case "frames":
