@@ -271,7 +271,7 @@ public class Customer : Unit
                 Singleton<GameDataManager>.Instance.userData.coin += collectItem.amount;
                 url = "https://restaurant.example/api/user/collect-customer-reward";
                 paramDict.Add("amount", collectItem.amount.ToString());
-                paramDict.Add("code", Util.EncryptRJ128(Singleton<GameDataManager>.Instance.userData.genRewardCode, "YOUR_RJ128_KEY", "YOUR_RJ128_IV"));
+                paramDict.Add("code", Util.EncryptRJ128(Singleton<GameDataManager>.Instance.userData.genRewardCode, "YOUR_RJ128_KEY16", "YOUR_RJ128_IV_16"));
                 paramDict.Add("hash", Util.MD5("YOUR_HASH_PREFIX_1" + collectItem.amount.ToString() + Singleton<GameDataManager>.Instance.userData.genRewardCode + "YOUR_HASH_SUFFIX"));
                 paramDict.Add("type", "1");
                 startPos = mapController.mainScene.imageCoin.rectTransform.position;
@@ -289,7 +289,7 @@ public class Customer : Unit
                 Singleton<GameDataManager>.Instance.userData.exp += collectItem.amount;
                 url = "https://restaurant.example/api/user/collect-customer-reward";
                 paramDict.Add("amount", collectItem.amount.ToString());
-                paramDict.Add("code", Util.EncryptRJ128(Singleton<GameDataManager>.Instance.userData.genRewardCode, "YOUR_RJ128_KEY", "YOUR_RJ128_IV"));
+                paramDict.Add("code", Util.EncryptRJ128(Singleton<GameDataManager>.Instance.userData.genRewardCode, "YOUR_RJ128_KEY16", "YOUR_RJ128_IV_16"));
                 paramDict.Add("hash", Util.MD5("YOUR_HASH_PREFIX_2" + collectItem.amount.ToString() + Singleton<GameDataManager>.Instance.userData.genRewardCode + "YOUR_HASH_SUFFIX"));
                 paramDict.Add("type", "2");
                 startPos = mapController.mainScene.imageExp.rectTransform.position;

@@ -268,18 +268,32 @@ namespace GameServer
 
         // ---- rewards ---------------------------------------------------------------------------------------------
 
-        /// <summary>A coin or exp tip: the hash is the client's MD5(prefix + amount + grc + suffix) (Customer.cs).</summary>
+        /// <summary>A coin or exp tip: the code is grc under the client's EncryptRJ128 and the hash is its
+        /// MD5(prefix + amount + grc + suffix), with the key, IV, prefix and suffix that Customer.cs sends.</summary>
         void CustomerReward(Ctx c)
         {
             long type = c.Int("type"), amount = c.Int("amount");
             if (type != 1 && type != 2) throw new Refuse(Err.Malformed, "type must be 1 or 2");
             if (amount <= 0 || amount > J.L(seed.Rules["customer_reward_max"])) throw new Refuse(Err.Code, "amount out of range");
+            if (DecryptRJ128(c.Str("code")) != J.S(c.U["grc"])) throw new Refuse(Err.Code, "reward code does not match");
             string expected = Md5("YOUR_HASH_PREFIX_" + type + amount + J.S(c.U["grc"]) + "YOUR_HASH_SUFFIX");
             if (!string.Equals(c.Str("hash"), expected, StringComparison.OrdinalIgnoreCase)) throw new Refuse(Err.Code, "reward hash does not match");
             AddCurrency(c, type == 1 ? 1 : 7, amount);
             c.U["grc"] = NewRewardCode(rng);
             c.Touch("grc");
             Progress(c, "customer_reward");
+        }
+
+        /// <summary>Util.EncryptRJ128 undone: AES-128-CBC with ISO 10126 padding over base64; null when it is not such a text.</summary>
+        static string DecryptRJ128(string code)
+        {
+            try
+            {
+                using Aes aes = Aes.Create();
+                aes.Key = Encoding.UTF8.GetBytes("YOUR_RJ128_KEY16");
+                return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(code), Encoding.UTF8.GetBytes("YOUR_RJ128_IV_16"), PaddingMode.ISO10126));
+            }
+            catch (Exception e) when (e is FormatException || e is CryptographicException) { return null; }
         }
 
         static string Md5(string s)
