@@ -125,7 +125,24 @@ namespace Spine.Unity
     /// <summary>A SkeletonGraphic whose parts above a slot are drawn by a second graphic (skeletonPartsGraphic).</summary>
     public class SkeletonGraphicSeparator : SkeletonGraphic
     {
-        public SkeletonPartsGraphic skeletonPartsGraphic;
+        [SerializeField] SkeletonPartsGraphic _skeletonPartsGraphic;
+
+        /// <summary>The parts graphic the prefab linked; a placeholder links none, so the one beside it (or its own blank child).</summary>
+        public SkeletonPartsGraphic skeletonPartsGraphic
+        {
+            get
+            {
+                if (_skeletonPartsGraphic == null && transform.parent != null) _skeletonPartsGraphic = transform.parent.GetComponentInChildren<SkeletonPartsGraphic>(true);
+                if (_skeletonPartsGraphic == null)
+                {
+                    GameObject parts = new GameObject("Parts");
+                    parts.transform.SetParent(transform, false);
+                    _skeletonPartsGraphic = parts.AddComponent<SkeletonPartsGraphic>();
+                }
+                return _skeletonPartsGraphic;
+            }
+            set { _skeletonPartsGraphic = value; }
+        }
     }
 
     /// <summary>The separated parts of a SkeletonGraphicSeparator.</summary>

@@ -16,8 +16,10 @@ namespace UnityEngine
         // A table and chair 2 cells long: cell 0,0 holds "Chair_<facing>" (the seat), cell 1,0 the "Table" with the
         // "Recipe_0,0" renderer for the dish (TableAndChairs.SetTableChairList).
         static string TableChair(string d) { return d + ":IsoObject{size=2 1 1};" + d + "/0,0/Chair_" + d + ":SpriteRenderer;" + d + "/1,0/Table/Recipe_0,0:SpriteRenderer"; }
-        // The supplier's counter: a "Staff_<facing>" spot in its cell (SupplierDecoration.SetStaffPositionList).
-        static string Supplier(string d) { return d + ":IsoObject;" + d + "/0,0/Staff_" + d + ":"; }
+        // The supplier's counter: 2 cells long with a "Staff_<facing>" spot in each, for the two staff on duty
+        // (SupplierDecoration.SetStaffPositionList).
+        static string Supplier(string d) { return d + ":IsoObject{size=2 1 1};" + d + "/0,0/Staff_" + d + ":;" + d + "/1,0/Staff_" + d + ":"; }
+        static string Skills(string at) { return at + "/Skill1:StaffSkillItem;" + at + "/Skill2:StaffSkillItem;" + at + "/Skill3:StaffSkillItem"; }
         static readonly string[] Facings = { "LeftTop", "RightTop", "LeftBottom", "RightBottom" };
 
         // Exact prefab names. The Unit prefab carries only its IsoObject: the code AddComponent's Staff, Customer, ... to it.
@@ -36,6 +38,9 @@ namespace UnityEngine
             { "PopupStaffLevelUp", "ConfirmMessagePopupPage" },
             { "EffectCamera", "Camera" },
             { "EffectRenderTexture", "RenderTexture" },
+            // Three skill rows (StaffSkillItem) where the hire popup and the staff page look for them.
+            { "PopupHireStaff", "PopupHireStaff;" + Skills("staffSkillContent/staffSkillContent") },
+            { "StaffPage", "StaffPage;" + Skills("ImageStaffDetailBg/VLayoutStaffDetail") },
         };
 
         // Name prefixes, checked in order: "Facility_12" -> FacilityDecoration.
@@ -64,6 +69,11 @@ namespace UnityEngine
             { "NameDecoration.textMeshName", "Text" },
             // LoadingScene.Start needs tips (a LanguageData whose keys are tip texts).
             { "LoadingScene.tipData", "@Localization/TipLanguageData" },
+            // MissionPage sets a card's missionData before the card's Start; its buttons carry the names MissionPage checks.
+            { "MissionItem.textName", "TopContent/VLayout/TextName" }, { "MissionItem.textReward", "RewardContent/TextReward" },
+            { "MissionItem.textExp", "RewardContent/TextExp" }, { "MissionItem.textNextMissionTime", "TextNextMissionTime" },
+            { "MissionItem.requirementContent", "RequirementContent" },
+            { "MissionItem.buttonServe", "ButtonContent/ButtonServe" }, { "MissionItem.buttonCancel", "ButtonContent/ButtonCancel" },
         };
 
         // The entry for a prefab name, or null when the table does not know it.
