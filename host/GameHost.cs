@@ -134,6 +134,10 @@ namespace Host
             UserData user = Singleton<GameDataManager>.Instance.userData;
             if (user != null)
                 sb.AppendLine("player: " + user.name + " level " + user.level + ", coins " + user.coin + ", gems " + user.realCoin + ", exp " + user.exp);
+            // The units showing an icon over their heads (a tip, a drop, a question), with the tap that reaches each.
+            string icons = string.Join(", ", Live<Transform>().Where(t => t.name == "Unit(Clone)" && t.gameObject.activeInHierarchy).Select((t, i) => new { t, i })
+                .Where(u => u.t.GetComponents<IsoTools.Physics.IsoBoxCollider>().Length > 0).Select(u => u.t.GetComponents<Unit>()[0].GetType().Name + " (tap Unit(Clone) " + u.i + ")"));
+            if (icons.Length > 0) sb.AppendLine("icons: " + icons);
             MainPage main = Singleton<PageManager>.Instance.currMainPage;
             List<Component> open = new List<Component>();
             if (main != null) open.Add(main);
