@@ -35,6 +35,7 @@ namespace Host
             new GameObject("Main Camera").AddComponent<Camera>().orthographic = true;
             new GameObject("IsoWorld").AddComponent<IsoTools.IsoWorld>();
             new GameObject("Map");
+            new GameObject("IsoWorld").AddComponent<IsoTools.IsoWorld>();
             new GameObject("tram").AddComponent<AnimationCallback>();
             new GameObject("car").AddComponent<AnimationCallback>();
             GameObject canvas = new GameObject("Canvas");
@@ -127,10 +128,14 @@ namespace Host
                 return "tapped " + name;
             }
             Camera camera = Camera.main;
-            // A map object is drawn where its iso object stands (the facing shown): the middle of its first cell.
             IsoGameObject isoGameObject = go.GetComponent<IsoGameObject>();
             if (isoGameObject != null && isoGameObject.mainIsoObj != null) iso = isoGameObject.mainIsoObj;
-            Vector3 screen = camera.WorldToScreenPoint(iso == null ? go.transform.position : (Vector3)iso.isoWorld.IsoToScreen(iso.position + new Vector3(0.5f, 0.5f, 0f)));
+            Vector3 at = iso == null ? go.transform.position : (Vector3)iso.isoWorld.IsoToScreen(iso.position + new Vector3(0.5f, 0.5f, 0f));
+            // A unit with a tip or a drop is touched on the icon over its head, where its collider stands.
+            IsoTools.Physics.IsoBoxCollider box = go.GetComponents<IsoTools.Physics.IsoBoxCollider>().FirstOrDefault();
+            IsoTools.IsoObject unitIso = go.GetComponentInParent<IsoTools.IsoObject>();
+            if (box != null && unitIso != null && box.size != Vector3.zero) at = IsoTools.IsoWorld.GetWorld().IsoToScreen(unitIso.position + box.offset);
+            Vector3 screen = camera.WorldToScreenPoint(at);
             Input.SimulateTouch(0, TouchPhase.Began, screen, Vector2.zero);
             Player.Frame();
             Input.SimulateTouch(0, TouchPhase.Ended, screen, Vector2.zero);
@@ -189,6 +194,21 @@ namespace Host
             return "dragged " + name;
         }
 
+        // A swipe across the named part (a carousel) of the topmost popup or page: begin, a move by dx, end.
+        public string Swipe(string name, int dx)
+        {
+            Component target = TopTarget();
+            Transform part = target == null ? null : FindAll(target.transform, name).FirstOrDefault(t => t.GetComponents<Component>().OfType<IDragHandler>().Any());
+            if (part == null) return "no " + name;
+            foreach (Component c in part.GetComponents<Component>())
+            {
+                (c as IBeginDragHandler)?.OnBeginDrag(new PointerEventData(EventSystem.current));
+                (c as IDragHandler)?.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(dx, 0) });
+                (c as IEndDragHandler)?.OnEndDrag(new PointerEventData(EventSystem.current));
+            }
+            return "swiped " + name;
+        }
+
         // The open scene, popups and pages with their visible texts, and the player's counters.
         public string Show()
         {
@@ -197,6 +217,10 @@ namespace Host
             UserData user = Singleton<GameDataManager>.Instance.userData;
             if (user != null)
                 sb.AppendLine("player: " + user.name + " level " + user.level + ", coins " + user.coin + ", gems " + user.realCoin + ", exp " + user.exp);
+            // The units showing an icon over their heads (a tip, a drop, a question), with the tap that reaches each.
+            string icons = string.Join(", ", Live<Transform>().Where(t => t.name == "Unit(Clone)" && t.gameObject.activeInHierarchy).Select((t, i) => new { t, i })
+                .Where(u => u.t.GetComponents<IsoTools.Physics.IsoBoxCollider>().Length > 0).Select(u => u.t.GetComponents<Unit>()[0].GetType().Name + " (tap Unit(Clone) " + u.i + ")"));
+            if (icons.Length > 0) sb.AppendLine("icons: " + icons);
             MainPage main = Singleton<PageManager>.Instance.currMainPage;
             List<Component> open = new List<Component>();
             if (main != null) open.Add(main);
@@ -298,7 +322,8 @@ namespace Host
             return owner.GetType().Name + "." + handlerOf(owner).Name + "(" + name + ")";
         }
 
-        // Whether the method or one it overrides loads the string (ldstr, 0x72, with a user-string token 0x70xxxxxx).
+        // Whether the method or one it overrides loads the string (ldstr, 0x72, with a user-string token 0x70xxxxxx), or
+        // the part after "Button" (a handler that tests button.name.Contains("Hire")).
         static bool NamesString(MethodInfo m, string s)
         {
             for (MethodInfo b = m; b != null; b = b.GetBaseDefinition() == b ? null : BaseOf(b))
@@ -307,7 +332,7 @@ namespace Host
                 for (int i = 0; il != null && i + 4 < il.Length; i++)
                 {
                     if (il[i] != 0x72 || il[i + 4] != 0x70) continue;
-                    try { if (b.Module.ResolveString(BitConverter.ToInt32(il, i + 1)) == s) return true; } catch (ArgumentException) { }
+                    try { string named = b.Module.ResolveString(BitConverter.ToInt32(il, i + 1)); if (named == s || "Button" + named == s) return true; } catch (ArgumentException) { }
                 }
             }
             return false;

@@ -14,7 +14,7 @@ namespace Host
             GameHost host = new GameHost();
             host.Start();
             host.Frames(framesAfterCommand);
-            Console.WriteLine("commands: click <Button> [n], toggle <Toggle>, tap [object] [n], drag <object> <dx> <dy> [n], type <InputField> <text>, frames <N>, pause, resume, show, quit");
+            Console.WriteLine("commands: click <Button> [n], toggle <Toggle>, tap [object] [n], drag <object> <dx> <dy> [n], swipe <part> <dx>, type <InputField> <text>, frames <N>, pause, resume, show, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -50,6 +50,11 @@ namespace Host
                         n = 0;
                         if (words.Length > 4) int.TryParse(words[4], out n);
                         Console.WriteLine(host.Drag(words[1], dx, dy, n));
+                        host.Frames(framesAfterCommand);
+                        break;
+                    case "swipe":
+                        if (words.Length < 3) break;
+                        Console.WriteLine(host.Swipe(words[1], n));
                         host.Frames(framesAfterCommand);
                         break;
                     case "frames":
