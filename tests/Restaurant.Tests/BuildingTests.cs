@@ -11,13 +11,7 @@ namespace Restaurant.Tests
         // A player who ticked "not today" on the news and the daily login, so the restaurant opens with no page on top.
         static Game Start()
         {
-            Game game = new Game();
-            foreach (string key in new[] { "NewsNotShowToday_1", "NewsNotShowToday_2", "DailyLoginNotShowToday_1" })
-            {
-                PlayerPrefs.SetInt(key, 1);
-                PlayerPrefs.SetInt(key.Replace("Today_", "TodayDate_"), DateTime.Now.Day);
-            }
-            return game.ToMain();
+            return new Game().SeenToday().ToMain();
         }
 
         static void Drag(Game game, string name, float dx, float dy)

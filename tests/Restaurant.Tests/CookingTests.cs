@@ -16,18 +16,8 @@ namespace Restaurant.Tests
         // aside. "edit" changes the stored player first, as play elsewhere would, and the game logs in again.
         static Game Kitchen(string edit = null)
         {
-            Game game = new Game();
-            foreach (string key in new[] { "News", "DailyLogin" })
-                foreach (int id in new[] { 1, 2 })
-                {
-                    PlayerPrefs.SetInt(key + "NotShowToday_" + id, 1);
-                    PlayerPrefs.SetInt(key + "NotShowTodayDate_" + id, DateTime.Now.Day);
-                }
-            PlayerPrefs.Save();
-            game.ToMain();
-            if (edit == null) return game;
-            game.server.ChangeUser(game.user.id, u => { foreach (var kv in (JsonObject)JsonNode.Parse(edit)) u[kv.Key] = kv.Value.DeepClone(); });
-            return Relogin(game);
+            Game game = new Game().SeenToday().ToMain();
+            return edit == null ? game : game.Replay(u => { foreach (var kv in (JsonObject)JsonNode.Parse(edit)) u[kv.Key] = kv.Value.DeepClone(); });
         }
 
         // The app starts again and loads the player from the server.

@@ -13,10 +13,7 @@ namespace Restaurant.Tests
         // In the restaurant, with today's news and daily login already seen.
         static Game Open()
         {
-            Game game = new Game();
-            foreach (string key in new[] { "NewsNotShowToday", "DailyLoginNotShowToday" })
-                for (int id = 1; id <= 2; id++) { PlayerPrefs.SetInt(key + "_" + id, 1); PlayerPrefs.SetInt(key + "Date_" + id, DateTime.Now.Day); }
-            return game.ToMain();
+            return new Game().SeenToday().ToMain();
         }
 
         // Simulated seconds pass in the restaurant; the server's clock then catches up with the restaurant's.

@@ -92,6 +92,26 @@ namespace Restaurant.Tests
             return this;
         }
 
+        /// <summary>As a player who ticked "not today" on the news and the daily login: Main opens with no page on top.</summary>
+        public Game SeenToday()
+        {
+            foreach (string key in new[] { "News", "DailyLogin" })
+                for (int id = 1; id <= 2; id++)
+                {
+                    PlayerPrefs.SetInt(key + "NotShowToday_" + id, 1);
+                    PlayerPrefs.SetInt(key + "NotShowTodayDate_" + id, DateTime.Now.Day);
+                }
+            return this;
+        }
+
+        /// <summary>What a test skips of the player's play is put on the server, and the app starts again into Main.</summary>
+        public Game Replay(Action<System.Text.Json.Nodes.JsonObject> edit)
+        {
+            server.ChangeUser(user.id, edit);
+            Restart();
+            return ToMain();
+        }
+
         public void NoExceptions()
         {
             Assert.True(Player.exceptions.Count == 0, string.Join("\n", Player.exceptions.Select(e => e.ToString())));

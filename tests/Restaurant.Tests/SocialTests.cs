@@ -11,13 +11,7 @@ namespace Restaurant.Tests
         // The player already saw today's news and sign-in page, so Main opens with nothing over it.
         static Game Open(Game game)
         {
-            foreach (string k in new[] { "News_1", "News_2", "DailyLogin_1" })
-            {
-                string[] p = k.Split('_');
-                PlayerPrefs.SetInt(p[0] + "NotShowToday_" + p[1], 1);
-                PlayerPrefs.SetInt(p[0] + "NotShowTodayDate_" + p[1], DateTime.Now.Day);
-            }
-            return game.ToMain();
+            return game.SeenToday().ToMain();
         }
 
         // The same server from another device: a new guest account, or the stored id of an earlier one.

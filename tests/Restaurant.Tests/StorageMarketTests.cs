@@ -14,18 +14,8 @@ namespace Restaurant.Tests
         // what the test skips of the player's play is put on the server, and the app starts again.
         static Game Open(Action<JsonObject> edit = null)
         {
-            Game game = new Game();
-            foreach (string k in new[] { "News_1", "News_2", "DailyLogin_1" })
-            {
-                string kind = k.Substring(0, k.IndexOf('_')), id = k.Substring(k.IndexOf('_'));
-                PlayerPrefs.SetInt(kind + "NotShowToday" + id, 1);
-                PlayerPrefs.SetInt(kind + "NotShowTodayDate" + id, DateTime.Now.Day);
-            }
-            game.ToMain();
-            if (edit == null) return game;
-            game.server.ChangeUser(game.user.id, edit);
-            game.Restart();
-            return game.ToMain();
+            Game game = new Game().SeenToday().ToMain();
+            return edit == null ? game : game.Replay(edit);
         }
 
         static void Give(JsonObject u, int id, int n)
