@@ -59,7 +59,6 @@ namespace UnityEngine
         public float planeDistance = 100f;
         public float scaleFactor = 1f;
         public bool isRootCanvas { get { Transform p = transform.parent; return p == null || p.GetComponentInParentNoFill<Canvas>() == null; } }
-        public Canvas rootCanvas { get { Canvas r = this; foreach (Canvas c in GetComponentsInParent<Canvas>()) r = c; return r; } }
         public static void ForceUpdateCanvases() { }
     }
 

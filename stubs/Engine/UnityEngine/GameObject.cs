@@ -15,14 +15,8 @@ namespace UnityEngine
         [NonSerialized] internal SceneManagement.SceneData sceneData; // for root objects
         bool m_Active = true;
         public int layer;
-        public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, Lifetime.autoFillNew) { }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool asset, bool fill, bool rect = false)
         {
             base.name = name;
@@ -38,9 +32,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_Active; } }
         public bool activeInHierarchy { get { return !destroyed && !isAsset && m_Active && (tr.parentT == null || tr.parentT.go.activeInHierarchy); } }
-        public bool isStatic { get; set; }
-        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(tr.root.go.sceneData); } }
-        public bool CompareTag(string t) { return tag == t; }
 
         internal void SetActiveRaw(bool value) { m_Active = value; }
         public void SetActive(bool value)
@@ -85,13 +76,6 @@ namespace UnityEngine
                 foreach (Component c in t.go.components) if (!c.destroyed && c is T) return (T)(object)c;
             return default(T);
         }
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> list = new List<T>();
-            for (Transform t = tr; t != null; t = t.parentT)
-                foreach (Component c in t.go.components) if (!c.destroyed && c is T) list.Add((T)(object)c);
-            return list.ToArray();
-        }
 
         public static GameObject Find(string name)
         {
@@ -110,11 +94,6 @@ namespace UnityEngine
             foreach (GameObject g in Lifetime.objects) if (!g.destroyed && g.name == name && g.activeInHierarchy) return g;
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return Lifetime.objects.FirstOrDefault(g => !g.destroyed && g.tag == tag && g.activeInHierarchy); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Lifetime.objects.Where(g => !g.destroyed && g.tag == tag && g.activeInHierarchy).ToArray(); }
-
-        public void SendMessage(string methodName) { foreach (Component c in components.ToArray()) if (c is MonoBehaviour) Magic.CallIfExists(c, methodName); }
         public void SendMessage(string methodName, object value)
         {
             foreach (Component c in components.ToArray()) if (c is MonoBehaviour) Magic.CallIfExists(c, methodName, value);
@@ -172,8 +151,7 @@ namespace UnityEngine
                 return g.tr;
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && g.GetComponents(req).Length == 0 && !req.IsAbstract) AddComponent(g, req, fill);
+                if (rc.m_Type0 != null && g.GetComponents(rc.m_Type0).Length == 0 && !rc.m_Type0.IsAbstract) AddComponent(g, rc.m_Type0, fill);
             Component c = (Component)Activator.CreateInstance(type, true);
             c.go = g;
             g.components.Add(c);

@@ -13,7 +13,6 @@ namespace UnityEngine
         [NonSerialized] string _name;
 
         public virtual string name { get { return _name; } set { _name = value; } }
-        public int GetInstanceID() { return RuntimeHelpers.GetHashCode(this); }
 
         internal static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
 
@@ -37,18 +36,8 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) { return Cloner.Instantiate(original); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original); }
-        public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
-        {
-            Object o = Cloner.Instantiate(original, parent, worldPositionStays);
-            return o;
-        }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate(original, parent, false); }
 
         public static void Destroy(Object obj) { Lifetime.Destroy(obj, false); }
-        public static void Destroy(Object obj, float t) { if (t <= 0) Lifetime.Destroy(obj, false); else Player.After(t, () => Lifetime.Destroy(obj, false)); }
-        public static void DestroyImmediate(Object obj) { Lifetime.Destroy(obj, true); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Lifetime.Destroy(obj, true); }
         public static void DontDestroyOnLoad(Object target) { SceneManagement.SceneManager.DontDestroy(target); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -74,18 +63,13 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go == null ? null : go.transform; } }
         public override string name { get { return go == null ? base.name : go.name; } set { if (go != null) go.name = value; else base.name = value; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
-        public bool CompareTag(string t) { return go.tag == t; }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>() { return go.GetComponentsInParent<T>(); }
 
         // Engine components that tick (VideoPlayer, ...) override this; called in the Update phase.
         internal virtual void EngineUpdate() { }
@@ -118,15 +102,8 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.root == routine); }
         public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
         public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
-        public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
 
         public void Invoke(string methodName, float time) { Player.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Player.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Player.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Player.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Player.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
@@ -134,24 +111,18 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        internal Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute
     {
-        public AddComponentMenu(string menuName) { componentMenu = menuName; }
-        public AddComponentMenu(string menuName, int order) { componentMenu = menuName; }
-        public string componentMenu { get; private set; }
+        public AddComponentMenu(string menuName) { }
     }
 
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
         public UnityException(string message, Exception inner) : base(message, inner) { }
     }

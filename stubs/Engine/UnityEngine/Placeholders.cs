@@ -258,7 +258,7 @@ namespace UnityEngine
         static GameObject CloneTree(GameObject src, Transform parent, Dictionary<object, object> map)
         {
             GameObject g = new GameObject(src.name, false, src.autoFill, src.tr is RectTransform);
-            g.layer = src.layer; g.tag = src.tag;
+            g.layer = src.layer;
             g.SetActiveRaw(src.activeSelf);
             map[src] = g; map[src.tr] = g.tr;
             CopyFields(src.tr, g.tr, map);

@@ -80,13 +80,6 @@ namespace UnityEngine
                 if (b.onEnabled && !b.destroyed) Magic.Call(b, "OnApplicationPause", paused);
         }
 
-        // Calls OnMouseDown on the object's behaviours (what a tap on its collider would do).
-        public static void MouseDown(GameObject go)
-        {
-            foreach (Component c in go.components.ToArray())
-                if (c is Behaviour && ((Behaviour)c).isActiveAndEnabled) Magic.Call((Behaviour)c, "OnMouseDown");
-        }
-
         // Destroys every object, clears the loaded scenes, coroutines, Time, Input, PlayerPrefs cache and Resources cache.
         public static void Reset()
         {
@@ -102,7 +95,6 @@ namespace UnityEngine
             Resources.Reset();
             UnityEngine.EventSystems.EventSystem.pointerOverGameObject = false;
             Application.openedUrls.Clear();
-            Application.quitRequested = false;
             if (onReset != null) onReset();
         }
 
@@ -124,7 +116,6 @@ namespace UnityEngine
         {
             timers.RemoveAll(t => (object)t.target == b && (method == null || t.method == method));
         }
-        internal static bool IsInvoking(MonoBehaviour b, string method) { return timers.Any(t => (object)t.target == b && (method == null || t.method == method)); }
 
         static void RunTimers()
         {
@@ -149,7 +140,7 @@ namespace UnityEngine
             foreach (AsyncOperation op in operations.ToArray())
             {
                 if (op.startFrame >= Time.frameCount) continue;
-                if (!op.allowSceneActivation) { op.m_Progress = 0.9f; continue; }
+                if (!op.allowSceneActivation) continue;
                 operations.Remove(op);
                 try { op.Complete(); } catch (Exception e) { Report(e); }
             }
@@ -158,28 +149,17 @@ namespace UnityEngine
 
     public static class Time
     {
-        internal static double timeD, unscaledD;
+        internal static double timeD;
         static float m_TimeScale = 1f;
         public static float timeScale { get { return m_TimeScale; } set { m_TimeScale = Math.Max(0f, value); } }
         public static float deltaTime { get { return Player.frameTime * m_TimeScale; } }
         public static float unscaledDeltaTime { get { return Player.frameTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedDeltaTime { get; set; }
-        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
-        public static float maximumDeltaTime { get; set; }
-        public static float time { get { return (float)timeD; } }
-        public static float timeSinceLevelLoad { get { return (float)(timeD - levelLoadTime); } }
-        internal static double levelLoadTime;
-        public static float unscaledTime { get { return (float)unscaledD; } }
-        public static float realtimeSinceStartup { get { return (float)unscaledD; } }
         public static int frameCount { get; private set; }
-
-        static Time() { fixedDeltaTime = 0.02f; maximumDeltaTime = 0.333f; }
         internal static void BeginFrame() { }
         // The time waits count from: the current frame's, or between frames the last frame's (so a wait of n frames' time takes n frames).
         internal static double waitStart { get { return Player.inFrame ? timeD : timeD - deltaTime; } }
-        internal static void EndFrame() { timeD += deltaTime; unscaledD += unscaledDeltaTime; frameCount++; }
-        internal static void Reset() { timeD = unscaledD = levelLoadTime = 0; frameCount = 0; m_TimeScale = 1f; }
+        internal static void EndFrame() { timeD += deltaTime; frameCount++; }
+        internal static void Reset() { timeD = 0; frameCount = 0; m_TimeScale = 1f; }
     }
 
     // Finds and calls the magic methods (Awake, Start, Update, ...) by reflection: any access, the most derived declaration.

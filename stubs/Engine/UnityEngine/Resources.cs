@@ -13,12 +13,9 @@ namespace UnityEngine
     {
         readonly Action m_Action;
         internal int startFrame;
-        internal float m_Progress;
         bool m_Allow = true;
         public bool isDone { get; private set; }
-        public float progress { get { return isDone ? 1f : m_Progress; } }
         public bool allowSceneActivation { get { return m_Allow; } set { m_Allow = value; } }
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
         internal AsyncOperation() { }
@@ -41,13 +38,6 @@ namespace UnityEngine
     {
         internal Object m_Asset;
         public Object asset { get { return m_Asset; } }
-        public Object[] allAssets { get { return m_Asset == null ? new Object[0] : new[] { m_Asset }; } }
-    }
-
-    public class AssetBundleCreateRequest : AsyncOperation
-    {
-        internal AssetBundle m_Bundle;
-        public AssetBundle assetBundle { get { return m_Bundle; } }
     }
 
     public static class Resources
@@ -79,8 +69,6 @@ namespace UnityEngine
             return o != null && type.IsInstanceOfType(o) ? o : null;
         }
 
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             ResourceRequest r = new ResourceRequest();
@@ -89,7 +77,6 @@ namespace UnityEngine
             return r;
         }
 
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
         public static Object[] LoadAll(string path, Type type)
         {
@@ -107,7 +94,6 @@ namespace UnityEngine
         }
 
         public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); Player.AddOperation(op); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
 
         internal static void Reset() { cache.Clear(); }
 
@@ -165,29 +151,16 @@ namespace UnityEngine
     {
         readonly Func<string, bool> m_Contains;
         readonly Dictionary<string, Object> m_Loaded = new Dictionary<string, Object>();
-        static readonly List<AssetBundle> all = new List<AssetBundle>();
 
         AssetBundle(string bundleName, Func<string, bool> contains) { name = bundleName; m_Contains = contains; }
 
-        public static AssetBundle Create(string name) { return Create(name, null); }
         public static AssetBundle Create(string name, Func<string, bool> contains)
         {
-            AssetBundle b = new AssetBundle(name, contains);
-            all.Add(b);
-            return b;
+            return new AssetBundle(name, contains);
         }
-        public static AssetBundleCreateRequest CreateAsync(string name, Func<string, bool> contains = null)
-        {
-            AssetBundleCreateRequest r = new AssetBundleCreateRequest();
-            r.m_Bundle = Create(name, contains);
-            Player.AddOperation(r);
-            return r;
-        }
-        public static AssetBundle[] GetAllLoadedAssetBundles() { return all.Where(b => !b.destroyed).ToArray(); }
 
         public bool Contains(string assetName) { return !destroyed && assetName != null && (m_Contains == null || m_Contains(assetName)); }
 
-        public Object LoadAsset(string assetName) { return LoadAsset(assetName, typeof(Object)); }
         public T LoadAsset<T>(string assetName) where T : Object { return LoadAsset(assetName, typeof(T)) as T; }
         public Object LoadAsset(string assetName, Type type)
         {
@@ -207,8 +180,6 @@ namespace UnityEngine
             return type.IsInstanceOfType(o) ? o : null;
         }
 
-        public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
-        public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
             AssetBundleRequest r = new AssetBundleRequest();
@@ -217,14 +188,11 @@ namespace UnityEngine
             return r;
         }
 
-        public string[] GetAllAssetNames() { return m_Loaded.Keys.Select(k => k.Substring(0, k.IndexOf('|'))).Distinct().ToArray(); }
-
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects) foreach (Object o in m_Loaded.Values) if (!Object.IsNull(o)) Lifetime.DestroyNow(o);
             m_Loaded.Clear();
             destroyed = true;
-            Lifetime.RemoveRef(all, this);
         }
     }
 

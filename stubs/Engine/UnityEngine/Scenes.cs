@@ -10,7 +10,6 @@ namespace UnityEngine.SceneManagement
     internal sealed class SceneData
     {
         internal string name;
-        internal int handle;
         internal bool loaded;
     }
 
@@ -19,34 +18,20 @@ namespace UnityEngine.SceneManagement
         internal readonly SceneData data;
         internal Scene(SceneData d) { data = d; }
         public string name { get { return data == null ? null : data.name; } }
-        public int handle { get { return data == null ? 0 : data.handle; } }
-        public bool isLoaded { get { return data != null && data.loaded; } }
-        public int buildIndex { get { return -1; } }
-        public string path { get { return data == null ? "" : "Assets/Scenes/" + data.name + ".unity"; } }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-        public bool IsValid() { return data != null; }
         public GameObject[] GetRootGameObjects()
         {
             SceneData d = data;
             return Lifetime.objects.Where(g => !g.destroyed && g.tr.parentT == null && g.sceneData == d).ToArray();
         }
-        public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-        public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
-        public override bool Equals(object o) { return o is Scene && ((Scene)o).data == data; }
-        public override int GetHashCode() { return handle; }
     }
 
     public static class SceneManager
     {
         static readonly List<SceneData> loaded = new List<SceneData>();
         static SceneData active, dontDestroy, building;
-        static int nextHandle = 1;
         static readonly List<Action> pendingLoads = new List<Action>();
 
-        public static int sceneCount { get { return loaded.Count; } }
         public static Scene GetActiveScene() { return new Scene(ActiveData()); }
-        public static bool SetActiveScene(Scene scene) { if (scene.data == null || !scene.data.loaded) return false; active = scene.data; return true; }
-        public static Scene GetSceneAt(int index) { return new Scene(loaded[index]); }
         public static Scene GetSceneByName(string name) { return new Scene(loaded.FirstOrDefault(s => s.name == name)); }
 
         static SceneData ActiveData()
@@ -57,7 +42,7 @@ namespace UnityEngine.SceneManagement
         }
         static SceneData NewScene(string name)
         {
-            SceneData d = new SceneData { name = name, handle = nextHandle++, loaded = true };
+            SceneData d = new SceneData { name = name, loaded = true };
             loaded.Add(d);
             return d;
         }
@@ -67,7 +52,7 @@ namespace UnityEngine.SceneManagement
         {
             GameObject g = target is GameObject ? (GameObject)target : target is Component ? ((Component)target).gameObject : null;
             if (g == null || g.isAsset) return;
-            if (dontDestroy == null) dontDestroy = new SceneData { name = "DontDestroyOnLoad", handle = -1, loaded = true };
+            if (dontDestroy == null) dontDestroy = new SceneData { name = "DontDestroyOnLoad", loaded = true };
             g.tr.root.go.sceneData = dontDestroy;
         }
 
@@ -78,9 +63,7 @@ namespace UnityEngine.SceneManagement
             if (Player.inFrame) pendingLoads.Add(() => Load(sceneName, mode));
             else Load(sceneName, mode);
         }
-        public static void LoadScene(int sceneBuildIndex) { Debug.LogError("LoadScene by build index is not supported: " + sceneBuildIndex); }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             AsyncOperation op = new AsyncOperation(() => Load(sceneName, mode));
@@ -94,7 +77,6 @@ namespace UnityEngine.SceneManagement
             Player.AddOperation(op);
             return op;
         }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
 
         internal static void RunPendingLoad()
         {
@@ -115,7 +97,6 @@ namespace UnityEngine.SceneManagement
                 foreach (SceneData s in loaded) s.loaded = false;
                 loaded.Clear();
                 active = null;
-                Time.levelLoadTime = Time.timeD;
             }
             SceneData scene = NewScene(name);
             if (mode == LoadSceneMode.Single) active = scene;
