@@ -6,7 +6,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Debug
     {
@@ -23,80 +23,41 @@ namespace UnityEngine
             if (verbose || (type == LogType.Exception && logExceptions)) Console.Error.WriteLine("[" + type + "] " + s);
         }
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         // A logged exception is kept in Player.exceptions, as one thrown by a game callback is.
         public static void LogException(Exception exception) { Player.exceptions.Add(exception); Write(LogType.Exception, exception); }
-        public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+        OSXEditor = 0, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
     }
-
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static string identifier { get { return "com.example.restaurant"; } }
-        public static string bundleIdentifier { get { return identifier; } }
         public static string version { get { return "1.0.0"; } }
-        public static string productName { get { return "Restaurant"; } }
-        public static string companyName { get { return "Example"; } }
-        public static string unityVersion { get { return "2017.4.0f1"; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-        public static string persistentDataPath
-        {
-            get { return Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "restaurant-persistent"); }
-        }
-        public static string temporaryCachePath { get { return Path.GetTempPath(); } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         // URLs the game asked to open (nothing is opened).
         public static readonly List<string> openedUrls = new List<string>();
         public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL: " + url); }
-        public static bool quitRequested { get; internal set; }
-        public static void Quit() { quitRequested = true; }
     }
 
     public static class SystemInfo
     {
         // Stable; env DEVICE_ID overrides it.
         public static string deviceUniqueIdentifier { get { return Environment.GetEnvironmentVariable("DEVICE_ID") ?? "standin-device-00000000000000000001"; } }
-        public static string deviceModel { get { return "Stand-in"; } }
-        public static string deviceName { get { return "stand-in"; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static int systemMemorySize { get { return 4096; } }
     }
 
     public static class Screen
     {
         public static int width { get; set; }
         public static int height { get; set; }
-        public static float dpi { get; set; }
-        public static int sleepTimeout { get; set; }
-        static Screen() { width = 1280; height = 720; dpi = 160f; }
+        static Screen() { width = 1280; height = 720; }
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     // A key/value store kept in a JSON file: PlayerPrefs.path (default env PLAYERPREFS_FILE, else "PlayerPrefs.json" in the current directory).
     public static class PlayerPrefs
@@ -134,15 +95,10 @@ namespace UnityEngine
 
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { int v; return S.ints.TryGetValue(key, out v) ? v : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { float v; return S.floats.TryGetValue(key, out v) ? v : defaultValue; }
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { string v; return S.strings.TryGetValue(key, out v) ? v : defaultValue; }
-        public static bool HasKey(string key) { return S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key); }
 
         // A key holds one type at a time, as in Unity.
         public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Remove(key); S.floats[key] = value; Save(); }
         public static void SetString(string key, string value) { Remove(key); S.strings[key] = value ?? ""; Save(); }
         public static void DeleteKey(string key) { Remove(key); Save(); }
         public static void DeleteAll() { store = new Store(); Save(); }
@@ -167,8 +123,7 @@ namespace UnityEngine
     // Application.version / identifier / versionCode 1; anything else gives a blank object, "", 0 or default.
     public class AndroidJavaObject : IDisposable
     {
-        readonly string m_Name;
-        public AndroidJavaObject(string className, params object[] args) { m_Name = className; }
+        public AndroidJavaObject(string className, params object[] args) { }
         static T Answer<T>(string member)
         {
             object v = null;
@@ -178,11 +133,8 @@ namespace UnityEngine
             return v is T ? (T)v : default(T);
         }
         public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName); }
-        public void Call(string methodName, params object[] args) { }
         public T Get<T>(string fieldName) { return Answer<T>(fieldName); }
-        public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName); }
-        public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(methodName); }
         public void CallStatic(string methodName, params object[] args) { }
         public void Dispose() { }
     }
