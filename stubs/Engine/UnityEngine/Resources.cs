@@ -138,7 +138,6 @@ namespace UnityEngine
             if (type == typeof(Object) || type == typeof(TextAsset))
             {
                 TextAsset ta = new TextAsset(File.ReadAllText(file));
-                ta.m_Bytes = File.ReadAllBytes(file);
                 ta.name = name;
                 return ta;
             }

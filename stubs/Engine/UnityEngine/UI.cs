@@ -11,7 +11,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] bool m_RaycastTarget = true;
-        public Material material;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public RectTransform rectTransform { get { return Transform.MakeRect(gameObject); } }
@@ -54,8 +53,6 @@ namespace UnityEngine.UI
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public TextAnchor alignment;
         public int fontSize = 14;
-        public FontStyle fontStyle;
-        public Font font;
         public bool supportRichText = true;
         public bool resizeTextForBestFit;
         public float lineSpacing = 1f;
