@@ -29,20 +29,8 @@ namespace UnityEngine
             get { return parentT == null ? m_LocalRotation : parentT.rotation * m_LocalRotation; }
             set { m_LocalRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 lossyScale { get { return parentT == null ? m_LocalScale : Vector3.Scale(parentT.lossyScale, m_LocalScale); } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-        public Vector3 TransformPoint(Vector3 p) { return position + p; }
-        public Vector3 InverseTransformPoint(Vector3 p) { return p - position; }
-        public void Translate(Vector3 translation) { position += translation; }
-        public void Translate(float x, float y, float z) { position += new Vector3(x, y, z); }
-        public void Rotate(Vector3 eulers) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers); }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
@@ -53,7 +41,6 @@ namespace UnityEngine
             return children[index];
         }
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null, true); }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
@@ -70,7 +57,6 @@ namespace UnityEngine
             Lifetime.RefreshTree(go);
         }
 
-        public int GetSiblingIndex() { return parentT == null ? 0 : Lifetime.IndexRef(parentT.children, this); }
         public void SetSiblingIndex(int index)
         {
             if (parentT == null) return;
@@ -95,7 +81,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) { return Find(n); }
 
         internal Transform FindNoFill(string n)
         {
@@ -140,7 +125,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
         [SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
@@ -159,7 +143,6 @@ namespace UnityEngine
             get { return new Vector2(m_LocalPosition.x, m_LocalPosition.y); }
             set { m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z); }
         }
-        public Vector3 anchoredPosition3D { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 
         Vector2 ParentSize()
         {
@@ -176,16 +159,6 @@ namespace UnityEngine
                 return new Rect(-m_Pivot.x * w, -m_Pivot.y * h, w, h);
             }
         }
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
-            set { Vector2 d = value - offsetMin; m_SizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - m_Pivot); }
-        }
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
-            set { Vector2 d = value - offsetMax; m_SizeDelta += d; anchoredPosition += Vector2.Scale(d, m_Pivot); }
-        }
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
@@ -195,40 +168,22 @@ namespace UnityEngine
             sd[i] = size - ps[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
             m_SizeDelta = sd;
         }
-        public void GetWorldCorners(Vector3[] fourCorners)
-        {
-            Rect r = rect; Vector3 p = position;
-            fourCorners[0] = p + new Vector3(r.xMin, r.yMin);
-            fourCorners[1] = p + new Vector3(r.xMin, r.yMax);
-            fourCorners[2] = p + new Vector3(r.xMax, r.yMax);
-            fourCorners[3] = p + new Vector3(r.xMax, r.yMin);
-        }
-        public void GetLocalCorners(Vector3[] fourCorners)
-        {
-            Rect r = rect;
-            fourCorners[0] = new Vector3(r.xMin, r.yMin); fourCorners[1] = new Vector3(r.xMin, r.yMax);
-            fourCorners[2] = new Vector3(r.xMax, r.yMax); fourCorners[3] = new Vector3(r.xMax, r.yMin);
-        }
     }
 
     [Flags]
     public enum DrivenTransformProperties
     {
-        None = 0, All = -1,
-        AnchoredPositionX = 2, AnchoredPositionY = 4, AnchoredPositionZ = 8, Rotation = 16,
-        ScaleX = 32, ScaleY = 64, ScaleZ = 128,
+        AnchoredPositionX = 2, AnchoredPositionY = 4,
         AnchorMinX = 256, AnchorMinY = 512, AnchorMaxX = 1024, AnchorMaxY = 2048,
-        SizeDeltaX = 4096, SizeDeltaY = 8192, PivotX = 16384, PivotY = 32768,
-        AnchoredPosition = AnchoredPositionX | AnchoredPositionY, AnchoredPosition3D = AnchoredPosition | AnchoredPositionZ,
-        Scale = ScaleX | ScaleY | ScaleZ, AnchorMin = AnchorMinX | AnchorMinY, AnchorMax = AnchorMaxX | AnchorMaxY,
-        Anchors = AnchorMin | AnchorMax, SizeDelta = SizeDeltaX | SizeDeltaY, Pivot = PivotX | PivotY
+        SizeDeltaX = 4096, SizeDeltaY = 8192,
+        AnchorMin = AnchorMinX | AnchorMinY, AnchorMax = AnchorMaxX | AnchorMaxY,
+        Anchors = AnchorMin | AnchorMax
     }
 
     // Records which properties a layout drives; nothing is enforced here.
     public struct DrivenRectTransformTracker
     {
         public void Add(Object driver, RectTransform rectTransform, DrivenTransformProperties drivenProperties) { }
-        public void Clear() { }
     }
 
     public static class RectTransformUtility
@@ -238,13 +193,6 @@ namespace UnityEngine
             Vector3 world = cam == null ? (Vector3)screenPoint : cam.ScreenToWorldPoint(screenPoint);
             localPoint = (Vector2)(world - rect.position);
             return true;
-        }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return RectangleContainsScreenPoint(rect, screenPoint, null); }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            Vector2 local;
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local);
-            return rect.rect.Contains(local);
         }
     }
 }
