@@ -35,8 +35,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
 
         /// <summary>The target jumps to the given end value now and tweens back to its current value.</summary>
@@ -83,11 +81,6 @@ namespace DG.Tweening
         {
             t.playing = true;
             return t;
-        }
-
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            t.Kill(complete);
         }
     }
 

@@ -21,10 +21,9 @@ namespace DG.Tweening
         internal bool unscaled;
         internal bool playing = true;
         internal bool killed;
-        internal bool started;
         internal bool nested;
         internal double position;
-        internal TweenCallback onStart, onUpdate, onComplete;
+        internal TweenCallback onComplete;
 
         internal abstract float Duration { get; }
         /// <summary>Puts the tween at time t (0..Duration) of its timeline.</summary>
@@ -45,36 +44,23 @@ namespace DG.Tweening
                 dt = -delayLeft;
                 delayLeft = 0;
             }
-            if (!started) { started = true; Call(onStart); }
             position += dt;
             while (!killed)
             {
                 double d = Duration;
                 // A millionth of a second of slack, so frame times summed in floats end a tween on the expected frame.
-                if (position < d - 1e-6) { Goto(position); Call(onUpdate); return; }
+                if (position < d - 1e-6) { Goto(position); return; }
                 Goto(d);
                 loopsDone++;
                 if (loops >= 0 && loopsDone >= loops)
                 {
-                    Call(onUpdate);
                     killed = true;
                     Call(onComplete);
                     return;
                 }
                 position -= d;
                 Rewind();
-                if (d <= 0) { Call(onUpdate); return; }
-            }
-        }
-
-        internal void Kill(bool complete)
-        {
-            if (killed) return;
-            killed = true;
-            if (complete && !TargetGone)
-            {
-                Goto(Duration);
-                Call(onComplete);
+                if (d <= 0) return;
             }
         }
 

@@ -43,7 +43,6 @@ namespace IsoTools.Physics
     {
         public IsoCollider collider;
         public float distance;
-        public Vector3 point;
     }
 
     public static class IsoPhysics
@@ -74,7 +73,7 @@ namespace IsoTools.Physics
                 float distance;
                 if (c == null || !c.isActiveAndEnabled || !c.GetBox(out min, out max)) continue;
                 if (Intersect(ray, min, max, out distance))
-                    hits.Add(new IsoRaycastHit { collider = c, distance = distance, point = ray.origin + ray.direction * distance });
+                    hits.Add(new IsoRaycastHit { collider = c, distance = distance });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits;

@@ -2,23 +2,18 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Pending = 1 }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { NoProductsAvailable = 1 }
 
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-
-    public static class AppleAppStore { public const string Name = "AppleAppStore"; }
-
-    public static class GooglePlay { public const string Name = "GooglePlay"; }
+    public enum PurchaseFailureReason { PaymentDeclined = 5 }
 
     public interface IPurchasingModule { }
 
@@ -29,32 +24,14 @@ namespace UnityEngine.Purchasing
         public static StandardPurchasingModule Instance() { return instance; }
     }
 
-    /// <summary>Store-specific product ids: id -> store names (AppleAppStore.Name, GooglePlay.Name).</summary>
-    public class IDs : IEnumerable<KeyValuePair<string, string>>
-    {
-        readonly Dictionary<string, string> storeToId = new Dictionary<string, string>();
-
-        public void Add(string id, params string[] stores)
-        {
-            foreach (string store in stores) storeToId[store] = id;
-        }
-
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return storeToId.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
-    }
-
     public class ProductDefinition
     {
         public ProductDefinition(string id, string storeSpecificId, ProductType type)
         {
             this.id = id;
-            this.storeSpecificId = storeSpecificId;
-            this.type = type;
         }
 
         public string id { get; private set; }
-        public string storeSpecificId { get; private set; }
-        public ProductType type { get; private set; }
     }
 
     public class ConfigurationBuilder
@@ -70,14 +47,8 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            return AddProduct(id, type, null);
-        }
-
-        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
-        {
-            string storeSpecificId = storeIDs == null ? id : storeIDs.Select(p => p.Value).FirstOrDefault() ?? id;
             definitions.RemoveAll(d => d.id == id);
-            definitions.Add(new ProductDefinition(id, storeSpecificId, type));
+            definitions.Add(new ProductDefinition(id, id, type));
             return this;
         }
     }
@@ -85,10 +56,6 @@ namespace UnityEngine.Purchasing
     public class ProductMetadata
     {
         public string localizedPriceString = "$0.99";
-        public string localizedTitle = "";
-        public string localizedDescription = "";
-        public string isoCurrencyCode = "USD";
-        public decimal localizedPrice = 0.99m;
     }
 
     public class Product
@@ -96,7 +63,7 @@ namespace UnityEngine.Purchasing
         internal Product(ProductDefinition definition)
         {
             this.definition = definition;
-            metadata = new ProductMetadata { localizedTitle = definition.id };
+            metadata = new ProductMetadata();
         }
 
         public ProductDefinition definition { get; private set; }
@@ -104,8 +71,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; }
         /// <summary>After a purchase: JSON {"Store","TransactionID","ProductId","Payload"}.</summary>
         public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection
@@ -113,8 +78,6 @@ namespace UnityEngine.Purchasing
         readonly Product[] products;
 
         internal ProductCollection(Product[] products) { this.products = products; }
-
-        public Product[] all { get { return products; } }
 
         public Product WithID(string id) { return products.FirstOrDefault(p => p.definition.id == id); }
     }
@@ -130,7 +93,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
 
@@ -188,18 +150,6 @@ namespace UnityEngine.Purchasing
 
             public ProductCollection products { get; private set; }
 
-            public void InitiatePurchase(string productId)
-            {
-                Product product = products.WithID(productId);
-                if (product == null)
-                {
-                    product = new Product(new ProductDefinition(productId, productId, ProductType.Consumable));
-                    Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable));
-                    return;
-                }
-                InitiatePurchase(product);
-            }
-
             public void InitiatePurchase(Product product)
             {
                 if (!approveNext)
@@ -209,7 +159,6 @@ namespace UnityEngine.Purchasing
                 }
                 approveNext = false;
                 string transactionId = "test-" + Guid.NewGuid().ToString("N");
-                product.transactionID = transactionId;
                 string payload = "{\"product_id\":\"" + product.definition.id + "\",\"transaction_id\":\"" + transactionId
                     + "\",\"signature\":\"" + Sign(product.definition.id + "|" + transactionId) + "\"}";
                 product.receipt = "{\"Store\":\"TestStore\",\"TransactionID\":\"" + transactionId + "\",\"ProductId\":\"" + product.definition.id

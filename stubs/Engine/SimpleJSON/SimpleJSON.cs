@@ -13,13 +13,10 @@ namespace SimpleJSON
     public abstract class JSONNode : IEnumerable
     {
         public virtual JSONNode this[string key] { get { return null; } set { } }
-        public virtual JSONNode this[int index] { get { return null; } set { } }
         public virtual string Value { get { return ""; } set { } }
-        public virtual int Count { get { return 0; } }
 
         public virtual void Add(string key, JSONNode item) { }
         public void Add(JSONNode item) { Add("", item); }
-        public virtual JSONNode Remove(string key) { return null; }
         public virtual IEnumerable<JSONNode> Children { get { yield break; } }
         public IEnumerator GetEnumerator() { return Children.GetEnumerator(); }
 
@@ -28,20 +25,10 @@ namespace SimpleJSON
             get { int v; return int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : 0; }
             set { Value = value.ToString(CultureInfo.InvariantCulture); }
         }
-        public virtual float AsFloat
-        {
-            get { float v; return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : 0f; }
-            set { Value = value.ToString(CultureInfo.InvariantCulture); }
-        }
         public virtual double AsDouble
         {
             get { double v; return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : 0d; }
             set { Value = value.ToString("R", CultureInfo.InvariantCulture); }
-        }
-        public virtual bool AsBool
-        {
-            get { bool v; return bool.TryParse(Value, out v) ? v : !string.IsNullOrEmpty(Value); }
-            set { Value = value ? "true" : "false"; }
         }
         public virtual JSONArray AsArray { get { return this as JSONArray; } }
         public virtual JSONClass AsObject { get { return this as JSONClass; } }
@@ -131,12 +118,6 @@ namespace SimpleJSON
     {
         readonly List<JSONNode> list = new List<JSONNode>();
 
-        public override JSONNode this[int index]
-        {
-            get { return (index < 0 || index >= list.Count) ? null : list[index]; }
-            set { if (index < 0 || index >= list.Count) list.Add(value); else list[index] = value; }
-        }
-        public override int Count { get { return list.Count; } }
         public override void Add(string key, JSONNode item) { list.Add(item); }
         public override IEnumerable<JSONNode> Children { get { return list.ToList(); } }
 
@@ -163,25 +144,12 @@ namespace SimpleJSON
             get { int i = IndexOf(key); return i >= 0 ? items[i].Value : new JSONLazyCreator(this, key); }
             set { Add(key, value); }
         }
-        public override JSONNode this[int index]
-        {
-            get { return (index < 0 || index >= items.Count) ? null : items[index].Value; }
-        }
-        public override int Count { get { return items.Count; } }
 
         public override void Add(string key, JSONNode item)
         {
             int i = IndexOf(key);
             if (i >= 0) items[i] = new KeyValuePair<string, JSONNode>(key, item);
             else items.Add(new KeyValuePair<string, JSONNode>(key, item));
-        }
-        public override JSONNode Remove(string key)
-        {
-            int i = IndexOf(key);
-            if (i < 0) return null;
-            JSONNode node = items[i].Value;
-            items.RemoveAt(i);
-            return node;
         }
         public override IEnumerable<JSONNode> Children { get { return items.Select(p => p.Value).ToList(); } }
 
@@ -209,15 +177,11 @@ namespace SimpleJSON
 
         public JSONData(string aData) { data = aData; }
         public JSONData(int aData) { AsInt = aData; }
-        public JSONData(float aData) { AsFloat = aData; }
         public JSONData(double aData) { AsDouble = aData; }
-        public JSONData(bool aData) { AsBool = aData; }
 
         public override string Value { get { return data; } set { data = value; numeric = false; } }
         public override int AsInt { get { return base.AsInt; } set { base.AsInt = value; numeric = true; } }
-        public override float AsFloat { get { return base.AsFloat; } set { base.AsFloat = value; numeric = true; } }
         public override double AsDouble { get { return base.AsDouble; } set { base.AsDouble = value; numeric = true; } }
-        public override bool AsBool { get { return base.AsBool; } set { base.AsBool = value; numeric = true; } }
 
         internal override void Write(StringBuilder sb)
         {
@@ -247,11 +211,6 @@ namespace SimpleJSON
             get { return new JSONLazyCreator(this, aKey); }
             set { JSONClass tmp = new JSONClass(); tmp.Add(aKey, value); Set(tmp); }
         }
-        public override JSONNode this[int index]
-        {
-            get { return new JSONLazyCreator(this, null); }
-            set { JSONArray tmp = new JSONArray(); tmp.Add(value); Set(tmp); }
-        }
         public override void Add(string aKey, JSONNode item)
         {
             if (aKey == null || aKey == "")
@@ -273,19 +232,9 @@ namespace SimpleJSON
             get { Set(new JSONData(0)); return 0; }
             set { Set(new JSONData(value)); }
         }
-        public override float AsFloat
-        {
-            get { Set(new JSONData(0f)); return 0f; }
-            set { Set(new JSONData(value)); }
-        }
         public override double AsDouble
         {
             get { Set(new JSONData(0d)); return 0d; }
-            set { Set(new JSONData(value)); }
-        }
-        public override bool AsBool
-        {
-            get { Set(new JSONData(false)); return false; }
             set { Set(new JSONData(value)); }
         }
         public override JSONArray AsArray { get { JSONArray tmp = new JSONArray(); Set(tmp); return tmp; } }

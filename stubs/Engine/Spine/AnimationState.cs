@@ -17,9 +17,6 @@ namespace Spine
     /// <summary>A user event keyed in an animation. The stand-in's animations have none.</summary>
     public class Event
     {
-        public Event(string name) { Name = name; }
-
-        public string Name { get; private set; }
     }
 
     public class TrackEntry
@@ -27,7 +24,6 @@ namespace Spine
         internal TrackEntry next;
         internal int completed;
 
-        public int TrackIndex { get; internal set; }
         public Animation Animation { get; internal set; }
         public bool Loop { get; set; }
         /// <summary>Seconds after the previous entry started before this one starts (queued entries).</summary>
@@ -39,14 +35,10 @@ namespace Spine
     public class AnimationState
     {
         public delegate void StartEndDelegate(AnimationState state, int trackIndex);
-        public delegate void EventDelegate(AnimationState state, int trackIndex, Event e);
         public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
 
         public event StartEndDelegate Start;
         public event StartEndDelegate End;
-#pragma warning disable 0067 // the stand-in's animations key no user events, so Event is never raised
-        public event EventDelegate Event;
-#pragma warning restore 0067
         public event CompleteDelegate Complete;
 
         readonly List<TrackEntry> tracks = new List<TrackEntry>();
@@ -59,7 +51,7 @@ namespace Spine
         /// <summary>Plays the animation now on the track, dropping what was queued there.</summary>
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            var entry = new TrackEntry { TrackIndex = trackIndex, Animation = new Animation(animationName), Loop = loop };
+            var entry = new TrackEntry { Animation = new Animation(animationName), Loop = loop };
             SetCurrent(trackIndex, entry);
             return entry;
         }
@@ -67,7 +59,7 @@ namespace Spine
         /// <summary>Queues the animation after the track's last entry; a delay of 0 or less counts from that entry's end.</summary>
         public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
         {
-            var entry = new TrackEntry { TrackIndex = trackIndex, Animation = new Animation(animationName), Loop = loop };
+            var entry = new TrackEntry { Animation = new Animation(animationName), Loop = loop };
             TrackEntry last = GetCurrent(trackIndex);
             if (last == null)
             {

@@ -11,12 +11,6 @@ namespace UnityEngine
     {
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
-        public byte[] data
-        {
-            get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)))); }
-        }
         internal IEnumerable<KeyValuePair<string, string>> Fields { get { return fields; } }
     }
 
@@ -28,24 +22,15 @@ namespace UnityEngine
         static readonly HttpClient client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
         byte[] m_Bytes = new byte[0];
-        public string url { get; private set; }
         public string error { get; private set; }
         public bool isDone { get; private set; }
-        public float progress { get { return 1f; } }
-        public float uploadProgress { get { return 1f; } }
         public int responseCode { get; private set; }
         public Dictionary<string, string> responseHeaders { get; private set; }
-        public byte[] bytes { get { return m_Bytes; } }
         public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
         public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); LoadImageIntoTexture(t); return t; } }
 
         public WWW(string url) { Send(url, HttpMethod.Get, null, null); }
         public WWW(string url, WWWForm form) { Send(url, HttpMethod.Post, new FormUrlEncodedContent(form.Fields), null); }
-        public WWW(string url, byte[] postData) { Send(url, postData == null ? HttpMethod.Get : HttpMethod.Post, postData == null ? null : new ByteArrayContent(postData), null); }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
-        {
-            Send(url, postData == null ? HttpMethod.Get : HttpMethod.Post, postData == null ? null : new ByteArrayContent(postData), headers);
-        }
 
         public static string RewriteUrl(string url)
         {
@@ -57,7 +42,6 @@ namespace UnityEngine
 
         void Send(string requestUrl, HttpMethod method, HttpContent content, Dictionary<string, string> headers)
         {
-            url = requestUrl;
             responseHeaders = new Dictionary<string, string>();
             try
             {
@@ -105,8 +89,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
         public void Dispose() { }
     }
 }
