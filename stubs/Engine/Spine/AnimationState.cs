@@ -34,11 +34,8 @@ namespace Spine
 
     public class AnimationState
     {
-        public delegate void StartEndDelegate(AnimationState state, int trackIndex);
         public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
 
-        public event StartEndDelegate Start;
-        public event StartEndDelegate End;
         public event CompleteDelegate Complete;
 
         readonly List<TrackEntry> tracks = new List<TrackEntry>();
@@ -83,7 +80,6 @@ namespace Spine
             TrackEntry current = GetCurrent(trackIndex);
             if (current == null) return;
             tracks[trackIndex] = null;
-            if (End != null) End(this, trackIndex);
         }
 
         /// <summary>Advances every track by delta seconds, raising Complete at the end of each loop and starting queued entries.</summary>
@@ -115,10 +111,7 @@ namespace Spine
         void SetCurrent(int trackIndex, TrackEntry entry)
         {
             while (tracks.Count <= trackIndex) tracks.Add(null);
-            TrackEntry old = tracks[trackIndex];
             tracks[trackIndex] = entry;
-            if (old != null && End != null) End(this, trackIndex);
-            if (Start != null) Start(this, trackIndex);
         }
     }
 }

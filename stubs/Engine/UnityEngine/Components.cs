@@ -118,7 +118,6 @@ namespace UnityEngine
                 gameObject.SendMessage(e[1], e[2]);
             }
         }
-        public void Update(float deltaTime) { }
     }
 
     public sealed class AudioClip : Object
@@ -202,7 +201,7 @@ namespace UnityEngine.Video
     {
         public delegate void EventHandler(VideoPlayer source);
         public static float playSeconds = 2f;
-        public event EventHandler loopPointReached, started;
+        public event EventHandler loopPointReached;
 
         public VideoRenderMode renderMode;
         public bool isLooping;
@@ -217,7 +216,6 @@ namespace UnityEngine.Video
             if (m_Playing) return;
             m_Elapsed = 0;
             m_Playing = true;
-            Raise(started);
         }
         public void Stop() { m_Playing = false; m_Elapsed = 0; }
 

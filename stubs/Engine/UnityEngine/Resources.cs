@@ -16,7 +16,6 @@ namespace UnityEngine
         bool m_Allow = true;
         public bool isDone { get; private set; }
         public bool allowSceneActivation { get { return m_Allow; } set { m_Allow = value; } }
-        public event Action<AsyncOperation> completed;
 
         internal AsyncOperation() { }
         internal AsyncOperation(Action action) { m_Action = action; }
@@ -24,7 +23,6 @@ namespace UnityEngine
         {
             try { if (m_Action != null) m_Action(); }
             finally { isDone = true; }
-            if (completed != null) completed(this);
         }
     }
 
