@@ -69,7 +69,7 @@ namespace Facebook.Unity
     /// </summary>
     public static class FB
     {
-        public const string TestUserName = "Test User";
+        internal const string TestUserName = "Test User";
         static long nextId = 9000000000000001;
 
         // A fresh engine (Player.Reset) is an app that has not started the SDK. The SDK keeps its sign-in on the device

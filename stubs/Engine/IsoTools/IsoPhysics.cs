@@ -42,7 +42,7 @@ namespace IsoTools.Physics
     public struct IsoRaycastHit
     {
         public IsoCollider collider;
-        public float distance;
+        internal float distance;
     }
 
     public static class IsoPhysics

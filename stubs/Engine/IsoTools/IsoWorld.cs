@@ -9,9 +9,9 @@ namespace IsoTools
     /// </summary>
     public class IsoWorld : MonoBehaviour
     {
-        public float tileSize = 16f;
-        public float tileRatio = 0.5f;
-        public float tileHeight = 16f;
+        internal float tileSize = 16f;
+        internal float tileRatio = 0.5f;
+        internal float tileHeight = 16f;
 
         static IsoWorld current;
 
@@ -32,7 +32,7 @@ namespace IsoTools
         }
 
         /// <summary>The iso point at z = 0 drawn at the screen (world) position.</summary>
-        public Vector3 ScreenToIso(Vector2 pos)
+        internal Vector3 ScreenToIso(Vector2 pos)
         {
             float xMinusY = pos.x / tileSize;
             float xPlusY = pos.y / (tileSize * tileRatio);

@@ -26,7 +26,7 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type)
+        internal ProductDefinition(string id, string storeSpecificId, ProductType type)
         {
             this.id = id;
         }
@@ -43,7 +43,7 @@ namespace UnityEngine.Purchasing
             return new ConfigurationBuilder();
         }
 
-        public IEnumerable<ProductDefinition> products { get { return definitions; } }
+        internal IEnumerable<ProductDefinition> products { get { return definitions; } }
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {

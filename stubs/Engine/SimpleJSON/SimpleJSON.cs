@@ -15,9 +15,9 @@ namespace SimpleJSON
         public virtual JSONNode this[string key] { get { return null; } set { } }
         public virtual string Value { get { return ""; } set { } }
 
-        public virtual void Add(string key, JSONNode item) { }
+        internal virtual void Add(string key, JSONNode item) { }
         public void Add(JSONNode item) { Add("", item); }
-        public virtual IEnumerable<JSONNode> Children { get { yield break; } }
+        internal virtual IEnumerable<JSONNode> Children { get { yield break; } }
         public IEnumerator GetEnumerator() { return Children.GetEnumerator(); }
 
         public virtual int AsInt
@@ -118,8 +118,8 @@ namespace SimpleJSON
     {
         readonly List<JSONNode> list = new List<JSONNode>();
 
-        public override void Add(string key, JSONNode item) { list.Add(item); }
-        public override IEnumerable<JSONNode> Children { get { return list.ToList(); } }
+        internal override void Add(string key, JSONNode item) { list.Add(item); }
+        internal override IEnumerable<JSONNode> Children { get { return list.ToList(); } }
 
         internal override void Write(StringBuilder sb)
         {
@@ -145,13 +145,13 @@ namespace SimpleJSON
             set { Add(key, value); }
         }
 
-        public override void Add(string key, JSONNode item)
+        internal override void Add(string key, JSONNode item)
         {
             int i = IndexOf(key);
             if (i >= 0) items[i] = new KeyValuePair<string, JSONNode>(key, item);
             else items.Add(new KeyValuePair<string, JSONNode>(key, item));
         }
-        public override IEnumerable<JSONNode> Children { get { return items.Select(p => p.Value).ToList(); } }
+        internal override IEnumerable<JSONNode> Children { get { return items.Select(p => p.Value).ToList(); } }
 
         public IEnumerable<string> GetKeys() { return items.Select(p => p.Key).ToList(); }
 
@@ -169,7 +169,7 @@ namespace SimpleJSON
         }
     }
 
-    public class JSONData : JSONNode
+    internal class JSONData : JSONNode
     {
         string data;
         // Numbers and literals are written without quotes.
@@ -211,7 +211,7 @@ namespace SimpleJSON
             get { return new JSONLazyCreator(this, aKey); }
             set { JSONClass tmp = new JSONClass(); tmp.Add(aKey, value); Set(tmp); }
         }
-        public override void Add(string aKey, JSONNode item)
+        internal override void Add(string aKey, JSONNode item)
         {
             if (aKey == null || aKey == "")
             {

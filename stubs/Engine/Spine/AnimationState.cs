@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Spine
 {
     /// <summary>An animation of a skeleton. Nothing is drawn, so every animation lasts the same simulated time.</summary>
-    public class Animation
+    internal class Animation
     {
         public const float DefaultDuration = 1f;
 
@@ -24,12 +24,12 @@ namespace Spine
         internal TrackEntry next;
         internal int completed;
 
-        public Animation Animation { get; internal set; }
-        public bool Loop { get; set; }
+        internal Animation Animation { get; set; }
+        internal bool Loop { get; set; }
         /// <summary>Seconds after the previous entry started before this one starts (queued entries).</summary>
-        public float Delay { get; internal set; }
+        internal float Delay { get; set; }
         /// <summary>Seconds this entry has played.</summary>
-        public float Time { get; internal set; }
+        internal float Time { get; set; }
     }
 
     public class AnimationState
@@ -40,7 +40,7 @@ namespace Spine
 
         readonly List<TrackEntry> tracks = new List<TrackEntry>();
 
-        public TrackEntry GetCurrent(int trackIndex)
+        internal TrackEntry GetCurrent(int trackIndex)
         {
             return trackIndex < tracks.Count ? tracks[trackIndex] : null;
         }
@@ -70,12 +70,12 @@ namespace Spine
             return entry;
         }
 
-        public void ClearTracks()
+        internal void ClearTracks()
         {
             for (int i = 0; i < tracks.Count; i++) ClearTrack(i);
         }
 
-        public void ClearTrack(int trackIndex)
+        internal void ClearTrack(int trackIndex)
         {
             TrackEntry current = GetCurrent(trackIndex);
             if (current == null) return;
@@ -83,7 +83,7 @@ namespace Spine
         }
 
         /// <summary>Advances every track by delta seconds, raising Complete at the end of each loop and starting queued entries.</summary>
-        public void Update(float delta)
+        internal void Update(float delta)
         {
             for (int i = 0; i < tracks.Count; i++)
             {

@@ -13,7 +13,7 @@ namespace Spine.Unity
     public class SkeletonRenderer : MonoBehaviour
     {
         public SkeletonDataAsset skeletonDataAsset;
-        public float timeScale = 1f;
+        internal float timeScale = 1f;
 
         [System.NonSerialized] AnimationState state;
         [System.NonSerialized] SkeletonRenderer stateOwner;
@@ -53,7 +53,7 @@ namespace Spine.Unity
     public class SkeletonAnimation : SkeletonRenderer
     {
         [SerializeField] string _animationName;
-        public bool loop = true;
+        internal bool loop = true;
 
         /// <summary>The animation on track 0. Setting another name plays it (looping when loop is set) on track 0.</summary>
         public string AnimationName
@@ -85,7 +85,7 @@ namespace Spine.Unity
         public string startingAnimation;
         public bool startingLoop;
         public bool freeze;
-        public float timeScale = 1f;
+        internal float timeScale = 1f;
 
         [System.NonSerialized] AnimationState state;
         [System.NonSerialized] SkeletonGraphic stateOwner;

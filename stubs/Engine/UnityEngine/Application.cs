@@ -11,8 +11,8 @@ namespace UnityEngine
     public static class Debug
     {
         // Log/LogWarning/LogError print to stderr only when verbose (env ENGINE_LOG=1 sets it); exceptions from game callbacks print unless logExceptions is false.
-        public static bool verbose = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ENGINE_LOG")) && Environment.GetEnvironmentVariable("ENGINE_LOG") != "0";
-        public static bool logExceptions = true;
+        internal static bool verbose = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ENGINE_LOG")) && Environment.GetEnvironmentVariable("ENGINE_LOG") != "0";
+        internal static bool logExceptions = true;
         public static event Action<LogType, string> onLog;
         public static bool isDebugBuild { get { return false; } }
 
@@ -38,7 +38,7 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static string identifier { get { return "com.example.restaurant"; } }
-        public static string version { get { return "1.0.0"; } }
+        internal static string version { get { return "1.0.0"; } }
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; }
         // URLs the game asked to open (nothing is opened).
@@ -100,7 +100,7 @@ namespace UnityEngine
         // A key holds one type at a time, as in Unity.
         public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; Save(); }
         public static void SetString(string key, string value) { Remove(key); S.strings[key] = value ?? ""; Save(); }
-        public static void DeleteKey(string key) { Remove(key); Save(); }
+        internal static void DeleteKey(string key) { Remove(key); Save(); }
         public static void DeleteAll() { store = new Store(); Save(); }
         static void Remove(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
 
@@ -123,7 +123,7 @@ namespace UnityEngine
     // Application.version / identifier / versionCode 1; anything else gives a blank object, "", 0 or default.
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
+        internal AndroidJavaObject(string className, params object[] args) { }
         static T Answer<T>(string member)
         {
             object v = null;

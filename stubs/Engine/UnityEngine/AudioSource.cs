@@ -11,7 +11,7 @@ namespace UnityEngine
         bool playing;
 
         /// <summary>Playback position in seconds.</summary>
-        public float time { get; set; }
+        internal float time { get; set; }
 
         public bool isPlaying { get { return playing; } }
 

@@ -13,9 +13,9 @@ namespace UnityEngine
 
         // The first live, enabled camera.
         public static Camera main { get { return (Camera)Lifetime.FindAll(typeof(Camera)).FirstOrDefault(c => ((Camera)c).enabled); } }
-        public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
+        internal int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
-        public float aspect { get { return (float)pixelWidth / pixelHeight; } }
+        internal float aspect { get { return (float)pixelWidth / pixelHeight; } }
 
         // Orthographic view math, the camera looking down +z with no rotation.
         public Vector3 WorldToViewportPoint(Vector3 p)
@@ -24,14 +24,14 @@ namespace UnityEngine
             float h = orthographicSize * 2f, w = h * aspect;
             return new Vector3((p.x - c.x) / w + 0.5f, (p.y - c.y) / h + 0.5f, p.z - c.z);
         }
-        public Vector3 ViewportToWorldPoint(Vector3 v)
+        internal Vector3 ViewportToWorldPoint(Vector3 v)
         {
             Vector3 c = transform.position;
             float h = orthographicSize * 2f, w = h * aspect;
             return new Vector3(c.x + (v.x - 0.5f) * w, c.y + (v.y - 0.5f) * h, c.z + v.z);
         }
         public Vector3 WorldToScreenPoint(Vector3 p) { Vector3 v = WorldToViewportPoint(p); return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
-        public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z)); }
+        internal Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z)); }
     }
 
     public sealed class Canvas : Behaviour
@@ -83,22 +83,22 @@ namespace UnityEngine
     // A ParticleSystem is alive for `duration` seconds (scaled) after it starts.
     public sealed class ParticleSystem : Component
     {
-        public float duration = 1f;
-        public bool loop;
+        internal float duration = 1f;
+        internal bool loop;
         [NonSerialized] double m_Start = Time.timeD;
-        public bool isPlaying { get { return loop || Time.timeD - m_Start < duration; } }
+        internal bool isPlaying { get { return loop || Time.timeD - m_Start < duration; } }
         public bool IsAlive() { return isPlaying; }
     }
 
     // Keeps the state name Play was given and the parameters; nothing is animated.
     public sealed class Animator : Behaviour
     {
-        public string currentStateName { get; private set; }
-        public float speed = 1f;
+        internal string currentStateName { get; private set; }
+        internal float speed = 1f;
         [NonSerialized] float m_StateTime;
         [NonSerialized] int m_EventsSent;
         public void Play(string stateName) { Play(stateName, 0, stateName == currentStateName ? float.NegativeInfinity : 0f); }
-        public void Play(string stateName, int layer, float normalizedTime)
+        internal void Play(string stateName, int layer, float normalizedTime)
         {
             currentStateName = stateName;
             if (normalizedTime != float.NegativeInfinity) { m_StateTime = 0f; m_EventsSent = 0; }
@@ -122,20 +122,20 @@ namespace UnityEngine
 
     public sealed class AudioClip : Object
     {
-        public float length { get { return 1f; } }
+        internal float length { get { return 1f; } }
     }
 
     public class TextAsset : Object
     {
         readonly string m_Text;
-        public TextAsset(string text) { m_Text = text ?? ""; }
+        internal TextAsset(string text) { m_Text = text ?? ""; }
         public string text { get { return m_Text; } }
         public override string ToString() { return m_Text; }
     }
 
     public class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Placeholders.NewInstance(type); }
+        internal static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Placeholders.NewInstance(type); }
     }
 
     public enum TextureFormat { RGBA32 = 4, DXT1 = 10 }
@@ -149,24 +149,24 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+        internal Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { m_Width = width; m_Height = height; }
     }
 
     public sealed class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
+        internal RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
     }
 
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public float pixelsPerUnit { get; private set; }
+        internal Rect rect { get; private set; }
+        internal float pixelsPerUnit { get; private set; }
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0.2f)); } }
         Sprite() { }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        internal static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
         }
@@ -200,12 +200,12 @@ namespace UnityEngine.Video
     public sealed class VideoPlayer : Behaviour
     {
         public delegate void EventHandler(VideoPlayer source);
-        public static float playSeconds = 2f;
+        internal static float playSeconds = 2f;
         public event EventHandler loopPointReached;
 
         public VideoRenderMode renderMode;
-        public bool isLooping;
-        public float playbackSpeed = 1f;
+        internal bool isLooping;
+        internal float playbackSpeed = 1f;
         [NonSerialized] bool m_Playing;
         [NonSerialized] double m_Elapsed;
 

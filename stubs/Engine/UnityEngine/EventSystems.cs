@@ -13,8 +13,8 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : UIBehaviour
     {
-        // What IsPointerOverGameObject answers (the host or a test may set it: "the tap is on the UI").
-        public static bool pointerOverGameObject;
+        // What IsPointerOverGameObject answers ("the tap is on the UI").
+        internal static bool pointerOverGameObject;
         static EventSystem m_Current;
 
         // The scene's EventSystem; a scene always has one, so one is made when none is there.
@@ -34,7 +34,7 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
+        internal BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
@@ -71,7 +71,7 @@ namespace UnityEngine.EventSystems
         public List<Entry> triggers { get { return m_Delegates; } set { m_Delegates = value; } }
 
         // Runs the callbacks registered for that event type (what the event system would do).
-        public void Execute(EventTriggerType id, BaseEventData eventData)
+        internal void Execute(EventTriggerType id, BaseEventData eventData)
         {
             foreach (Entry e in m_Delegates.ToArray()) if (e.eventID == id && e.callback != null) e.callback.Invoke(eventData);
         }
@@ -86,7 +86,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
+    internal delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
@@ -94,10 +94,10 @@ namespace UnityEngine.Events
 
     // Runtime listeners only; Invoke calls them in the order they were added.
     [Serializable]
-    public class UnityEvent : UnityEventBase
+    internal class UnityEvent : UnityEventBase
     {
         [NonSerialized] readonly List<UnityAction> calls = new List<UnityAction>();
-        public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
+        internal void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
     }
 
     [Serializable]

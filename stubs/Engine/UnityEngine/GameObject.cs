@@ -42,25 +42,25 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(Type type) { return Lifetime.AddComponent(this, type, true); }
+        internal Component AddComponent(Type type) { return Lifetime.AddComponent(this, type, true); }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return autoFill && !destroyed ? Placeholders.AutoAdd(this, type) : null;
         }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
-        public Component[] GetComponents(Type type) { return (Component[])Lifetime.TypedArray(components.Where(c => !c.destroyed && type.IsInstanceOfType(c)), type, typeof(Component)); }
+        internal Component[] GetComponents(Type type) { return (Component[])Lifetime.TypedArray(components.Where(c => !c.destroyed && type.IsInstanceOfType(c)), type, typeof(Component)); }
 
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive)
+        internal T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+        internal T GetComponentInChildren<T>(bool includeInactive)
         {
             foreach (T c in Walk<T>(includeInactive)) return c;
             return default(T);
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return Walk<T>(includeInactive).ToArray(); }
+        internal T[] GetComponentsInChildren<T>(bool includeInactive) { return Walk<T>(includeInactive).ToArray(); }
 
         IEnumerable<T> Walk<T>(bool includeInactive)
         {
@@ -94,7 +94,7 @@ namespace UnityEngine
             foreach (GameObject g in Lifetime.objects) if (!g.destroyed && g.name == name && g.activeInHierarchy) return g;
             return null;
         }
-        public void SendMessage(string methodName, object value)
+        internal void SendMessage(string methodName, object value)
         {
             foreach (Component c in components.ToArray()) if (c is MonoBehaviour) Magic.CallIfExists(c, methodName, value);
         }

@@ -16,7 +16,7 @@ namespace UnityEngine
         public static Vector2 zero { get { return new Vector2(0, 0); } }
         public static Vector2 one { get { return new Vector2(1, 1); } }
         public static Vector2 up { get { return new Vector2(0, 1); } }
-        public float sqrMagnitude { get { return x * x + y * y; } }
+        internal float sqrMagnitude { get { return x * x + y * y; } }
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
@@ -74,7 +74,7 @@ namespace UnityEngine
         public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
 
         // Unity's order: rotate about z, then x, then y (degrees).
-        public static Quaternion Euler(float ex, float ey, float ez)
+        internal static Quaternion Euler(float ex, float ey, float ez)
         {
             double d = Math.PI / 360.0;
             double cx = Math.Cos(ex * d), sx = Math.Sin(ex * d), cy = Math.Cos(ey * d), sy = Math.Sin(ey * d), cz = Math.Cos(ez * d), sz = Math.Sin(ez * d);
@@ -84,8 +84,8 @@ namespace UnityEngine
                 (float)(cy * cx * sz - sy * sx * cz),
                 (float)(cy * cx * cz + sy * sx * sz));
         }
-        public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
-        public Vector3 eulerAngles
+        internal static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
+        internal Vector3 eulerAngles
         {
             get
             {
@@ -98,7 +98,7 @@ namespace UnityEngine
             }
             set { this = Euler(value); }
         }
-        public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+        internal static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(
@@ -142,7 +142,7 @@ namespace UnityEngine
         public float width { get { return m_Width; } set { m_Width = value; } }
         public float height { get { return m_Height; } set { m_Height = value; } }
         public Vector2 position { get { return new Vector2(m_X, m_Y); } set { m_X = value.x; m_Y = value.y; } }
-        public Vector2 size { get { return new Vector2(m_Width, m_Height); } set { m_Width = value.x; m_Height = value.y; } }
+        internal Vector2 size { get { return new Vector2(m_Width, m_Height); } set { m_Width = value.x; m_Height = value.y; } }
         public float xMin { get { return Math.Min(m_X, m_X + m_Width); } set { float xm = xMax; m_X = value; m_Width = xm - m_X; } }
         public float yMin { get { return Math.Min(m_Y, m_Y + m_Height); } set { float ym = yMax; m_Y = value; m_Height = ym - m_Y; } }
         public float xMax { get { return Math.Max(m_X, m_X + m_Width); } set { m_Width = value - m_X; } }
@@ -153,24 +153,24 @@ namespace UnityEngine
     [Serializable]
     public struct Bounds
     {
-        public Vector3 extents;
-        public Bounds(Vector3 center, Vector3 size) { extents = size * 0.5f; }
+        internal Vector3 extents;
+        internal Bounds(Vector3 center, Vector3 size) { extents = size * 0.5f; }
         public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
     }
 
     public struct Ray
     {
         Vector3 m_Origin, m_Direction;
-        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+        internal Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+        internal Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+        internal Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
     }
 
     [Serializable]
     public class RectOffset
     {
-        public int left, right, top, bottom;
-        public RectOffset() { }
+        internal int left, right, top, bottom;
+        internal RectOffset() { }
         public int horizontal { get { return left + right; } }
         public int vertical { get { return top + bottom; } }
     }
@@ -214,8 +214,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        // Seedable: Random.InitState(seed) or Random.rng = new System.Random(seed).
-        public static System.Random rng = new System.Random();
+        internal static System.Random rng = new System.Random();
         // The int form excludes max; the float form includes both ends.
         public static int Range(int min, int max) { return min >= max ? min : rng.Next(min, max); }
         public static float Range(float min, float max) { return min + (max - min) * (float)(rng.Next(0, 16777217) / 16777216.0); }

@@ -41,7 +41,7 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target) { SceneManagement.SceneManager.DontDestroy(target); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static Object FindObjectOfType(Type type)
+        internal static Object FindObjectOfType(Type type)
         {
             foreach (Object o in Lifetime.FindAll(type)) return o;
             return null;
@@ -67,7 +67,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
+        internal T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 
@@ -86,14 +86,14 @@ namespace UnityEngine
             get { return m_Enabled; }
             set { if (m_Enabled == value) return; m_Enabled = value; if (go != null) Lifetime.Refresh(this); }
         }
-        public bool isActiveAndEnabled { get { return !destroyed && go != null && go.activeInHierarchy && m_Enabled; } }
+        internal bool isActiveAndEnabled { get { return !destroyed && go != null && go.activeInHierarchy && m_Enabled; } }
     }
 
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
+        internal Coroutine StartCoroutine(string methodName, object value)
         {
             object r = Magic.CallByName(this, methodName, value == null ? null : new object[] { value });
             IEnumerator e = r as IEnumerator;
@@ -123,8 +123,8 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception inner) : base(message, inner) { }
+        internal UnityException(string message) : base(message) { }
+        internal UnityException(string message, Exception inner) : base(message, inner) { }
     }
 }
 
@@ -134,7 +134,7 @@ namespace UnityEngine.Serialization
     public sealed class FormerlySerializedAs : Attribute
     {
         public FormerlySerializedAs(string oldName) { this.oldName = oldName; }
-        public string oldName { get; private set; }
+        internal string oldName { get; private set; }
     }
 }
 

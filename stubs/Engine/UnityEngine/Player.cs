@@ -9,14 +9,14 @@ namespace UnityEngine
     public static class Player
     {
         // Simulated seconds per frame (Time.deltaTime = frameTime * Time.timeScale).
-        public static float frameTime = 1f / 30f;
+        internal static float frameTime = 1f / 30f;
         // Scene table the host fills: scene name -> builds that scene's root objects.
         public static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         // DOTween (same assembly) ticks here with (deltaTime, unscaledDeltaTime).
         internal static event Action<float, float> tweenUpdate;
         // Exceptions thrown by game callbacks (logged to stderr, the frame goes on, as in Unity).
         public static readonly List<Exception> exceptions = new List<Exception>();
-        public static bool inFrame { get; private set; }
+        internal static bool inFrame { get; private set; }
         // Raised by Reset, for the plug-ins' own state (DOTween's tweens, ...).
         internal static event Action onReset;
 
@@ -154,7 +154,7 @@ namespace UnityEngine
         public static float timeScale { get { return m_TimeScale; } set { m_TimeScale = Math.Max(0f, value); } }
         public static float deltaTime { get { return Player.frameTime * m_TimeScale; } }
         public static float unscaledDeltaTime { get { return Player.frameTime; } }
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
         internal static void BeginFrame() { }
         // The time waits count from: the current frame's, or between frames the last frame's (so a wait of n frames' time takes n frames).
         internal static double waitStart { get { return Player.inFrame ? timeD : timeD - deltaTime; } }

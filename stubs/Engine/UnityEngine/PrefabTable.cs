@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public static class PrefabTable
+    internal static class PrefabTable
     {
         // An entry lists what the placeholder carries, parts separated by ';': "Comp1,Comp2" on the root, "path:Comp,..."
         // on a child (slash paths, made as blank children; "path:" alone makes the child), "Comp{prop=v}" sets a property (vectors as "x y z").

@@ -41,12 +41,12 @@ namespace UnityEngine
     public static class Resources
     {
         // Where the data files are (src/Resources is copied beside the game's assembly).
-        public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+        internal static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object Load(string path, Type systemTypeInstance)
+        internal static Object Load(string path, Type systemTypeInstance)
         {
             Type type = systemTypeInstance ?? typeof(Object);
             string key = path + "|" + (IsPrefabKind(type) ? "prefab" : type.FullName);
@@ -76,7 +76,7 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] LoadAll(string path, Type type)
+        internal static Object[] LoadAll(string path, Type type)
         {
             List<Object> list = new List<Object>();
             string dir = Path.Combine(root, path ?? "");

@@ -58,7 +58,7 @@ namespace UnityEngine.SceneManagement
 
         // Outside a frame the load happens at once; inside a frame, at its end (Unity: "the scene loads in the next frame").
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        internal static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             if (Player.inFrame) pendingLoads.Add(() => Load(sceneName, mode));
             else Load(sceneName, mode);

@@ -24,7 +24,7 @@ namespace UnityEngine
             get { return parentT == null ? m_LocalPosition : parentT.position + m_LocalPosition; }
             set { m_LocalPosition = parentT == null ? value : value - parentT.position; }
         }
-        public Quaternion rotation
+        internal Quaternion rotation
         {
             get { return parentT == null ? m_LocalRotation : parentT.rotation * m_LocalRotation; }
             set { m_LocalRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
@@ -33,7 +33,7 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-        public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
+        internal Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index)
         {
@@ -57,7 +57,7 @@ namespace UnityEngine
             Lifetime.RefreshTree(go);
         }
 
-        public void SetSiblingIndex(int index)
+        internal void SetSiblingIndex(int index)
         {
             if (parentT == null) return;
             List<Transform> l = parentT.children;

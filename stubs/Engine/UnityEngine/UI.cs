@@ -9,7 +9,7 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        [SerializeField] protected Color m_Color = Color.white;
+        [SerializeField] internal Color m_Color = Color.white;
         [SerializeField] bool m_RaycastTarget = true;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
@@ -30,7 +30,7 @@ namespace UnityEngine.UI
 
     public class Text : MaskableGraphic
     {
-        [SerializeField] protected string m_Text = "";
+        [SerializeField] internal string m_Text = "";
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public TextAnchor alignment;
         public Text() { m_Color = new Color(0.196f, 0.196f, 0.196f, 1f); }
@@ -48,7 +48,7 @@ namespace UnityEngine.UI
         [SerializeField] Graphic m_TargetGraphic;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         // Unset, the Image on the same object (as the editor would have assigned).
-        public Graphic targetGraphic { get { return m_TargetGraphic != null ? m_TargetGraphic : (m_TargetGraphic = GetComponent<Image>()); } set { m_TargetGraphic = value; } }
+        internal Graphic targetGraphic { get { return m_TargetGraphic != null ? m_TargetGraphic : (m_TargetGraphic = GetComponent<Image>()); } set { m_TargetGraphic = value; } }
         public Image image { get { return targetGraphic as Image; } set { m_TargetGraphic = value; } }
         public virtual bool IsInteractable() { return m_Interactable && isActiveAndEnabled; }
         public virtual void OnPointerEnter(PointerEventData eventData) { }
@@ -57,7 +57,7 @@ namespace UnityEngine.UI
 
     public class Button : Selectable, IPointerClickHandler
     {
-        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        [Serializable] internal class ButtonClickedEvent : UnityEvent { }
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
         // A click on an active, interactable button invokes its click event.
         public virtual void OnPointerClick(PointerEventData eventData) { Press(); }
@@ -66,9 +66,9 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        [Serializable] internal class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn = true;
-        public ToggleEvent onValueChanged = new ToggleEvent();
+        internal ToggleEvent onValueChanged = new ToggleEvent();
         public bool isOn
         {
             get { return m_IsOn; }
@@ -84,11 +84,11 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        [Serializable] public class SliderEvent : UnityEvent<float> { }
+        [Serializable] internal class SliderEvent : UnityEvent<float> { }
         [SerializeField] float m_Value;
-        public float minValue = 0f, maxValue = 1f;
-        public bool wholeNumbers;
-        public SliderEvent onValueChanged = new SliderEvent();
+        internal float minValue = 0f, maxValue = 1f;
+        internal bool wholeNumbers;
+        internal SliderEvent onValueChanged = new SliderEvent();
         public float value
         {
             get { return m_Value; }
@@ -119,21 +119,21 @@ namespace UnityEngine.UI
         }
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
-        public Text captionText;
+        internal Text captionText;
         public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
-        public void RefreshShownValue() { if (captionText != null && m_Value < m_Options.Count) captionText.text = m_Options[m_Value].text; }
+        internal void RefreshShownValue() { if (captionText != null && m_Value < m_Options.Count) captionText.text = m_Options[m_Value].text; }
         public virtual void OnPointerClick(PointerEventData eventData) { }
     }
 
     public class InputField : Selectable
     {
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] internal class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = "";
         [SerializeField] Text m_TextComponent;
-        public int characterLimit;
+        internal int characterLimit;
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        internal OnChangeEvent onValueChanged = new OnChangeEvent();
         public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
         public string text
         {
@@ -151,7 +151,7 @@ namespace UnityEngine.UI
     }
 
     // --- Layout ---
-    public interface ILayoutElement
+    internal interface ILayoutElement
     {
         float minWidth { get; }
         float preferredWidth { get; }
@@ -160,19 +160,19 @@ namespace UnityEngine.UI
     }
     public interface ILayoutController { void SetLayoutHorizontal(); void SetLayoutVertical(); }
     public interface ILayoutSelfController : ILayoutController { }
-    public interface ILayoutIgnorer { bool ignoreLayout { get; } }
+    internal interface ILayoutIgnorer { bool ignoreLayout { get; } }
 
     // No layout pass runs in this stand-in; SetDirty does nothing.
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement
     {
-        [SerializeField] protected RectOffset m_Padding = new RectOffset();
-        [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
+        [SerializeField] internal RectOffset m_Padding = new RectOffset();
+        [SerializeField] internal TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
         [NonSerialized] protected DrivenRectTransformTracker m_Tracker;
         [NonSerialized] Vector2 m_TotalMinSize, m_TotalPreferredSize;
         [NonSerialized] List<RectTransform> m_RectChildren = new List<RectTransform>();
 
         public RectOffset padding { get { return m_Padding; } set { SetProperty(ref m_Padding, value); } }
-        public TextAnchor childAlignment { get { return m_ChildAlignment; } set { SetProperty(ref m_ChildAlignment, value); } }
+        internal TextAnchor childAlignment { get { return m_ChildAlignment; } set { SetProperty(ref m_ChildAlignment, value); } }
         protected RectTransform rectTransform { get { return Transform.MakeRect(gameObject); } }
         protected List<RectTransform> rectChildren { get { return m_RectChildren; } }
 

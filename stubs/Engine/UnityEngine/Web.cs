@@ -18,21 +18,21 @@ namespace UnityEngine
     {
         // When set (or env GAME_SERVER_URL), replaces the scheme, host and port of every request; path and query stay.
         public static string serverUrl;
-        public static TimeSpan timeout = TimeSpan.FromSeconds(30);
+        internal static TimeSpan timeout = TimeSpan.FromSeconds(30);
         static readonly HttpClient client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
         byte[] m_Bytes = new byte[0];
         public string error { get; private set; }
         public bool isDone { get; private set; }
-        public int responseCode { get; private set; }
-        public Dictionary<string, string> responseHeaders { get; private set; }
+        internal int responseCode { get; private set; }
+        internal Dictionary<string, string> responseHeaders { get; private set; }
         public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
         public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); LoadImageIntoTexture(t); return t; } }
 
         public WWW(string url) { Send(url, HttpMethod.Get, null, null); }
         public WWW(string url, WWWForm form) { Send(url, HttpMethod.Post, new FormUrlEncodedContent(form.Fields), null); }
 
-        public static string RewriteUrl(string url)
+        internal static string RewriteUrl(string url)
         {
             string server = serverUrl ?? Environment.GetEnvironmentVariable("GAME_SERVER_URL");
             Uri u;
