@@ -13,13 +13,9 @@ namespace UnityEngine
     {
         readonly Action m_Action;
         internal int startFrame;
-        internal float m_Progress;
         bool m_Allow = true;
         public bool isDone { get; private set; }
-        public float progress { get { return isDone ? 1f : m_Progress; } }
         public bool allowSceneActivation { get { return m_Allow; } set { m_Allow = value; } }
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
 
         internal AsyncOperation() { }
         internal AsyncOperation(Action action) { m_Action = action; }
@@ -27,7 +23,6 @@ namespace UnityEngine
         {
             try { if (m_Action != null) m_Action(); }
             finally { isDone = true; }
-            if (completed != null) completed(this);
         }
     }
 
@@ -41,24 +36,17 @@ namespace UnityEngine
     {
         internal Object m_Asset;
         public Object asset { get { return m_Asset; } }
-        public Object[] allAssets { get { return m_Asset == null ? new Object[0] : new[] { m_Asset }; } }
-    }
-
-    public class AssetBundleCreateRequest : AsyncOperation
-    {
-        internal AssetBundle m_Bundle;
-        public AssetBundle assetBundle { get { return m_Bundle; } }
     }
 
     public static class Resources
     {
         // Where the data files are (src/Resources is copied beside the game's assembly).
-        public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+        internal static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object Load(string path, Type systemTypeInstance)
+        internal static Object Load(string path, Type systemTypeInstance)
         {
             Type type = systemTypeInstance ?? typeof(Object);
             string key = path + "|" + (IsPrefabKind(type) ? "prefab" : type.FullName);
@@ -79,8 +67,6 @@ namespace UnityEngine
             return o != null && type.IsInstanceOfType(o) ? o : null;
         }
 
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             ResourceRequest r = new ResourceRequest();
@@ -89,9 +75,8 @@ namespace UnityEngine
             return r;
         }
 
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] LoadAll(string path, Type type)
+        internal static Object[] LoadAll(string path, Type type)
         {
             List<Object> list = new List<Object>();
             string dir = Path.Combine(root, path ?? "");
@@ -107,7 +92,6 @@ namespace UnityEngine
         }
 
         public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); Player.AddOperation(op); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
 
         internal static void Reset() { cache.Clear(); }
 
@@ -152,7 +136,6 @@ namespace UnityEngine
             if (type == typeof(Object) || type == typeof(TextAsset))
             {
                 TextAsset ta = new TextAsset(File.ReadAllText(file));
-                ta.m_Bytes = File.ReadAllBytes(file);
                 ta.name = name;
                 return ta;
             }
@@ -165,29 +148,16 @@ namespace UnityEngine
     {
         readonly Func<string, bool> m_Contains;
         readonly Dictionary<string, Object> m_Loaded = new Dictionary<string, Object>();
-        static readonly List<AssetBundle> all = new List<AssetBundle>();
 
         AssetBundle(string bundleName, Func<string, bool> contains) { name = bundleName; m_Contains = contains; }
 
-        public static AssetBundle Create(string name) { return Create(name, null); }
         public static AssetBundle Create(string name, Func<string, bool> contains)
         {
-            AssetBundle b = new AssetBundle(name, contains);
-            all.Add(b);
-            return b;
+            return new AssetBundle(name, contains);
         }
-        public static AssetBundleCreateRequest CreateAsync(string name, Func<string, bool> contains = null)
-        {
-            AssetBundleCreateRequest r = new AssetBundleCreateRequest();
-            r.m_Bundle = Create(name, contains);
-            Player.AddOperation(r);
-            return r;
-        }
-        public static AssetBundle[] GetAllLoadedAssetBundles() { return all.Where(b => !b.destroyed).ToArray(); }
 
         public bool Contains(string assetName) { return !destroyed && assetName != null && (m_Contains == null || m_Contains(assetName)); }
 
-        public Object LoadAsset(string assetName) { return LoadAsset(assetName, typeof(Object)); }
         public T LoadAsset<T>(string assetName) where T : Object { return LoadAsset(assetName, typeof(T)) as T; }
         public Object LoadAsset(string assetName, Type type)
         {
@@ -207,8 +177,6 @@ namespace UnityEngine
             return type.IsInstanceOfType(o) ? o : null;
         }
 
-        public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
-        public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
             AssetBundleRequest r = new AssetBundleRequest();
@@ -217,14 +185,11 @@ namespace UnityEngine
             return r;
         }
 
-        public string[] GetAllAssetNames() { return m_Loaded.Keys.Select(k => k.Substring(0, k.IndexOf('|'))).Distinct().ToArray(); }
-
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects) foreach (Object o in m_Loaded.Values) if (!Object.IsNull(o)) Lifetime.DestroyNow(o);
             m_Loaded.Clear();
             destroyed = true;
-            Lifetime.RemoveRef(all, this);
         }
     }
 
