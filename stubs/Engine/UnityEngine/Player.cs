@@ -90,6 +90,7 @@ namespace UnityEngine
             exceptions.Clear();
             SceneManagement.SceneManager.Clear();
             Time.Reset();
+            Random.rng = new System.Random(1); // the same draws on every run, so runs repeat
             Input.Reset();
             PlayerPrefs.Reset();
             Resources.Reset();
