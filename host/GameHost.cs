@@ -107,8 +107,10 @@ namespace Host
             if (handler == null) return "no handler for " + name;
             if (!button.IsInteractable()) return name + " is not interactable";
             handler.Invoke(handlerOwner, handler.GetParameters().Length == 0 ? null : new object[] { button });
-            // The press was a touch, now ended: InputController keeps "a button was pressed during this touch" until then.
+            // The press was a touch, now ended: InputController keeps "a button was pressed during this touch" until then, and
+            // sees the finger lift on the next frame (ending a drag the press began, as the tutorial's held furniture).
             foreach (InputController input in Live<InputController>()) input.isClickingButton = false;
+            Input.SimulateTouch(0, TouchPhase.Ended, Vector2.zero, Vector2.zero);
             return handlerOwner.GetType().Name + "." + handler.Name + "(" + buttonName + ")";
         }
 
