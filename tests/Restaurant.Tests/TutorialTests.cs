@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace Restaurant.Tests
@@ -15,33 +16,82 @@ namespace Restaurant.Tests
             }
         }
 
-        // J46: a new user starts in the tutorial. Its first step (the restaurant's name) goes from the overlay to the
-        // banner, the name page and its confirm; the second (the shop) places a facility and a table and leaves edit mode.
-        // The server records each (tutorial/complete) before the next step shows.
+        // The overlay tapped until it closes, or until it waits for the player's move instead of a tap.
+        static void TapThrough(Game game)
+        {
+            while (game.host.Click("Tutorial").EndsWith("TutorialNext()")) game.Frames(60);
+        }
+
+        // A player's tap on a map object, then the bubble's text read out.
+        static void Tap(Game game, string name, int index = 0)
+        {
+            game.Tap(name, index);
+            game.Frames(60);
+        }
+
+        // The tap on this one of the objects that share its name (the tutorial's courier, its dish over the salad bar).
+        static void Tap(Game game, Component c)
+        {
+            Tap(game, c.name, Object.FindObjectsOfType<Transform>().Where(t => t.name == c.name && t.gameObject.activeInHierarchy).ToList().IndexOf(c.transform));
+        }
+
+        // J46: a new user goes through the whole tutorial, each step recorded by the server (tutorial/complete) before the
+        // next shows: the restaurant's name; the shop (a facility and a table placed); the supplier (an order sped up, its
+        // courier tapped); the salad bar (a dish sped up and collected); the orders (the tutorial's order served; exp from
+        // tips earned meanwhile takes the player to level 2, and closing that popup resumes the tutorial); the lucky draw
+        // (a staff member drawn for 50 gems); the staff (the new one put on duty). The news follow.
         [Fact]
-        public void ANewUserGoesThroughTheNameAndShopTutorialSteps()
+        public void ANewUserGoesThroughTheWholeTutorial()
         {
             using (Game game = new Game(pastTutorial: false))
             {
                 game.ToMain();
                 Assert.Equal(0, game.user.tutorialStep);
-                Assert.NotNull(game.Top<TutorialName>());
                 game.Click("Tutorial");
                 game.Tap("Banner_70001(Clone)");
-                Assert.NotNull(game.Top<NamePage>());
-                Assert.Equal("no tutorial panel takes taps", game.host.Click("Tutorial"));
                 Assert.Equal("typed into InputField", game.host.Type("InputField", "Bistro"));
                 Press(game, "ButtonComfirm");
                 Assert.Equal("Bistro", game.user.name);
-                Assert.Equal(1, game.user.tutorialStep);
-                Assert.Null(game.Top<TutorialName>());
                 Assert.NotNull(game.Top<TutorialShop>());
 
                 Press(game, "ButtonFurniture", "FurnitureItem(Clone)", "Drop", "Tutorial", "ButtonFurniture", "ButtonFurniture", "FurnitureItem(Clone)", "Drop", "ButtonEndEditMode");
-                Assert.Equal(2, game.user.tutorialStep);
-                Assert.Null(game.Top<TutorialShop>());
-                Assert.NotNull(game.Top<TutorialSupplier>());
                 Assert.NotEmpty(game.user.listFacilityInstance);
+                TapThrough(game);
+                Tap(game, "Supplier(Clone)");
+                Press(game, "ButtonNonMeat", "SupplierItem(Clone)", "ProductionContent", "ButtonConfirm", "Tutorial");
+                Tap(game, Singleton<TutorialManager>.Instance.GetTutorialSupplierUnit());
+                Assert.Equal(3, game.user.tutorialStep);
+
+                Tap(game, "Facility_2(Clone)");
+                Press(game, "FacilityItem(Clone)", "ProductionContent", "ButtonConfirm");
+                Tap(game, Object.FindObjectsOfType<CollectItem>().Single(c => c.parentTransform.GetComponentInParent<FacilityDecoration>() != null));
+                Assert.Equal(4, game.user.tutorialStep);
+
+                Press(game, "ButtonMission");
+                TapThrough(game);
+                game.server.ChangeUser(game.user.id, u => u["e"] = 51);
+                Press(game, "ButtonServe", "Tutorial", "ButtonClose");
+                Assert.Equal(5, game.user.tutorialStep);
+                Assert.Equal(2, game.user.level);
+                Assert.NotNull(game.Top<TutorialLuckyDraw>());
+
+                int gems = game.user.realCoin;
+                TapThrough(game);
+                Press(game, "ButtonLuckyDraw", "ButtonDraw", "ButtonConfirm", "LuckyDrawItem(Clone)/ButtonConfirm");
+                Assert.Equal(6, game.user.tutorialStep);
+                Assert.Equal(gems - 50, game.user.realCoin);
+                StaffInstanceData drawn = game.user.listStaffInstance.Last();
+
+                Press(game, "ButtonStaff");
+                TapThrough(game);
+                game.Click("StaffItem(Clone)", 1);
+                game.Frames(60);
+                Press(game, "ButtonOnDuty");
+                TapThrough(game);
+                Assert.NotEqual(-1, game.user.GetStaffSlotId(drawn));
+                Assert.Equal(7, game.user.tutorialStep);
+                Assert.Null(game.Top<TutorialPanel>());
+                Assert.NotNull(game.Top<NewsPage>());
                 game.NoExceptions();
             }
         }
@@ -68,6 +118,53 @@ namespace Restaurant.Tests
                 Assert.Equal(3, game.user.level);
                 Assert.NotNull(game.Top<PopupLevelUp>());
                 Assert.Null(game.Top<TutorialLevelUp>());
+                game.NoExceptions();
+            }
+        }
+
+        static int Seen(TutorialManager.TutorialFeature feature) { return Singleton<TutorialManager>.Instance.GetTutorialFeatureStatus(feature); }
+
+        // J46: each feature tutorial shows the first time its feature opens and not again (kept in PlayerPrefs): the
+        // market, the car, the ranking; the friends' page, and its second part on the first visit to a friend's restaurant
+        // (the Book there moves it on).
+        [Fact]
+        public void EachFeatureTutorialShowsOnce()
+        {
+            using (Game game = RewardsTests.Enter(new Game()))
+            {
+                game.server.ChangeUser(game.user.id, u => { u["l"] = 8; u["etnl"] = 1200; });
+                game.Restart();
+                RewardsTests.Enter(game);
+                for (int round = 0; round < 2; round++)
+                    foreach (string open in new[] { "ButtonTransaction", "CarMission(Clone)", "ButtonRanking" })
+                    {
+                        if (open.EndsWith("(Clone)")) game.Tap(open); else game.Click(open);
+                        Assert.Equal(round == 0, game.Top<TutorialPanel>() != null);
+                        TapThrough(game);
+                        Assert.Null(game.Top<TutorialPanel>());
+                        game.Click("ButtonBack");
+                    }
+                Assert.Equal(1, Seen(TutorialManager.TutorialFeature.Transaction));
+                Assert.Equal(1, Seen(TutorialManager.TutorialFeature.CarMission));
+                Assert.Equal(1, Seen(TutorialManager.TutorialFeature.Ranking));
+
+                for (int visit = 0; visit < 2; visit++)
+                {
+                    game.Click("ButtonFriends");
+                    Assert.Equal(visit == 0, game.Top<TutorialFriendMissionPartOne>() != null);
+                    TapThrough(game);
+                    game.Click("FriendItem(Clone)");
+                    game.Frames(200);
+                    Assert.Equal(visit == 0, game.Top<TutorialFriendMissionPartTwo>() != null);
+                    Press(game, "ButtonMenu");
+                    TapThrough(game);
+                    Assert.Null(game.Top<TutorialPanel>());
+                    game.Click("ButtonBack");
+                    game.Click("ButtonHome");
+                    game.Frames(200);
+                }
+                Assert.Equal(1, Seen(TutorialManager.TutorialFeature.FriendMissionPartOne));
+                Assert.Equal(1, Seen(TutorialManager.TutorialFeature.FriendMissionPartTwo));
                 game.NoExceptions();
             }
         }
