@@ -7,7 +7,7 @@ namespace Dorretra.Config
     /// </summary>
     public class DorretraConfigManager : Singleton<DorretraConfigManager>
     {
-        public const string kConfigResourcesPath = "DorretraConfig";
+        private const string kConfigResourcesPath = "DorretraConfig";
 
         private DorretraConfig _config;
 

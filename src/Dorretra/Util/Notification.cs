@@ -4,35 +4,15 @@ namespace Dorretra.Util
 {
     /// <summary>
     /// Local and push notifications. With no device notification service here, scheduled
-    /// notifications are only recorded (one per id) and no push token is ever issued, so none is
+    /// notifications are only kept (one per id) and no push token is ever issued, so none is
     /// posted to the server.
     /// </summary>
     public static class Notification
     {
-        public class LocalNotification
-        {
-            public int id;
-            public string title;
-            public string message;
-            public int delaySeconds;
-        }
-
-        private static readonly Dictionary<int, LocalNotification> _scheduled = new Dictionary<int, LocalNotification>();
-
-        public static bool isRegistered { get; private set; }
-        /// <summary>The device's push token; null, as there is no push service here.</summary>
-        public static string deviceToken { get; private set; }
-        public static int badgeCount { get; private set; }
-
-        /// <summary>The pending local notifications, by id.</summary>
-        public static IDictionary<int, LocalNotification> scheduledNotifications
-        {
-            get { return _scheduled; }
-        }
+        private static readonly Dictionary<int, string> _scheduled = new Dictionary<int, string>();
 
         public static void RegisterNotifications()
         {
-            isRegistered = true;
         }
 
         /// <summary>
@@ -41,12 +21,14 @@ namespace Dorretra.Util
         /// </summary>
         public static void ScheduledLocalNotifications(string title, string message, int delaySeconds, int id)
         {
-            _scheduled[id] = new LocalNotification { id = id, title = title, message = message, delaySeconds = delaySeconds };
+            _scheduled[id] = title + ": " + message + " (in " + delaySeconds + " s)";
         }
 
+        /// <summary>
+        /// No badge is shown off-device.
+        /// </summary>
         public static void ResetAppBadgeIcon()
         {
-            badgeCount = 0;
         }
 
         /// <summary>

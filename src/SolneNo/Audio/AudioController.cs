@@ -22,11 +22,6 @@ namespace SolneNo.Audio
         private float _timer;
         private float _fadeOutFrom;
 
-        public AudioSource audioSource
-        {
-            get { return _audioSource; }
-        }
-
         public AudioClip clip
         {
             get { return _audioSource != null ? _audioSource.clip : null; }
