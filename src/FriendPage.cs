@@ -130,8 +130,8 @@ public class FriendPage : SubPage, IRequestCallBack
 					_inviteFbFriend = true;
 					Singleton<FacebookController>.Instance.LogInWithReadPermissions();
 				}else{
-					_inviteFbFriend = true;
-					FB.AppRequest ("Invite Message",null,null,null,null,string.Empty,string.Empty,FbAppRequestCallback);
+					// Signed in: the game's own friend picker sends the invites and logs them.
+					PageManager.OpenPopup (PageManager.popupResourcesPath + "FbInviteFriendPopup");
 				}
 			}
 			break;

@@ -264,19 +264,42 @@ namespace Restaurant.Tests
         }
 
         [Fact]
-        public void FacebookFriendsAreInvitedFromTheFriendsPage()
+        public void FacebookFriendsAreInvitedFromTheMarketPage()
         {
             using (Game game = Open(new Game()))
             {
                 int gifts = game.user.listGift.Count;
-                game.Click("ButtonFriends");
+                game.Click("ButtonTransaction");
                 // The first presses start the sign-in stand-in and bind the account; then the invite goes out.
                 for (int i = 0; i < 3 && game.user.listGift.Count == gifts; i++) game.Click("ButtonInviteFriend");
                 GiftData reward = game.user.listGift.Last();
                 Assert.Equal(gifts + 1, game.user.listGift.Count);
                 Assert.Equal(3, reward.reason);
                 Assert.Equal(50, reward.amount);
-                Assert.NotNull(game.Top<FriendPage>());
+                Assert.NotNull(game.Top<TransactionPage>());
+                game.NoExceptions();
+            }
+        }
+
+        [Fact]
+        public void SignedInTheFriendsPageInvitesOnlyTheFriendsPickedInThePopup()
+        {
+            using (Game game = Open(new Game()))
+            {
+                int gifts = game.user.listGift.Count;
+                game.Click("ButtonFriends");
+                for (int i = 0; i < 3 && game.Top<FbInviteFriendPopup>() == null; i++) game.Click("ButtonInviteFriend");
+                Assert.Equal(new[] { "Friend 1000000000000002", "Friend 1000000000000003" },
+                    game.Top<FbInviteFriendPopup>().cloneFriendItemList.Select(item => item.friendData.name));
+                Assert.Equal("InviteButton is not interactable", game.host.Click("InviteButton"));
+                game.Click("friendItemPrefab(Clone)", 1);
+                game.Click("DeselectAllButton");
+                Assert.Equal("InviteButton is not interactable", game.host.Click("InviteButton"));
+                game.Click("friendItemPrefab(Clone)", 1);
+                game.Click("InviteButton");
+                Assert.Equal(gifts + 1, game.user.listGift.Count);
+                Assert.Equal(3, game.user.listGift.Last().reason);
+                Assert.Null(game.Top<FbInviteFriendPopup>());
                 game.NoExceptions();
             }
         }

@@ -113,7 +113,7 @@ namespace Facebook.Unity
 
         /// <summary>
         /// Graph queries: "/me..." gives the account (id, name, first_name, last_name, friends {data: []}),
-        /// ".../invitable_friends..." no one, ".../picture..." a blank texture. Signed out, every query fails.
+        /// ".../invitable_friends..." the account's friends (a page of "limit" from "after"), ".../picture..." a blank texture. Signed out, every query fails.
         /// </summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
@@ -122,7 +122,7 @@ namespace Facebook.Unity
             if (!IsLoggedIn)
                 result.Error = "not logged in";
             else if (path.EndsWith("/invitable_friends"))
-                result.RawResult = "{\"data\":[],\"paging\":{}}";
+                result.RawResult = InvitableFriends(query);
             else if (path.EndsWith("/picture"))
             {
                 result.RawResult = "{}";
@@ -179,6 +179,20 @@ namespace Facebook.Unity
         static string[] Friends
         {
             get { return (Environment.GetEnvironmentVariable("FB_TEST_FRIENDS") ?? "1000000000000002,1000000000000003").Split(',', StringSplitOptions.RemoveEmptyEntries); }
+        }
+
+        // A page of the friends as invitable friends (id as the invite token, no picture); paging.next while more are left.
+        static string InvitableFriends(string query)
+        {
+            Dictionary<string, string> args = (query.Contains('?') ? query.Split('?')[1] : "").Split('&', StringSplitOptions.RemoveEmptyEntries)
+                .Select(a => a.Split('=')).ToDictionary(a => a[0], a => a.Length > 1 ? a[1] : "");
+            int limit = args.ContainsKey("limit") ? int.Parse(args["limit"]) : 25;
+            int after = args.ContainsKey("after") ? int.Parse(args["after"]) : 0;
+            string[] page = Friends.Skip(after).Take(limit).ToArray();
+            string next = after + limit < Friends.Length
+                ? "https://graph.facebook.com/v2.8/me/invitable_friends?limit=" + limit + "&after=" + (after + limit) : "";
+            return "{\"data\":[" + string.Join(",", page.Select(id => "{\"id\":\"" + id + "\",\"name\":\"Friend " + id + "\"}"))
+                + "],\"paging\":{\"next\":\"" + next + "\"}}";
         }
 
         static string Token

@@ -148,6 +148,9 @@ namespace UnityEngine
             // The storage pages' tab setter rebuilds the list before their Start looks the list up (Fridge/InventoryDecoration.OnClick).
             { "FridgePage.content", "ImageBg/Content/ScrollView/Viewport/Content" },
             { "InventoryPage.content", "ImageBg/Content/ScrollView/Viewport/Content" },
+            // The invite popup's buttons are the ones its handler names; the code enables them (FbInviteFriendPopup.Start).
+            { "FbInviteFriendPopup.inviteButton", "InviteButton" }, { "FbInviteFriendPopup.moreFriendBtn", "MoreFriendButton" },
+            { "FbInviteFriendPopup.moreFriendBtnText", "MoreFriendButton/Text" },
         };
 
         // The animator states' clip events: state name -> "time function parameter" in time order, sent to the animator's object.
