@@ -113,7 +113,8 @@ namespace Facebook.Unity
 
         /// <summary>
         /// Graph queries: "/me..." gives the account (id, name, first_name, last_name, friends {data: []}),
-        /// ".../invitable_friends..." the account's friends (a page of "limit" from "after"), ".../picture..." a blank texture. Signed out, every query fails.
+        /// ".../invitable_friends..." the account's friends (a page of "limit" from "after"), ".../picture..." a blank
+        /// texture. Signed out, every query fails.
         /// </summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
