@@ -79,6 +79,8 @@ namespace Host
             if (part != null) { part.OnPointerClick(new PointerEventData(EventSystem.current)); return part.GetType().Name + ".OnPointerClick(" + name + ")"; }
             string buttonName = name.Substring(name.LastIndexOf('/') + 1);
             Button button = FindAll(target.transform, name).Select(t => t.GetComponent<Button>()).Where(b => b != null).Skip(index).FirstOrDefault();
+            // A button the game has hidden takes no press.
+            if (button == null && FindAll(target.transform, name, true).Any()) return name + " is hidden";
             Component handlerOwner = null;
             MethodInfo handler = null;
             if (button != null)
@@ -106,6 +108,10 @@ namespace Host
             }
             if (handler == null) return "no handler for " + name;
             if (!button.IsInteractable()) return name + " is not interactable";
+            // A row under its shown lock overlay (a recipe or a supplier item above the player's level): the overlay takes the touch.
+            for (Transform t = button.transform; t != null; t = t.parent)
+                foreach (Component c in t.GetComponents<Component>())
+                    if (c.GetType().GetField("lockContent")?.GetValue(c) is Component overlay && overlay != null && overlay.gameObject.activeInHierarchy) return name + " is locked";
             handler.Invoke(handlerOwner, handler.GetParameters().Length == 0 ? null : new object[] { button });
             // The press was a touch, now ended: InputController keeps "a button was pressed during this touch" until then, and
             // sees the finger lift on the next frame (ending a drag the press began, as the tutorial's held furniture).
@@ -119,6 +125,9 @@ namespace Host
         {
             GameObject go = Live<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(index).FirstOrDefault();
             if (go == null) return "no " + name;
+            // An open popup or page covers the map: its background takes the touch.
+            Component top = TopTarget();
+            if (top != null && top != Singleton<PageManager>.Instance.currMainPage) return top.GetType().Name + " is open over the map: the tap doesn't reach " + name;
             IsoTools.IsoObject iso = go.GetComponentsInChildren<IsoTools.IsoObject>().FirstOrDefault();
             if (iso == null && go.GetComponentInParent<Canvas>() != null)
             {
@@ -258,12 +267,13 @@ namespace Host
             return UnityEngine.Object.FindObjectsOfType<T>();
         }
 
-        static IEnumerable<Transform> FindAll(Transform root, string path)
+        // The shown objects at the path below root, or with "hidden" the ones the game has hidden.
+        static IEnumerable<Transform> FindAll(Transform root, string path, bool hidden = false)
         {
             string[] parts = path.Split('/');
-            foreach (Transform t in root.GetComponentsInChildren<Transform>())
+            foreach (Transform t in root.gameObject.GetComponentsInChildren<Transform>(hidden))
             {
-                if (!t.gameObject.activeInHierarchy || t.name != parts[parts.Length - 1]) continue;
+                if (t.gameObject.activeInHierarchy == hidden || t.name != parts[parts.Length - 1]) continue;
                 Transform p = t;
                 bool match = true;
                 for (int i = parts.Length - 2; i >= 0 && match; i--)

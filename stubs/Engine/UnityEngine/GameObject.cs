@@ -60,7 +60,7 @@ namespace UnityEngine
             return default(T);
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        internal T[] GetComponentsInChildren<T>(bool includeInactive) { return Walk<T>(includeInactive).ToArray(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return Walk<T>(includeInactive).ToArray(); }
 
         IEnumerable<T> Walk<T>(bool includeInactive)
         {

@@ -19,6 +19,8 @@ namespace UnityEngine
         internal static bool inFrame { get; private set; }
         // Raised by Reset, for the plug-ins' own state (DOTween's tweens, ...).
         internal static event Action onReset;
+        // The host's real clock: once set, frame n runs no sooner than n frames' time after it started, as the Unity player's do.
+        public static System.Diagnostics.Stopwatch realClock;
 
         class Timer { public MonoBehaviour target; public string method; public Action action; public double due; public float repeat; }
         static readonly List<Timer> timers = new List<Timer>();
@@ -26,8 +28,16 @@ namespace UnityEngine
 
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
+        // Runs the frames that the real clock has made due (the time that passed while the host waited).
+        public static void CatchUp() { while (realClock != null && realClock.Elapsed.TotalSeconds >= Time.frameCount * (double)frameTime) Frame(); }
+
         public static void Frame()
         {
+            if (realClock != null)
+            {
+                TimeSpan wait = TimeSpan.FromSeconds(Time.frameCount * (double)frameTime) - realClock.Elapsed;
+                if (wait > TimeSpan.Zero) System.Threading.Thread.Sleep(wait);
+            }
             inFrame = true;
             try
             {
