@@ -921,6 +921,7 @@ public class InputController : MonoBehaviour
             Destroy(currentHoldObject.gameObject);
             _currentHoldObject = null;
             mapController.FreeAll();
+            mapController.SetDecorationColliderActive(true);
             SetEditButtonActive(true);
         }
     }

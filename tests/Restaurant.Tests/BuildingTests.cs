@@ -186,7 +186,7 @@ namespace Restaurant.Tests
         }
 
         // J11: a wallpaper and a floor tile, bought, fill the room; a banner and a carpet, bought, replace the shown ones;
-        // leaving edit mode keeps them, as the next login shows.
+        // the furniture can still be moved; leaving edit mode keeps them, as the next login shows.
         [Fact]
         public void OwnedWallpaperFloorBannerAndCarpetAreAppliedAndKept()
         {
@@ -202,6 +202,9 @@ namespace Restaurant.Tests
                     ClickRow(game, d => d is DecorationInstanceData && ((DecorationInstanceData)d).decoration.id == id);
                     game.Click(id < 70000 ? "FillAll" : "Drop");
                 }
+                Drag(game, "Fridge(Clone)", -1, 0);
+                game.Click("Drop");
+                Assert.Equal(7, One<FridgeDecoration>().posX);
                 game.Click("ButtonEndEditMode");
                 game.NoExceptions();
 
