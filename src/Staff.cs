@@ -232,6 +232,7 @@ public class Staff : Unit
                     param.Add("index", collectItem.skillIndex.ToString());
                     Singleton<RestaurantRequest>.Instance.CallAPI("https://game-server.example/api/staff/collect", param, mapController.mainScene, false, showSoonOverLay: false);
 
+                    int currentCount = Singleton<GameDataManager>.Instance.userData.GetItemInstanceTotalCount(ItemData.StorageType.kInventory);
                     // The local count is raised at once without waiting for the server reply, so
                     // the bars update at the same moment as the animation.
                     Singleton<GameDataManager>.Instance.userData.AddItemAmount(collectItem.staffSkillData.value1, 1);               
@@ -239,7 +240,7 @@ public class Staff : Unit
                     RestaurantAudio.Instance.PlayDefualtButtonClickSound();
 
                     mapController.mainScene.PlayCollectItemAnimation(collectItem, mapController.mainScene.csInventory.rectTransform.position + new Vector3(120f, 0f, 0f), 50, Singleton<AudioManager>.Instance.LoadAudioClip("AudioClips/SFX/sound_6"));
-                    mapController.mainScene.PlayBarSlideAnimation("Inventory", Singleton<GameDataManager>.Instance.userData.GetItemInstanceTotalCount(ItemData.StorageType.kInventory), Singleton<GameDataManager>.Instance.userData.GetItemInstanceTotalCount(ItemData.StorageType.kInventory) + 1, Singleton<GameDataManager>.Instance.userData.inventoryInfo.size);
+                    mapController.mainScene.PlayBarSlideAnimation("Inventory", currentCount, currentCount + 1, Singleton<GameDataManager>.Instance.userData.inventoryInfo.size);
 
                     if (GetComponent<IsoBoxCollider>() != null)
                     {

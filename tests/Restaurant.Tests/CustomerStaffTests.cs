@@ -227,7 +227,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J24: when the drop of the staff on duty is due, a tap collects it into the inventory and the next drop is set.
+        // J24: when the drop of the staff on duty is due, a tap collects it into the inventory, the bar counts it once, and the next drop is set.
         [Fact]
         public void AStaffDropIsCollectedIntoTheInventory()
         {
@@ -242,6 +242,8 @@ namespace Restaurant.Tests
                 Assert.True(Tappable(unit));
                 Tap(game, unit);
                 Assert.Equal(held + 1, Held(game, itemId));
+                game.Frames(60);
+                Assert.Equal(game.user.GetItemInstanceTotalCount(ItemData.StorageType.kInventory).ToString(), game.Top<MainScene>().rcInventoryCount.GetComponent<UnityEngine.UI.Text>().text);
                 Assert.True(game.user.GetStaffInstanceById(staff.id).dropItemDic[drop.Key] > drop.Value);
                 game.NoExceptions();
             }
