@@ -80,7 +80,7 @@ namespace GameServer
                 long item = J.L(fm["ii"]), amount = J.L(fm["ia"]), price = J.L(seed.Item(item)["p"]);
                 TakeItems(c, item, amount);
                 AddCurrency(c, 1, (long)Math.Floor(1.75 * price * amount));
-                AddExp(c, (long)Math.Floor(0.35 * price * amount));
+                AddExp(c, (long)Math.Floor(0.35f * price * amount));
                 DropHelp(c.A, from.Id, c.A.Id);
                 DropHelp(from, from.Id, c.A.Id);
                 NewGift(from, "item", item, amount, 11, c.A.Id);

@@ -18,7 +18,7 @@ namespace GameServer
             On("user/check-game-user-token", c =>
             {
                 string token = c.Str("game_user_token").Trim();
-                if (token == "") throw new Refuse(Err.Malformed, "empty game_user_token");
+                if (token == "") throw new Refuse(Err.Blank, "empty game_user_token");
                 Account a = accounts.Values.FirstOrDefault(x => !x.Bot && J.S(x.U["fb_id"]) == token);
                 c.Data["result"] = a == null ? -1 : a.Id;
             }, noUser: true);
@@ -35,6 +35,7 @@ namespace GameServer
                 string token = c.Str("game_user_token");
                 c.A = accounts.Values.FirstOrDefault(x => !x.Bot && token != "" && J.S(x.U["fb_id"]) == token)
                       ?? throw new Refuse(Err.NotFound, "no account bound to that Facebook id");
+                c.A.Device = c.P.GetValueOrDefault("device_id");
                 Rollover(c); Tick(c); Refresh(c);
                 c.Data["user"] = J.C(c.U);
             }, noUser: true);
@@ -59,7 +60,7 @@ namespace GameServer
             On("user/edit-name", c =>
             {
                 string name = c.Str("name").Trim();
-                if (name == "") throw new Refuse(Err.Malformed, "empty name");
+                if (name == "") throw new Refuse(Err.Blank, "empty name");
                 c.U["n"] = name; c.Touch("n");
             });
             On("user/get-friend-data", c => c.Data["friend_user"] = FriendUser(Other(c.Int("friend_game_user_id"))));
@@ -118,6 +119,7 @@ namespace GameServer
         void Create(Ctx c)
         {
             c.A = NewAccount(c.P.TryGetValue("user_name", out string n) ? n : null, c.P.TryGetValue("language", out string l) ? l : null, c.Now);
+            c.A.Device = c.P.GetValueOrDefault("device_id");
             Refresh(c);
             c.Data["user"] = J.C(c.U);
         }

@@ -138,6 +138,8 @@ namespace GameServer
             Ctx c = new Ctx { P = p, Now = now };
             if (p.TryGetValue("user_id", out string uid) && int.TryParse(uid, out int id)) accounts.TryGetValue(id, out c.A);
             if (c.A != null && c.A.Bot) c.A = null;
+            // The token is MD5(user id + device id): an account moved to another device no longer answers the old one.
+            if (c.A != null && p.GetValueOrDefault("token") != Md5(c.A.Id + c.A.Device)) return Error(Err.Moved, "account moved to another device", now);
             if (c.A == null && !route.NoUser) return Error(Err.NoUser, "no such user", now);
             Account actor = c.A;
             JsonObject before = actor == null ? null : (JsonObject)actor.U.DeepClone();

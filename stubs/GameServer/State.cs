@@ -61,8 +61,8 @@ namespace GameServer
 
     static class Err
     {
-        public const int Malformed = 1, NoUser = 2;
-        public const int Currency = -1, Items = -2, Claimed = -3, Sold = -4, Full = -5, NotFound = -6, NotReady = -7, Limit = -8, Receipt = -9, Code = -10;
+        public const int Malformed = 1, NoUser = 2, Moved = 9;
+        public const int Currency = -1, Items = -2, Claimed = -3, Sold = -4, Full = -5, NotFound = -6, NotReady = -7, Limit = -8, Receipt = -9, Code = -10, Blank = -11;
     }
 
     /// <summary>seed.json: the master data the client reads, the server's own rules, the new user and the seeded players.</summary>
@@ -115,7 +115,7 @@ namespace GameServer
     {
         public JsonObject U;
         public bool Bot;
-        public string PushToken, FbAccessToken;
+        public string PushToken, FbAccessToken, Device;
         public long NextId = 10, Day;
         public bool RatingClaimed;
         public readonly Dictionary<string, long> Counters = new Dictionary<string, long>();

@@ -116,12 +116,25 @@ namespace Restaurant.Tests
 
                 game.Restart();
                 PlayerPrefs.DeleteAll();
+                string device = Environment.GetEnvironmentVariable("DEVICE_ID");
+                Environment.SetEnvironmentVariable("DEVICE_ID", "another-device");
                 ToAccountChoice(game);
                 game.Click("ButtonFacebook");
                 game.Frames(150);
+                Environment.SetEnvironmentVariable("DEVICE_ID", device);
                 Assert.Equal("Main", game.scene);
                 Assert.Equal(id, StoredId);
                 Assert.Equal(id, game.user.id.ToString());
+                game.NoExceptions();
+
+                // Back on the first device, which holds the same id: "account transferred", and its PlayerPrefs are wiped.
+                game.Restart();
+                game.Frames(100);
+                game.Click("ImageBg");
+                game.Click("ImageBg");
+                Assert.Equal(SolneNo.Localization.Localization.Get("lbAccountTransferred"), game.Top<ConfirmMessagePopupPage>().textMessage.text);
+                game.Click("ButtonConfirm");
+                Assert.Equal("-1", StoredId);
                 game.NoExceptions();
             }
         }
@@ -140,7 +153,7 @@ namespace Restaurant.Tests
                     game.Click("ButtonFacebook");
                     game.Frames(10);
                     Assert.False(Facebook.Unity.FB.IsLoggedIn);
-                    Assert.NotNull(game.Top<ConfirmMessagePopupPage>());
+                    Assert.Null(game.Top<ConfirmMessagePopupPage>());
                     Assert.Equal(LandingScene.SceneStep.WaitCreateAcPopupAction, Step);
                     Assert.Equal("-1", StoredId);
                     game.NoExceptions();
@@ -208,6 +221,11 @@ namespace Restaurant.Tests
                 Assert.NotNull(game.Top<NamePage>());
                 Assert.Equal("typed into InputField", game.host.Type("InputField", ""));
                 Assert.Contains("not interactable", game.host.Click("ButtonComfirm"));
+                Assert.Equal("Dorretra", game.user.name);
+                game.host.Type("InputField", "   ");
+                game.Click("ButtonComfirm");   // refused softly: no error popup, the page stays
+                Assert.Null(game.Top<ConfirmMessagePopupPage>());
+                Assert.NotNull(game.Top<NamePage>());
                 Assert.Equal("Dorretra", game.user.name);
 
                 game.host.Type("InputField", "Chez Test");

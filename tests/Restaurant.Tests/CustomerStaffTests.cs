@@ -201,6 +201,7 @@ namespace Restaurant.Tests
             {
                 StaffInstanceData first = game.user.listStaffInstance[0], second = game.user.listStaffInstance[1];
                 game.Click("ButtonStaff");
+                Assert.DoesNotContain("-", game.Top<StaffPage>().textPercent.text);   // the first's unlocked skills are within her exp
                 game.Click("StaffItem(Clone)", 1);
                 game.Click("ButtonOnDuty");
                 Assert.Equal(2, game.user.GetStaffSlotId(second));

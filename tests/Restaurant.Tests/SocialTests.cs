@@ -138,10 +138,12 @@ namespace Restaurant.Tests
                 game.Frames(200);
 
                 As(game, b);
-                int coins = game.user.coin;
+                int coins = game.user.coin, exp = game.user.exp;
                 game.Click("ButtonFriendMission");
+                Assert.Equal(63, game.Top<MissionItem>().rewardExp);
                 game.Click("ButtonServe");
                 Assert.Equal(coins + (int)(1.75 * 90 * 2) + 200, game.user.coin);   // the reward, and level 2's
+                Assert.Equal(exp + 63 - 100, game.user.exp);   // the card's exp, past level 1's 100
                 Assert.Equal(0, game.user.GetItemInstanceDataByItemId(20002).amount);
                 Assert.Empty(game.user.listFriendMission);
 
@@ -248,11 +250,12 @@ namespace Restaurant.Tests
                 Assert.Contains("6 days 23:59", game.host.Show());
                 game.Click("ButtonGlobalRankingReward");
                 RankingPage page = game.Top<RankingPage>();
-                Assert.Equal(2, page.listNo1To3RankingRewardItem[0].rewardContent.childCount);   // coins and gems for the first
+                Assert.All(page.listNo1To3RankingRewardItem, r => Assert.Equal(2, r.rewardContent.childCount));   // coins and gems for each of the first three
                 Assert.Equal(new[] { "4-10", ">11" }, page.rewardContent.GetComponentsInChildren<RankingRewardItem>().Select(r => r.textRank.text));
                 game.Click("ButtonBack");
                 game.Click("ButtonFriendRankingReward");
                 Assert.Equal(new[] { ">4" }, page.rewardContent.GetComponentsInChildren<RankingRewardItem>().Select(r => r.textRank.text));
+                Assert.Equal(1, page.listNo1To3RankingRewardItem[1].rewardContent.childCount);   // coins for the second
                 game.Click("ButtonBack");
 
                 game.Click("ButtonVisit");
