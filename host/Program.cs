@@ -46,8 +46,9 @@ namespace Host
                             break;
                         case "type":
                             if (words.Length < 2) break;
-                            string typed = line.Trim().Substring(4).TrimStart().Substring(words[1].Length);
-                            Console.WriteLine(host.Type(words[1], typed.Trim()));
+                            // The text after the field's name and one space, as typed (spaces too).
+                            string typed = line.TrimStart().Substring(4).TrimStart().Substring(words[1].Length);
+                            Console.WriteLine(host.Type(words[1], typed.Length > 0 ? typed.Substring(1) : typed));
                             host.Frames(framesAfterCommand);
                             break;
                         case "drag":
