@@ -57,8 +57,7 @@ namespace Restaurant.Tests
         public void Click(string button, int index = 0)
         {
             string result = host.Click(button, index);
-            Assert.DoesNotContain("no handler", result);
-            Assert.NotEqual("nothing open", result);
+            Assert.DoesNotMatch("^no handler|^nothing open| is (hidden|locked|not interactable)$", result);
             Frames();
         }
 

@@ -282,7 +282,7 @@ namespace Restaurant.Tests
         }
     
         // J42: sound and music switched off in the settings stay off on the next start (the music playing is muted);
-        // ButtonGameCenter shows the achievements, ButtonBack closes.
+        // ButtonBack closes.
         [Fact]
         public void SoundAndMusicSettingsAreKeptAcrossStarts()
         {
@@ -294,12 +294,6 @@ namespace Restaurant.Tests
                 game.Click("ButtonSfxOff");
                 game.Click("ButtonBgmOff");
                 Assert.True(page.ButtonSoundOn.gameObject.activeSelf && page.ButtonBgmOn.gameObject.activeSelf);
-                string shown = null;
-                System.Action<UnityEngine.LogType, string> log = (type, message) => { if (message.StartsWith("SocialManager ShowAchievement")) shown = message; };
-                UnityEngine.Debug.onLog += log;
-                game.Click("ButtonGameCenter");
-                UnityEngine.Debug.onLog -= log;
-                Assert.NotNull(shown);
                 game.Click("ButtonBack");
                 Assert.Null(game.Top<SettingsPage>());
 

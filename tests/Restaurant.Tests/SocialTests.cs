@@ -273,8 +273,11 @@ namespace Restaurant.Tests
             {
                 int gifts = game.user.listGift.Count;
                 game.Click("ButtonTransaction");
-                // The first presses start the sign-in stand-in and bind the account; then the invite goes out.
-                for (int i = 0; i < 3 && game.user.listGift.Count == gifts; i++) game.Click("ButtonInviteFriend");
+                // The first presses start the sign-in stand-in and bind the account; the tab, rebuilt, shows the invite button.
+                for (int i = 0; i < 3 && string.IsNullOrEmpty(game.user.fbId); i++) game.Click("FacebookBtn");
+                game.Click("ButtonGlobal");
+                game.Click("ButtonFriends");
+                game.Click("ButtonInviteFriend");
                 GiftData reward = game.user.listGift.Last();
                 Assert.Equal(gifts + 1, game.user.listGift.Count);
                 Assert.Equal(3, reward.reason);
@@ -291,7 +294,8 @@ namespace Restaurant.Tests
             {
                 int gifts = game.user.listGift.Count;
                 game.Click("ButtonFriends");
-                for (int i = 0; i < 3 && game.Top<FbInviteFriendPopup>() == null; i++) game.Click("ButtonInviteFriend");
+                for (int i = 0; i < 3 && string.IsNullOrEmpty(game.user.fbId); i++) game.Click("FacebookBtn");
+                game.Click("ButtonInviteFriend");
                 Assert.Equal(new[] { "Friend 1000000000000002", "Friend 1000000000000003" },
                     game.Top<FbInviteFriendPopup>().cloneFriendItemList.Select(item => item.friendData.name));
                 Assert.Equal("InviteButton is not interactable", game.host.Click("InviteButton"));

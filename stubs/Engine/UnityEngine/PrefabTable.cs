@@ -44,6 +44,9 @@ namespace UnityEngine
             // Three skill rows (StaffSkillItem) where the hire popup and the staff page look for them.
             { "PopupHireStaff", "PopupHireStaff;" + Skills("staffSkillContent/staffSkillContent") },
             { "StaffPage", "StaffPage;" + Skills("ImageStaffDetailBg/VLayoutStaffDetail") },
+            // Confirm buttons that the prefab has not interactable until an item is picked (the code only enables them).
+            { "PopupSubMissionStar", "PopupSubMissionStar;ButtonConfirm:Button{interactable=0}" },
+            { "PopupTransactionSetItem", "PopupTransactionSetItem;ButtonSetItem:Button{interactable=0}" },
         };
 
         // Name prefixes, checked in order: "Facility_12" -> FacilityDecoration.
@@ -151,6 +154,20 @@ namespace UnityEngine
             // The invite popup's buttons are the ones its handler names; the code enables them (FbInviteFriendPopup.Start).
             { "FbInviteFriendPopup.inviteButton", "InviteButton" }, { "FbInviteFriendPopup.moreFriendBtn", "MoreFriendButton" },
             { "FbInviteFriendPopup.moreFriendBtnText", "MoreFriendButton/Text" },
+            // Buttons (or their holders) that the code hides or disables are the ones their handler names, as in the prefab.
+            // PopupLevelUp: MainScene.OnPopupButtonClick; the car mission, book, friend restaurant, lucky draw and mail pages: PageBtnClick.
+            { "PopupLevelUp.btnShare", "ButtonShare" }, { "CarMissionPage.buttonOrder", "ButtonOrder" }, { "CarMissionPage.buttonFinalClaim", "ButtonFinalClaim" },
+            { "BookPage.buttonOrder", "ButtonOrder" }, { "FriendMainScene.buttonAddFriend", "ButtonAddFriend" },
+            { "LuckyDrawPage.buttonNext", "ButtonNext" }, { "LuckyDrawPage.buttonPrevious", "ButtonPrevious" }, { "MailPage.buttonClaimAll", "ButtonClaimAll" },
+            // SettingsPage.PageBtnClick; the game-center button's holder, which Start hides.
+            { "SettingsPage.ButtonSoundOn", "ButtonSfxOn" }, { "SettingsPage.ButtonSoundOff", "ButtonSfxOff" }, { "SettingsPage.buttonFB", "ButtonFb" },
+            { "SettingsPage.gameCenterContent", "ButtonGameCenter" },
+            // The friends and market pages (PageBtnClick): the sign-in button until the account is bound, the invite button after.
+            { "FriendPage.facebookObject", "FacebookBtn" }, { "FriendPage.inviteFdObject", "ButtonInviteFriend" },
+            { "TransactionPage.facebookObject", "FacebookBtn" }, { "TransactionPage.inviteFdObject", "ButtonInviteFriend" },
+            // Popup confirms (CarMissionPage.PopupButtonClick, TransactionPage.OnPopupButtonClick); MainScene.PageBtnClick; ItemDataTooltip.OnButtonClick.
+            { "PopupSubMissionStar.btnConfirm", "ButtonConfirm" }, { "PopupTransactionSetItem.buttonSetItem", "ButtonSetItem" },
+            { "MainScene.buttonAdsObj", "ButtonAds" }, { "ItemDataTooltip.infoBtn", "InfoBtn" },
         };
 
         // The animator states' clip events: state name -> "time function parameter" in time order, sent to the animator's object.
