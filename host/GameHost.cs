@@ -25,12 +25,13 @@ namespace Host
                 new GameObject("LandingScene").AddComponent<LandingScene>();
             };
             Player.scenes["Loading"] = () => new GameObject("LoadingScene").AddComponent<LoadingScene>();
-            Player.scenes["Main"] = () => BuildMap<MainScene>("MainScene");
+            Player.scenes["Main"] = () => BuildMap<MainScene>("MainScene", "Drop", "Rotate", "Cancel", "FillAll", "Store");
             Player.scenes["FriendMain"] = () => BuildMap<FriendMainScene>("FriendMainScene");
         }
 
-        // A restaurant scene: the camera, the map root and its iso world, the tram and the car, and the page on the canvas.
-        static void BuildMap<T>(string name) where T : MainPage
+        // A restaurant scene: the camera, the map root and its iso world, the tram and the car, and the page on the canvas,
+        // with the edit toolbar's buttons that EditButton collects at its Awake.
+        static void BuildMap<T>(string name, params string[] editButtons) where T : MainPage
         {
             new GameObject("Main Camera").AddComponent<Camera>().orthographic = true;
             new GameObject("IsoWorld").AddComponent<IsoTools.IsoWorld>();
@@ -42,6 +43,14 @@ namespace Host
             canvas.AddComponent<Canvas>();
             GameObject page = new GameObject(name);
             page.transform.SetParent(canvas.transform, false);
+            if (editButtons.Length > 0)
+            {
+                GameObject content = new GameObject("PageContent"), toolbar = new GameObject("EditButton");
+                content.transform.SetParent(page.transform, false);
+                toolbar.transform.SetParent(content.transform, false);
+                foreach (string button in editButtons) new GameObject(button).AddComponent<Button>().transform.SetParent(toolbar.transform, false);
+                toolbar.AddComponent<EditButton>();
+            }
             page.AddComponent<T>();
         }
 
