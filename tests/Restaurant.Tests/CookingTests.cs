@@ -12,7 +12,7 @@ namespace Restaurant.Tests
     {
         const int Lettuce = 10020, Beef = 10001, Salad = 20001;
 
-        // The restaurant past the tutorial (8 lettuce, 5 beef, 5040 coins, 250 gems), with today's news and sign-in set
+        // The restaurant past the tutorial (8 lettuce, 5 beef, 5246 coins, 250 gems), with today's news and sign-in set
         // aside. "edit" changes the stored player first, as play elsewhere would, and the game logs in again.
         static Game Kitchen(string edit = null)
         {
@@ -170,7 +170,7 @@ namespace Restaurant.Tests
                 game.Click("ButtonOther");
                 game.Click("SupplierItem(Clone)");          // sugar, 15
                 Relogin(game);
-                Assert.Equal(5040 - 85, game.user.coin);
+                Assert.Equal(5246 - 85, game.user.coin);
                 Assert.Equal(new[] { Beef, Lettuce, 10040 }, game.user.listSupplierInstance.Select(s => s.dictProductionData[1].itemID));
                 game.NoExceptions();
             }

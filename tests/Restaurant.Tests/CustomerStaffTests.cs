@@ -125,7 +125,7 @@ namespace Restaurant.Tests
                 }
                 Assert.True(fromStock);
                 Assert.NotNull(game.Top<PopupLevelUp>());
-                Assert.Equal(2, game.user.level);
+                Assert.Equal(3, game.user.level);
                 game.NoExceptions();
             }
         }
@@ -139,7 +139,7 @@ namespace Restaurant.Tests
             {
                 foreach (string way in new[] { "stock", "gems", "cancel" })
                 {
-                    int due = game.user.npcMissionData.startAt, coin = game.user.coin, gems = game.user.realCoin;
+                    int due = game.user.npcMissionData.startAt, coin = game.user.coin, gems = game.user.realCoin, reward = game.user.npcMissionData.rewardCoin;
                     Wait(game, due - (int)Singleton<GameDataManager>.Instance.serverTime + 5);
                     NPCMissionUnit visitor = All<NPCMissionUnit>().Single();
                     for (int s = 0; s < 30 && visitor.mainIsoObj.position.x < 0; s++) Wait(game, 1); // in, past the queue outside
@@ -150,7 +150,7 @@ namespace Restaurant.Tests
                     if (way == "gems") { price = game.Top<PopupYesNo>().price; game.Click("ButtonConfirm"); }
                     if (way == "stock") Assert.Equal(0, Held(game, 20002));
                     Assert.Equal(gems - price, game.user.realCoin);
-                    Assert.Equal(way == "cancel" ? coin : coin + 200, game.user.coin);
+                    Assert.Equal(way == "cancel" ? coin : coin + reward, game.user.coin);
                     Assert.True(game.user.npcMissionData.startAt > due);
                     Assert.Null(game.Top<PopupNPCMission>());
                     Assert.True(visitor.isLeaving);

@@ -26,11 +26,11 @@ namespace Restaurant.Tests
             return game;
         }
 
-        // Play that these tests do not repeat (tips collected elsewhere, exp earned): "Happy guests" is done and its
-        // 30 exp will take the player to level 2; the client learns it on the next start.
+        // Play that these tests do not repeat (tips collected elsewhere, exp earned): back at level 1, "Happy guests" is
+        // done and its 30 exp will take the player to level 2; the client learns it on the next start.
         internal static void NearLevelTwo(Game game)
         {
-            game.server.ChangeUser(game.user.id, u => { u["e"] = 90; u["da"][0]["c"] = 1; u["da"][4]["p"] = 5; });
+            game.server.ChangeUser(game.user.id, u => { u["l"] = 1; u["etnl"] = 50; u["e"] = 40; u["da"][0]["c"] = 1; u["da"][4]["p"] = 5; });
             game.Restart();
             Enter(game);
         }

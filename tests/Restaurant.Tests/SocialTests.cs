@@ -141,7 +141,7 @@ namespace Restaurant.Tests
                 int coins = game.user.coin;
                 game.Click("ButtonFriendMission");
                 game.Click("ButtonServe");
-                Assert.Equal(coins + (int)(1.75 * 90 * 2) + 200, game.user.coin);   // the reward, and level 2's
+                Assert.Equal(coins + (int)(1.75 * 90 * 2), game.user.coin);
                 Assert.Equal(0, game.user.GetItemInstanceDataByItemId(20002).amount);
                 Assert.Empty(game.user.listFriendMission);
 

@@ -37,8 +37,8 @@ namespace Restaurant.Tests
 
         // J46: a new user goes through the whole tutorial, each step recorded by the server (tutorial/complete) before the
         // next shows: the restaurant's name; the shop (a facility and a table placed); the supplier (an order sped up, its
-        // courier tapped); the salad bar (a dish sped up and collected); the orders (the tutorial's order served; exp from
-        // tips earned meanwhile takes the player to level 2, and closing that popup resumes the tutorial); the lucky draw
+        // courier tapped); the salad bar (a dish sped up and collected); the orders (the tutorial's order served; its exp
+        // takes the player to level 2, and closing that popup resumes the tutorial); the lucky draw
         // (a staff member drawn for 50 gems); the staff (the new one put on duty). The news follow.
         [Fact]
         public void ANewUserGoesThroughTheWholeTutorial()
@@ -69,10 +69,14 @@ namespace Restaurant.Tests
 
                 Press(game, "ButtonMission");
                 TapThrough(game);
-                game.server.ChangeUser(game.user.id, u => u["e"] = 51);
-                Press(game, "ButtonServe", "Tutorial", "ButtonClose");
+                int coins = game.user.coin;
+                Press(game, "ButtonServe", "Tutorial");
                 Assert.Equal(5, game.user.tutorialStep);
                 Assert.Equal(2, game.user.level);
+                Assert.Equal(coins + 66 + 200, game.user.coin);      // the order card's coins, and level 2's
+                Assert.Equal(300 - 1 - 1 + 2, game.user.realCoin);   // the two speed-ups, and level 2's gems
+                Assert.NotNull(game.Top<PopupLevelUp>());
+                Press(game, "ButtonClose");
                 Assert.NotNull(game.Top<TutorialLuckyDraw>());
 
                 int gems = game.user.realCoin;
