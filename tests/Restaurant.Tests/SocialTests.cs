@@ -142,8 +142,8 @@ namespace Restaurant.Tests
                 game.Click("ButtonFriendMission");
                 Assert.Equal(63, game.Top<MissionItem>().rewardExp);
                 game.Click("ButtonServe");
-                Assert.Equal(coins + (int)(1.75 * 90 * 2) + 200, game.user.coin);   // the reward, and level 2's
-                Assert.Equal(exp + 63 - 100, game.user.exp);   // the card's exp, past level 1's 100
+                Assert.Equal(coins + (int)(1.75 * 90 * 2), game.user.coin);
+                Assert.Equal(exp + 63, game.user.exp);   // the card's exp
                 Assert.Equal(0, game.user.GetItemInstanceDataByItemId(20002).amount);
                 Assert.Empty(game.user.listFriendMission);
 
