@@ -77,6 +77,8 @@ namespace Host
                 panel.TutorialNext();
                 return panel.GetType().Name + ".TutorialNext()";
             }
+            string covered = Covered(name, false);
+            if (covered != null) return covered;
             Component target = TopTarget();
             // "Object/Button": a button of a live object outside the pages (a lucky draw's result card on the main page).
             Transform named = name.Contains('/') ? Live<Transform>().FirstOrDefault(t => t.name == name.Split('/')[0] && t.gameObject.activeInHierarchy) : null;
@@ -130,13 +132,16 @@ namespace Host
         }
 
         // A tap on a map object: a touch on its screen position, released on the next frame.
+        // A unit is named as `show` lists it, "Unit(Clone)#N", and the name stays on that unit while it is on the map.
         public string Tap(string name, int index = 0)
         {
-            GameObject go = Live<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(index).FirstOrDefault();
+            int number;
+            GameObject go = name.StartsWith("Unit(Clone)#") && int.TryParse(name.Substring(12), out number)
+                ? (number >= 1 && number <= units.Count && units[number - 1] != null && units[number - 1].activeInHierarchy ? units[number - 1] : null)
+                : Live<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(index).FirstOrDefault();
             if (go == null) return "no " + name;
-            // An open popup or page covers the map: its background takes the touch.
-            Component top = TopTarget();
-            if (top != null && top != Singleton<PageManager>.Instance.currMainPage) return top.GetType().Name + " is open over the map: the tap doesn't reach " + name;
+            string covered = Covered(name, true);
+            if (covered != null) return covered;
             IsoTools.IsoObject iso = go.GetComponentsInChildren<IsoTools.IsoObject>().FirstOrDefault();
             if (iso == null && go.GetComponentInParent<Canvas>() != null)
             {
@@ -177,6 +182,8 @@ namespace Host
         // Typing into the named input field of the topmost popup or page, then leaving it (its end of edit).
         public string Type(string name, string text)
         {
+            string covered = Covered(name, false);
+            if (covered != null) return covered;
             Component target = TopTarget();
             InputField field = target == null ? null : FindAll(target.transform, name).Select(t => t.GetComponent<InputField>()).FirstOrDefault(f => f != null);
             if (field == null) return "no input field " + name;
@@ -191,6 +198,8 @@ namespace Host
         {
             IsoGameObject iso = Live<IsoGameObject>().Where(o => o.name == name && o.gameObject.activeInHierarchy && o.mainIsoObj != null).Skip(index).FirstOrDefault();
             if (iso == null) return "no " + name;
+            string covered = Covered(name, true);
+            if (covered != null) return covered;
             IsoTools.IsoObject box = iso.mainIsoObj;
             float top = box.positionZ + box.sizeZ;
             Vector3 middle = new Vector3(box.positionX + box.sizeX / 2, box.positionY + box.sizeY / 2, 0);
@@ -217,6 +226,8 @@ namespace Host
         // A swipe across the named part (a carousel) of the topmost popup or page: begin, a move by dx, end.
         public string Swipe(string name, int dx)
         {
+            string covered = Covered(name, false);
+            if (covered != null) return covered;
             Component target = TopTarget();
             Transform part = target == null ? null : FindAll(target.transform, name).FirstOrDefault(t => t.GetComponents<Component>().OfType<IDragHandler>().Any());
             if (part == null) return "no " + name;
@@ -237,9 +248,15 @@ namespace Host
             UserData user = Singleton<GameDataManager>.Instance.userData;
             if (user != null)
                 sb.AppendLine("player: " + user.name + " level " + user.level + ", coins " + user.coin + ", gems " + user.realCoin + ", exp " + user.exp);
-            // The units showing an icon over their heads (a tip, a drop, a question), with the tap that reaches each.
-            string icons = string.Join(", ", Live<Transform>().Where(t => t.name == "Unit(Clone)" && t.gameObject.activeInHierarchy).Select((t, i) => new { t, i })
-                .Where(u => u.t.GetComponents<IsoTools.Physics.IsoBoxCollider>().Length > 0).Select(u => u.t.GetComponents<Unit>()[0].GetType().Name + " (tap Unit(Clone) " + u.i + ")"));
+            // The units showing an icon over their heads (a tip, a drop, a question: their collect item, with the collider that
+            // takes its tap), each with the tap that reaches it, numbered once and for as long as it is on the map.
+            FieldInfo collectItem = typeof(Unit).GetField("collectItem", BindingFlags.NonPublic | BindingFlags.Instance);
+            string icons = string.Join(", ", Live<Unit>().Where(u => u.name == "Unit(Clone)" && u.gameObject.activeInHierarchy && u.GetComponents<IsoTools.Physics.IsoBoxCollider>().Length > 0
+                && collectItem.GetValue(u) as CollectItem != null).Select(u =>
+                {
+                    if (!units.Contains(u.gameObject)) units.Add(u.gameObject);
+                    return u.GetType().Name + " (tap Unit(Clone)#" + (units.IndexOf(u.gameObject) + 1) + ")";
+                }));
             if (icons.Length > 0) sb.AppendLine("icons: " + icons);
             MainPage main = Singleton<PageManager>.Instance.currMainPage;
             List<Component> open = new List<Component>();
@@ -255,6 +272,20 @@ namespace Host
             foreach (TutorialPanel tutorial in Live<TutorialPanel>().Where(t => t.gameObject.activeInHierarchy))
                 sb.AppendLine(tutorial.GetType().Name + ": " + string.Join(" | ", tutorial.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.text)));
             return sb.ToString().TrimEnd();
+        }
+
+        // The units that `show` has listed, numbered from 1 in the order it first listed them.
+        readonly List<GameObject> units = new List<GameObject>();
+
+        // What takes the touch before it reaches the named part: a tutorial panel that takes taps covers the whole screen,
+        // and over the map ("map"), an open popup or page.
+        static string Covered(string name, bool map)
+        {
+            TutorialPanel tutorial = Live<TutorialPanel>().FirstOrDefault(p => p.gameObject.activeInHierarchy && p.GetComponent<Button>().interactable);
+            if (tutorial != null) return "the tutorial overlay (" + tutorial.GetType().Name + ") takes the touch: " + name + " isn't reached";
+            Component top = map ? TopTarget() : null;
+            if (top != null && top != Singleton<PageManager>.Instance.currMainPage) return top.GetType().Name + " is open over the map: the touch doesn't reach " + name;
+            return null;
         }
 
         // What a tap would reach: the topmost popup, else the open sub page, else the scene's page.
@@ -324,6 +355,8 @@ namespace Host
         // gets it. A toggle the page does not hold is made, off, beside that handler.
         public string Toggle(string name)
         {
+            string covered = Covered(name, false);
+            if (covered != null) return covered;
             Component target = TopTarget();
             if (target == null) return "nothing open";
             Func<Component, MethodInfo> handlerOf = c => c.GetType().Assembly != typeof(MainScene).Assembly ? null : c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)

@@ -57,8 +57,14 @@ namespace Restaurant.Tests
         public void Click(string button, int index = 0)
         {
             string result = host.Click(button, index);
-            Assert.DoesNotMatch("^no handler|^nothing open| is (hidden|locked|not interactable)$", result);
+            Assert.DoesNotMatch("^no handler|^nothing open|^the tutorial overlay| is (hidden|locked|not interactable)$", result);
             Frames();
+        }
+
+        /// <summary>The tutorial overlay tapped until it closes, or until it waits for the player's move instead of a tap.</summary>
+        public void TapThrough()
+        {
+            while (host.Click("Tutorial").EndsWith("TutorialNext()")) Frames(60);
         }
 
         public void Tap(string name, int index = 0)

@@ -92,6 +92,7 @@ namespace Restaurant.Tests
                 long coins = game.user.coin;
                 game.Click("ButtonDailyMission");
                 game.Click("ButtonCliam");
+                game.TapThrough();
                 PopupLevelUp popup = game.Top<PopupLevelUp>();
                 Assert.Equal(2, game.user.level);
                 Assert.Equal(coins + 200, game.user.coin);
@@ -118,6 +119,7 @@ namespace Restaurant.Tests
                 NearLevelTwo(game);
                 game.Click("ButtonDailyMission");
                 game.Click("ButtonCliam");
+                game.TapThrough();
                 game.Click("ButtonClose");
                 game.Click("ButtonBack");
                 int items = game.user.listItemInstance.Where(i => i.id == 30001).Sum(i => i.amount);

@@ -28,6 +28,7 @@ namespace Restaurant.Tests
         static void Ask(Game game, int row)
         {
             game.Click("ButtonFriends");
+            game.TapThrough();
             game.Click("ButtonGlobal");
             game.Click("FriendItem(Clone)", row);
             game.Frames(200);
@@ -50,6 +51,7 @@ namespace Restaurant.Tests
         static void Order(Game game, int dish, int n)
         {
             game.Click("ButtonFriends");
+            game.TapThrough();
             game.Click("FriendItem(Clone)", 1);
             game.Frames(200);
             game.Click("ButtonMenu");
@@ -67,6 +69,7 @@ namespace Restaurant.Tests
             using (Game game = Open(new Game()))
             {
                 game.Click("ButtonFriends");
+                game.TapThrough();
                 game.Click("FriendItem(Clone)");
                 game.Frames(200);
                 Assert.Equal("FriendMain", game.scene);
@@ -243,6 +246,7 @@ namespace Restaurant.Tests
                 game.Restart();
                 Open(game);
                 game.Click("ButtonRanking");
+                game.TapThrough();
                 string[] rows = UnityEngine.Object.FindObjectsOfType<RankingItem>().Select(r => r.textName.text).ToArray();
                 Assert.Equal(new[] { "Rival Bistro", "Dorretra", "Dorretra" }, rows);
                 game.server.clockOffset += 10;
@@ -273,6 +277,7 @@ namespace Restaurant.Tests
             {
                 int gifts = game.user.listGift.Count;
                 game.Click("ButtonTransaction");
+                game.TapThrough();
                 // The first presses start the sign-in stand-in and bind the account; the tab, rebuilt, shows the invite button.
                 for (int i = 0; i < 3 && string.IsNullOrEmpty(game.user.fbId); i++) game.Click("FacebookBtn");
                 game.Click("ButtonGlobal");
@@ -294,6 +299,7 @@ namespace Restaurant.Tests
             {
                 int gifts = game.user.listGift.Count;
                 game.Click("ButtonFriends");
+                game.TapThrough();
                 for (int i = 0; i < 3 && string.IsNullOrEmpty(game.user.fbId); i++) game.Click("FacebookBtn");
                 game.Click("ButtonInviteFriend");
                 Assert.Equal(new[] { "Friend 1000000000000002", "Friend 1000000000000003" },

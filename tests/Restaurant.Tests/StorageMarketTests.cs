@@ -42,6 +42,7 @@ namespace Restaurant.Tests
                 game.Restart();
                 game.ToMain();
                 game.Tap("CarMission(Clone)");
+                game.TapThrough();
                 Assert.NotNull(game.Top<CarMissionPage>());
                 int coin = game.user.coin, gems = game.user.realCoin;
                 game.Click("ButtonOrder");
@@ -114,6 +115,7 @@ namespace Restaurant.Tests
                 game.Click("ButtonBack");
 
                 game.Click("ButtonTransaction");
+                game.TapThrough();
                 game.Click("3");
                 Assert.NotNull(game.Top<PopupRedirect>());
                 Assert.Null(Slot(game, 3));
@@ -128,6 +130,7 @@ namespace Restaurant.Tests
             using (Game game = Open())
             {
                 game.Click("ButtonTransaction");
+                game.TapThrough();
                 game.Click("1");
                 game.Click("fridgeItemGo(Clone)/Item1");
                 ItemInstanceData item = game.Top<PopupTransactionSetItem>().itemInstance;
@@ -165,6 +168,7 @@ namespace Restaurant.Tests
             using (Game game = Open())
             {
                 game.Click("ButtonTransaction");
+                game.TapThrough();
                 game.Click("ButtonGlobal");
                 game.Click("friendItemGo(Clone)");
                 Assert.Equal(MarketSlotData.SlotStatus.kOnSale, Shown(1).status);
@@ -186,6 +190,7 @@ namespace Restaurant.Tests
             using (Game game = Open(u => u["msa"][1] = new JsonObject { ["id"] = 2, ["i"] = 2, ["s"] = "sold_out", ["ii"] = 10001, ["a"] = 2, ["p"] = 40 }))
             {
                 game.Click("ButtonFriends");
+                game.TapThrough();
                 game.Click("FriendItem(Clone)");
                 game.Frames(200);
                 Assert.Equal("FriendMain", game.scene);

@@ -16,12 +16,6 @@ namespace Restaurant.Tests
             }
         }
 
-        // The overlay tapped until it closes, or until it waits for the player's move instead of a tap.
-        static void TapThrough(Game game)
-        {
-            while (game.host.Click("Tutorial").EndsWith("TutorialNext()")) game.Frames(60);
-        }
-
         // A player's tap on a map object, then the bubble's text read out.
         static void Tap(Game game, string name, int index = 0)
         {
@@ -50,13 +44,14 @@ namespace Restaurant.Tests
                 game.Click("Tutorial");
                 game.Tap("Banner_70001(Clone)");
                 Assert.Equal("typed into InputField", game.host.Type("InputField", "Bistro"));
+                game.Frames(60);
                 Press(game, "ButtonComfirm");
                 Assert.Equal("Bistro", game.user.name);
                 Assert.NotNull(game.Top<TutorialShop>());
 
                 Press(game, "ButtonFurniture", "FurnitureItem(Clone)", "Drop", "Tutorial", "ButtonFurniture", "ButtonFurniture", "FurnitureItem(Clone)", "Drop", "ButtonEndEditMode");
                 Assert.NotEmpty(game.user.listFacilityInstance);
-                TapThrough(game);
+                game.TapThrough();
                 Tap(game, "Supplier(Clone)");
                 Press(game, "ButtonNonMeat", "SupplierItem(Clone)", "ProductionContent", "ButtonConfirm", "Tutorial");
                 Tap(game, Singleton<TutorialManager>.Instance.GetTutorialSupplierUnit());
@@ -68,7 +63,7 @@ namespace Restaurant.Tests
                 Assert.Equal(4, game.user.tutorialStep);
 
                 Press(game, "ButtonMission");
-                TapThrough(game);
+                game.TapThrough();
                 int coins = game.user.coin;
                 Press(game, "ButtonServe", "Tutorial");
                 Assert.Equal(5, game.user.tutorialStep);
@@ -80,18 +75,20 @@ namespace Restaurant.Tests
                 Assert.NotNull(game.Top<TutorialLuckyDraw>());
 
                 int gems = game.user.realCoin;
-                TapThrough(game);
-                Press(game, "ButtonLuckyDraw", "ButtonDraw", "ButtonConfirm", "LuckyDrawItem(Clone)/ButtonConfirm");
+                game.TapThrough();
+                Press(game, "ButtonLuckyDraw", "ButtonDraw", "ButtonConfirm");
+                game.Frames(60);   // the drawn card's bubble text
+                Press(game, "LuckyDrawItem(Clone)/ButtonConfirm");
                 Assert.Equal(6, game.user.tutorialStep);
                 Assert.Equal(gems - 50, game.user.realCoin);
                 StaffInstanceData drawn = game.user.listStaffInstance.Last();
 
                 Press(game, "ButtonStaff");
-                TapThrough(game);
+                game.TapThrough();
                 game.Click("StaffItem(Clone)", 1);
                 game.Frames(60);
                 Press(game, "ButtonOnDuty");
-                TapThrough(game);
+                game.TapThrough();
                 Assert.NotEqual(-1, game.user.GetStaffSlotId(drawn));
                 Assert.Equal(7, game.user.tutorialStep);
                 Assert.Null(game.Top<TutorialPanel>());
@@ -110,7 +107,7 @@ namespace Restaurant.Tests
                 game.Click("ButtonDailyMission");
                 game.Click("ButtonCliam");
                 Assert.NotNull(game.Top<TutorialLevelUp>());
-                game.Click("Tutorial");
+                game.TapThrough();
                 game.Click("ButtonClose");
                 Assert.Equal(1, Singleton<TutorialManager>.Instance.GetTutorialFeatureStatus(TutorialManager.TutorialFeature.LevelUp));
 
@@ -144,7 +141,7 @@ namespace Restaurant.Tests
                     {
                         if (open.EndsWith("(Clone)")) game.Tap(open); else game.Click(open);
                         Assert.Equal(round == 0, game.Top<TutorialPanel>() != null);
-                        TapThrough(game);
+                        game.TapThrough();
                         Assert.Null(game.Top<TutorialPanel>());
                         game.Click("ButtonBack");
                     }
@@ -156,12 +153,12 @@ namespace Restaurant.Tests
                 {
                     game.Click("ButtonFriends");
                     Assert.Equal(visit == 0, game.Top<TutorialFriendMissionPartOne>() != null);
-                    TapThrough(game);
+                    game.TapThrough();
                     game.Click("FriendItem(Clone)");
                     game.Frames(200);
                     Assert.Equal(visit == 0, game.Top<TutorialFriendMissionPartTwo>() != null);
                     Press(game, "ButtonMenu");
-                    TapThrough(game);
+                    game.TapThrough();
                     Assert.Null(game.Top<TutorialPanel>());
                     game.Click("ButtonBack");
                     game.Click("ButtonHome");

@@ -161,6 +161,7 @@ namespace UnityEngine
             { "LuckyDrawPage.buttonNext", "ButtonNext" }, { "LuckyDrawPage.buttonPrevious", "ButtonPrevious" }, { "MailPage.buttonClaimAll", "ButtonClaimAll" },
             // SettingsPage.PageBtnClick; the game-center button's holder, which Start hides.
             { "SettingsPage.ButtonSoundOn", "ButtonSfxOn" }, { "SettingsPage.ButtonSoundOff", "ButtonSfxOff" }, { "SettingsPage.buttonFB", "ButtonFb" },
+            { "SettingsPage.ButtonBgmOn", "ButtonBgmOn" }, { "SettingsPage.ButtonBgmOff", "ButtonBgmOff" },
             { "SettingsPage.gameCenterContent", "ButtonGameCenter" },
             // The friends and market pages (PageBtnClick): the sign-in button until the account is bound, the invite button after.
             { "FriendPage.facebookObject", "FacebookBtn" }, { "FriendPage.inviteFdObject", "ButtonInviteFriend" },
