@@ -131,15 +131,14 @@ namespace Host
             return handlerOwner.GetType().Name + "." + handler.Name + "(" + buttonName + ")";
         }
 
-        // A tap on a map object: a touch on its screen position, released on the next frame.
-        // A unit is named as `show` lists it, "Unit(Clone)#N", and the name stays on that unit while it is on the map.
+        // A tap on a map object: a touch on its screen position, released on the next frame. A unit is named as `show`
+        // lists it, "Unit(Clone)#N", and the name stays on that unit while it is on the map.
         public string Tap(string name, int index = 0)
         {
             int number;
-            GameObject go = name.StartsWith("Unit(Clone)#") && int.TryParse(name.Substring(12), out number)
-                ? (number >= 1 && number <= units.Count && units[number - 1] != null && units[number - 1].activeInHierarchy ? units[number - 1] : null)
+            GameObject go = name.StartsWith("Unit(Clone)#") && int.TryParse(name.Substring(12), out number) ? units.ElementAtOrDefault(number - 1)
                 : Live<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(index).FirstOrDefault();
-            if (go == null) return "no " + name;
+            if (go == null || !go.activeInHierarchy) return "no " + name;
             string covered = Covered(name, true);
             if (covered != null) return covered;
             IsoTools.IsoObject iso = go.GetComponentsInChildren<IsoTools.IsoObject>().FirstOrDefault();
@@ -252,7 +251,7 @@ namespace Host
             // takes its tap), each with the tap that reaches it, numbered once and for as long as it is on the map.
             FieldInfo collectItem = typeof(Unit).GetField("collectItem", BindingFlags.NonPublic | BindingFlags.Instance);
             string icons = string.Join(", ", Live<Unit>().Where(u => u.name == "Unit(Clone)" && u.gameObject.activeInHierarchy && u.GetComponents<IsoTools.Physics.IsoBoxCollider>().Length > 0
-                && collectItem.GetValue(u) as CollectItem != null).Select(u =>
+                && (collectItem.GetValue(u) as CollectItem) != null).Select(u =>
                 {
                     if (!units.Contains(u.gameObject)) units.Add(u.gameObject);
                     return u.GetType().Name + " (tap Unit(Clone)#" + (units.IndexOf(u.gameObject) + 1) + ")";
