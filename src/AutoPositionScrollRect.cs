@@ -316,6 +316,10 @@ public class AutoPositionScrollRect : MonoBehaviour, IBeginDragHandler, IDragHan
     void AutoScrollToNext()
     {
         // Ping-pongs at the ends: it reverses at the last item and goes forward again at index 0.
+        if (_listGO.Count < 2)
+        {
+            return;
+        }
         if (currentIndex + 1 >= _listGO.Count)
         {
             direction = -1;
