@@ -58,9 +58,10 @@ public class ClothPage : SubPage, IRequestCallBack
 		}
 
 		// _clothIndex is 1-based, unlike the 0-based start index passed to the scroll; if the
-		// equipped cloth is not unlocked it becomes 0.
-		_clothIndex = Singleton<GameDataManager>.Instance.userData.listUnlockCloth.IndexOf (_staffInstance.equippedClothId) + 1;
-		autoScrollRect.SetContent (_listUICharacter, Singleton<GameDataManager>.Instance.userData.listUnlockCloth.IndexOf (_staffInstance.equippedClothId), 150, 0.8f, OnStopCallback, null, RestaurantAudio.Instance.defualtButtonClickSound);
+		// equipped cloth is not unlocked the first cloth is selected.
+		int startIndex = Mathf.Max (0, Singleton<GameDataManager>.Instance.userData.listUnlockCloth.IndexOf (_staffInstance.equippedClothId));
+		_clothIndex = startIndex + 1;
+		autoScrollRect.SetContent (_listUICharacter, startIndex, 150, 0.8f, OnStopCallback, null, RestaurantAudio.Instance.defualtButtonClickSound);
 	}
 
 	public void OnStopCallback (int index)
