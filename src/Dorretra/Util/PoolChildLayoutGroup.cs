@@ -149,7 +149,7 @@ namespace Dorretra.Util
 
 				// Cell positions depend on corner and axis, so they are recomputed straight away
 				// instead of waiting for the next layout pass.
-				UpdateDataGridPos();
+				dataList = m_DataList;
 			}
 		}
 
@@ -164,7 +164,7 @@ namespace Dorretra.Util
 			{
 				SetProperty(ref m_StartAxis, value);
 
-				UpdateDataGridPos();
+				dataList = m_DataList;
 			}
 		}
 
@@ -204,6 +204,7 @@ namespace Dorretra.Util
 			set
 			{
 				SetProperty(ref m_Constraint, value);
+				dataList = m_DataList;
 			}
 		}
 
@@ -219,6 +220,7 @@ namespace Dorretra.Util
 				// Clamped to at least 1 because it is used as a divisor when the grid table is
 				// built.
 				SetProperty(ref m_ConstraintCount, Mathf.Max(1, value));
+				dataList = m_DataList;
 			}
 		}
 
