@@ -47,6 +47,7 @@ namespace Dorretra.Util
 		{
 			if(_data != null)
 			{
+				_data.onUpdateData -= this.OnDataUpdate;
 				_data.onUpdateData += this.OnDataUpdate;
 			}
 		}
