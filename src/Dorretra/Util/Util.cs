@@ -129,15 +129,18 @@ namespace Dorretra.Util
 			byte[] encrypted = Convert.FromBase64String (cipherText);
 			
 			
-			// Buffer is as long as the ciphertext, so after the padding is removed the string ends
-			// in zero characters.
+			// Buffer is as long as the ciphertext; only the bytes actually read are decoded.
 			byte[] fromEncrypt = new byte[encrypted.Length];
 			
 			MemoryStream msDecrypt = new MemoryStream (encrypted);
 			CryptoStream csDecrypt = new CryptoStream (msDecrypt, decryptor, CryptoStreamMode.Read);
-			csDecrypt.Read (fromEncrypt, 0, fromEncrypt.Length);
+			int totalRead = 0;
+			int bytesRead;
+			while ((bytesRead = csDecrypt.Read (fromEncrypt, totalRead, fromEncrypt.Length - totalRead)) > 0) {
+				totalRead += bytesRead;
+			}
 			
-			return System.Text.Encoding.UTF8.GetString (fromEncrypt);
+			return System.Text.Encoding.UTF8.GetString (fromEncrypt, 0, totalRead);
 		}
 
 		//預判追擊
