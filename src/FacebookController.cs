@@ -29,6 +29,7 @@ public class FacebookController : Singleton<FacebookController>
 
 	protected bool isGettingProfilePic = false;
 	protected bool waitGetProfilePic = false;
+	protected Coroutine _getProfilePicCoroutine = null;
 	protected List<string> _listQueueProfilePicId = new List<string>();
 	protected List<Texture2D> _listProfilePic = new List<Texture2D>();
 	protected Dictionary<string,Texture2D> _dictProfilePic = new Dictionary<string, Texture2D>();
@@ -293,7 +294,7 @@ public class FacebookController : Singleton<FacebookController>
 				}
 				if(!isGettingProfilePic)
 				{
-					StartCoroutine(GetProfilePic());
+					_getProfilePicCoroutine = StartCoroutine(GetProfilePic());
 				}
 			}
 			return false;
@@ -369,6 +370,11 @@ public class FacebookController : Singleton<FacebookController>
 	
 	private void GetProfilePicCallback(IGraphResult result)
 	{
+		if(_listQueueProfilePicId.Count == 0)
+		{
+			waitGetProfilePic = false;
+			return;
+		}
 		if (result.Cancelled)
 		{
 			FacebookController.Instance.DebugLog("RequestBasicData Cancelled");
@@ -416,8 +422,13 @@ public class FacebookController : Singleton<FacebookController>
 	{
 		if(isGettingProfilePic)
 		{
-			StopCoroutine(GetProfilePic());
+			if(_getProfilePicCoroutine != null)
+			{
+				StopCoroutine(_getProfilePicCoroutine);
+				_getProfilePicCoroutine = null;
+			}
 			isGettingProfilePic = false;
+			waitGetProfilePic = false;
 		}
 		_listQueueProfilePicId.Clear();
 		_dictProfilePic.Clear();
