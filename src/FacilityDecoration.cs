@@ -101,7 +101,7 @@ public class FacilityDecoration : Decoration
     void OnDestroy()
     {
         // Remove callback only if instance has any production data callback
-        if (_facilityInstance.productionUpdateCallback != null)
+        if (_facilityInstance != null && _facilityInstance.productionUpdateCallback != null)
         {
             _facilityInstance.productionUpdateCallback = null;
         }
