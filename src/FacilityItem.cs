@@ -125,6 +125,7 @@ public class FacilityItem : MonoBehaviour
     void UpdateContent()
     {
         int requirementCount = 1;
+        canOrder = true;
 
         textName.text = _recipeData.name;
         duration = Singleton<GameDataManager>.Instance.userData.GetAfterSkillRecipeDuration(_recipeData);
@@ -190,8 +191,8 @@ public class FacilityItem : MonoBehaviour
                 else
                 {
                     textRequireItemAmount.color = Color.red;
-                    // canOrder is only ever cleared here and is not reset to true first, so a
-                    // shortage from an earlier recipe persists. RefreshContent does reset it.
+                    // canOrder is reset to true before the loop, so only this recipe's shortages
+                    // count. RefreshContent does the same.
                     canOrder = false;
                 }
             }
