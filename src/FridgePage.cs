@@ -84,7 +84,7 @@ public class FridgePage : SubPage, IRequestCallBack
 
         if (scrollBar == null)
         {
-            scrollBar = transform.Find("ImageBg/Content/RightContent/ScollbarSize").GetComponent<Scrollbar>();
+            scrollBar = transform.Find("ImageBg/Content/RightContent/ScrollbarSize").GetComponent<Scrollbar>();
         }
 
     }
@@ -184,7 +184,7 @@ public class FridgePage : SubPage, IRequestCallBack
                 ExpandRequiredItem required = Instantiate(requiredItemGO).GetComponent<ExpandRequiredItem>();
                 required.iconData = itemData;
                 required.SetAmount(userAmount, items.Value);
-                required.transform.SetParent(expandRequiredContent);
+                required.transform.SetParent(expandRequiredContent, false);
 
                 // Once expand is false it stays false; otherwise each required material must be
                 // fully held.

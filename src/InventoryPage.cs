@@ -166,7 +166,7 @@ public class InventoryPage : SubPage, IRequestCallBack
                 ExpandRequiredItem expandRequiredItem = Instantiate(requiredItemGO).GetComponent<ExpandRequiredItem>();
                 expandRequiredItem.iconData = itemData;
                 expandRequiredItem.SetAmount(amount, pair.Value);
-                expandRequiredItem.transform.SetParent(expandRequiredContent);
+                expandRequiredItem.transform.SetParent(expandRequiredContent, false);
 
                 if (expand)
                 {
