@@ -23,8 +23,9 @@ public class FriendRankingUserData : RankingUserBaseData
                 return myData.name;
             }
             // Any id that is neither the player nor a known friend makes GetFriendData return
-            // whatever it returns for an unknown id before .name is read.
-            return myData.GetFriendData(this.id).name;
+            // null, in which case an empty string is returned.
+            FriendData friendData = myData.GetFriendData(this.id);
+            return friendData != null ? friendData.name : string.Empty;
         }
     }
     /// <summary>
