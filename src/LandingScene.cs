@@ -338,6 +338,14 @@ public class LandingScene : MonoBehaviour, Dorretra.Network.IRequestCallBack
             } break;
             case Dorretra.Network.KCSNetworkAPI.API_USER_TRANSFER_DEVICE_FACEBOOK:
             {
+                if (jsonNode["error_code"].AsInt != 0) {
+                    // A failed transfer drops the Facebook session and returns to the account choice.
+                    if (Singleton<FacebookController>.Instance.IsLoggedIn) {
+                        Singleton<FacebookController>.Instance.Logout();
+                    }
+                    ChangeSceneStep(SceneStep.WaitCreateAcPopupAction);
+                    break;
+                }
                 // Stores the id from userData so later launches log in directly.
                 PlayerPrefs.SetString(Dorretra.Config.DorretraSDKConfig.USER_ID_PREF, Singleton<GameDataManager>.Instance.userData.id.ToString());
                 PlayerPrefs.Save();
@@ -372,6 +380,9 @@ public class LandingScene : MonoBehaviour, Dorretra.Network.IRequestCallBack
                         ChangeSceneStep(SceneStep.CreateAcPopupFadIn);
                     }
 
+                }
+                else if (sceneStep == SceneStep.WaitRequestCallback) {
+                    ChangeSceneStep(SceneStep.WaitCreateAcPopupAction);
                 }
             } break;
             case Dorretra.Network.KCSNetworkAPI.API_USER_CREATE:
