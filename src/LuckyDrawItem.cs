@@ -81,7 +81,7 @@ public class LuckyDrawItem : MonoBehaviour
 
         if (textClothCoinAmount == null)
         {
-            textClothCoinAmount = transform.Find("DuplicatedNoticeContent/HLayoutGroup/RewardContent/TextRewardAmount").GetComponent<Text>();
+            textClothCoinAmount = transform.Find("NoticeContent/HLayoutGroup/RewardContent/TextRewardAmount").GetComponent<Text>();
         }
 
         if (animationCallback == null)
