@@ -81,9 +81,9 @@ public class LuckyDrawPage : SolneNo.UI_Page.SubPage, IRequestCallBack
     {
         base.Start();
 
-        // With no list loaded, maxLuckyDraw stays 0 and UpdateContent never runs, so the banner,
-        // price and arrows keep their prefab state.
-        if (Singleton<GameDataManager>.Instance.listLuckyDraw != null)
+        // With no list loaded or an empty list, maxLuckyDraw stays 0 and UpdateContent never runs,
+        // so the banner, price and arrows keep their prefab state.
+        if (Singleton<GameDataManager>.Instance.listLuckyDraw != null && Singleton<GameDataManager>.Instance.listLuckyDraw.Count > 0)
         {
             // Highest valid index, not a count: a list of 4 entries gives maxLuckyDraw 3, so the
             // index stays within 0..3.
@@ -338,8 +338,7 @@ public class LuckyDrawPage : SolneNo.UI_Page.SubPage, IRequestCallBack
     /// </summary>
     public void OnNextButtonClick()
     {
-        // Clamps at maxLuckyDraw; when the list is empty maxLuckyDraw is -1, and the index would
-        // then be out of range.
+        // Clamps at maxLuckyDraw; when the list is empty the index would then be out of range.
         currentLuckyDrawId = currentLuckyDrawId + 1 >= maxLuckyDraw ? maxLuckyDraw : currentLuckyDrawId + 1;
 
         StartCoroutine(UpdateContent());
