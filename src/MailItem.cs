@@ -215,10 +215,10 @@ public class MailItem : MonoBehaviour
             // set shows only the first.
             if (_friendMissionData != null)
             {
-                // Assumes the target user is in the friend list; if not, Find returns null and the
-                // next line throws.
+                // If the target user is not in the friend list, Find returns null and the row shows
+                // no name and the default icon.
                 FriendData missionFriend = Singleton<GameDataManager>.Instance.userData.listFriend.Find(f => f.id == _friendMissionData.toUserId);
-                textTitle.text = missionFriend.name + "餐廳取消訂單";
+                textTitle.text = (missionFriend != null ? missionFriend.name : string.Empty) + "餐廳取消訂單";
                 textReason.text = string.Empty;
 
                 this.imageFrame.sprite = friendMissionFrameSprite;
@@ -226,7 +226,7 @@ public class MailItem : MonoBehaviour
 
                 buttonReject.gameObject.SetActive(false);
 
-                if (!string.IsNullOrEmpty(missionFriend.fbId))
+                if (missionFriend != null && !string.IsNullOrEmpty(missionFriend.fbId))
                 {
                     // The same true flag is passed to both the ready check and the fetch, so they
                     // query the same picture.
