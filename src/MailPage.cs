@@ -76,9 +76,10 @@ public class MailPage : SolneNo.UI_Page.SubPage, IRequestCallBack
 					// "3,7," becomes "3,7" before it is sent as gift_id.
 					giftBeenClaimString = giftBeenClaimString.Substring(0, giftBeenClaimString.Length-1);
 					parameters.Add("gift_id", giftBeenClaimString);
+					_tempMailItem = null;
 					Singleton<RestaurantRequest>.Instance.CallAPI("https://restaurant.example/api/gift/claim", parameters, this, true, true, true);
 					// Setting claimAll does not change how the response is handled. What matters
-					// is that _tempMailItem is left as it was, because the claim handler only
+					// is that _tempMailItem is cleared above, because the claim handler only
 					// rebuilds the whole list when _tempMailItem is null.
 					claimAll = true;
 				}
