@@ -252,7 +252,7 @@ public class MainScene : MainPage, IRequestCallBack
             rcFridgeCount = transform.Find("ScrollbarFridge/TextLayoutGroup/TextFridgeCount").GetComponent<UIRollingCounter>();
         }
         if (rcInventoryCount == null) {
-            rcInventoryCount = transform.Find("ScrollbarFridge/TextLayoutGroup/TextInventoryCount").GetComponent<UIRollingCounter>();
+            rcInventoryCount = transform.Find("ScrollbarInventory/TextLayoutGroup/TextInventoryCount").GetComponent<UIRollingCounter>();
         }
         if (uiEffectItem == null) {
             uiEffectItem = transform.Find("UIEffectItem").gameObject;
@@ -294,14 +294,16 @@ public class MainScene : MainPage, IRequestCallBack
         }
         bool hasDailyLogin = false;
         // This reads userData directly. If the login request in the else branch above is still
-        // pending, userData here is whatever GameDataManager holds at this point.
-        foreach (var item in Singleton<GameDataManager>.Instance.userData.listDailyLogin) {
-            if (item.show) {
-                int notShowTodayDate = PlayerPrefs.GetInt("DailyLoginNotShowTodayDate_" + item.id.ToString());
-                int notShowToday = PlayerPrefs.GetInt("DailyLoginNotShowToday_" + item.id.ToString());
-                if (notShowTodayDate != DateTime.Now.Day || notShowToday != 1) {
-                    hasDailyLogin = true;
-                    break;
+        // pending, userData may be null, and then no daily login is shown here.
+        if (Singleton<GameDataManager>.Instance.userData != null) {
+            foreach (var item in Singleton<GameDataManager>.Instance.userData.listDailyLogin) {
+                if (item.show) {
+                    int notShowTodayDate = PlayerPrefs.GetInt("DailyLoginNotShowTodayDate_" + item.id.ToString());
+                    int notShowToday = PlayerPrefs.GetInt("DailyLoginNotShowToday_" + item.id.ToString());
+                    if (notShowTodayDate != DateTime.Now.Day || notShowToday != 1) {
+                        hasDailyLogin = true;
+                        break;
+                    }
                 }
             }
         }
