@@ -1500,7 +1500,7 @@ public class MapController : MonoBehaviour
         if (edit == null)
         {
 
-            if (isoGameObject.GetType() == typeof(WallDecoration))
+            if (isoGameObject.GetType() == typeof(WallDecoration) || isoGameObject.GetType().IsSubclassOf(typeof(WallDecoration)))
             {
                 WallDecoration wall = (isoGameObject as WallDecoration);
                 // A stored wall decoration keeps a coordinate on its wall line: x = maxX-1 for the
