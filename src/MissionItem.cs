@@ -137,12 +137,12 @@ public class MissionItem : MonoBehaviour
 	/// </summary>
 	private void UpdateFriendMissionContent ()
 	{
-		// Find returns null when the sender is not in the friend list, and friendData.name then
-		// throws.
+		// Find returns null when the sender is not in the friend list, and the friend name is then
+		// left empty.
 		FriendData friendData = Singleton<GameDataManager>.Instance.userData.listFriend.Find (f => f.id == friendMissionData.fromUserId);
 
 		textName.text = Singleton<GameDataManager>.Instance.userData.name;
-		textFriendName.text = friendData.name;
+		textFriendName.text = friendData != null ? friendData.name : "";
 		textNextMissionTime.gameObject.SetActive (false);
 
 		foreach (GameObject go in listChangeColorGO) {
@@ -330,6 +330,7 @@ public class MissionItem : MonoBehaviour
 	{
 		if (!showNextMission) {
 			if (_missionData != null) {
+				canServe = true;
 				foreach (KeyValuePair<int,int> item in _missionData.missionItemsDic) {
 					int itemId = item.Key;
 					int itemAmount = item.Value;
@@ -339,7 +340,7 @@ public class MissionItem : MonoBehaviour
 						myItemCount = ii.amount;
 					}
 
-					// canServe is only ever cleared here, never set back to true.
+					// canServe was reset to true above, so any item still short clears it.
 					if (itemAmount > myItemCount) {
 						canServe = false;
 					}
