@@ -231,7 +231,7 @@ public class MissionPage : SubPage, IRequestCallBack
 	/// </summary>
 	private void UpdateMissionItem ()
 	{
-		if (Singleton<GameDataManager>.Instance.userData.listMission.Count > 0) {
+		if (_tempMissionItem != null) {
 			MissionData newMissionData = null;
 			foreach (MissionData data in Singleton<GameDataManager>.Instance.userData.listMission) {
 				bool isNeedAdd = false;
