@@ -334,7 +334,7 @@ public class MainScene : MainPage, IRequestCallBack
             bool displayed = (notShowTodayDate == DateTime.Now.Day && notShowToday == 1);
             // A news item whose redirect is the "play_ads" action is treated as already displayed
             // when no ad is ready, so it is skipped instead of offering an action that cannot run.
-            if (!displayed && newsData.redirectUrl.StartsWith("action:")) {
+            if (!displayed && !string.IsNullOrEmpty(newsData.redirectUrl) && newsData.redirectUrl.StartsWith("action:")) {
                 string action = newsData.redirectUrl.Replace("action:", string.Empty);
                 switch (action) {
                     case "play_ads":

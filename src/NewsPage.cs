@@ -52,7 +52,7 @@ public class NewsPage : SubPage {
     }
 
     public void OnBannerClick() {
-        if (newsData.redirectUrl != string.Empty) {
+        if (!string.IsNullOrEmpty(newsData.redirectUrl)) {
             // A redirect of the form "action:name" runs an in-game action; any other value is
             // opened as a link.
             if (newsData.redirectUrl.StartsWith("action:")) {
