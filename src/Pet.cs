@@ -62,6 +62,9 @@ public class Pet : IsoGameObject {
         Init(_x, _y);
 
         skeletonAnimation.skeletonDataAsset = Singleton<AssetManager>.Instance.LoadFromAssetBundle("spinedata", "Pet" + _petId.ToString("000") + "_SkeletonData", typeof(SkeletonDataAsset)) as SkeletonDataAsset;
+        skeletonAnimation.Initialize(true);
+        animationState = skeletonAnimation.AnimationState;
+        animationState.Complete += CompleteEvent;
 
 		SetSortingOrder(_x, _y);
     }
@@ -151,6 +154,9 @@ public class Pet : IsoGameObject {
 			break;
 			case PetAnimationStatus.Walk:
                 
+                if (playClickAnimation){
+                    return;
+                }
                 StartWalk();
 			break;
 			case PetAnimationStatus.OnGround:

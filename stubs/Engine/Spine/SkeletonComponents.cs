@@ -29,12 +29,12 @@ namespace Spine.Unity
             }
         }
 
-        /// <summary>Sets the skeleton up again (after a new skeletonDataAsset): the tracks are cleared and the starting animation plays.</summary>
+        /// <summary>Sets the skeleton up again (after a new skeletonDataAsset): a new AnimationState, with no tracks and none of the old handlers, plays the starting animation.</summary>
         public virtual void Initialize(bool overwrite)
         {
             if (initialized && !overwrite) return;
             initialized = true;
-            AnimationState.ClearTracks();
+            state = null;
             PlayStartingAnimation();
         }
 
