@@ -99,9 +99,9 @@ public class PopupYesNo : PopupPage
         }
         if (imagePriceType == null)
         {
-            // This search and the imageCurrencyMessage one start from priceContent, not the popup
-            // root, so the full paths are looked up beneath it.
-            imagePriceType = this.priceContent.Find("ImageBg/HLayoutButton/ButtonConfirm/PriceContent/Image").GetComponent<Image>();
+            // This search and the imageCurrencyMessage one start from the popup root, so the full
+            // paths are looked up beneath it.
+            imagePriceType = this.transform.Find("ImageBg/HLayoutButton/ButtonConfirm/PriceContent/Image").GetComponent<Image>();
         }
         if (textCurrencyBeforeCost == null)
         {
@@ -117,7 +117,7 @@ public class PopupYesNo : PopupPage
         }
         if (imageCurrencyMessage == null)
         {
-            imageCurrencyMessage = this.priceContent.Find("ImageBg/ImageContentBg/CurrencyMessage/Image").GetComponent<Image>();
+            imageCurrencyMessage = this.transform.Find("ImageBg/ImageContentBg/CurrencyMessage/Image").GetComponent<Image>();
         }
     }
 
