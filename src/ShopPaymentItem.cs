@@ -111,11 +111,11 @@ public class PaymentItem : MonoBehaviour, IPointerClickHandler
         {
             if (remainTime > 0)
             {
-                // Formatting through DateTime keeps only the time of day, so durations of 24 hours
-                // or more wrap around. For example, 90000 seconds shows as 01:00:00.
+                // Hours are shown as the total count, so durations of 24 hours or more do not wrap.
+                // For example, 90000 seconds shows as 25:00:00.
                 var t = TimeSpan.FromSeconds(remainTime);
 
-                var answer = new DateTime(t.Ticks).ToString("HH:mm:ss");
+                var answer = string.Format("{0:00}:{1:00}:{2:00}", (int)t.TotalHours, t.Minutes, t.Seconds);
 
                 remainTimeText.text = answer;
             }
@@ -299,6 +299,8 @@ public class PopupPayment : PopupPage
 
     public List<PaymentItem> displayItemList = new List<PaymentItem>();
 
+    private Coroutine _updateItemsCoroutine;
+
     // Use this for initialization
     protected override void Awake()
     {
@@ -480,7 +482,9 @@ public class PopupPayment : PopupPage
             return 0;
         });
    
-        StartCoroutine(UpdateItemsResource(packageList, itemList));
+        if (_updateItemsCoroutine != null)
+            StopCoroutine(_updateItemsCoroutine);
+        _updateItemsCoroutine = StartCoroutine(UpdateItemsResource(packageList, itemList));
     }
 
     IEnumerator UpdateItemsResource(List<PaymentItemData> packageList, List<PaymentItemData> itemList)
