@@ -155,7 +155,7 @@ namespace SolneNo.Localization
         {
             get
             {
-                if (localizationHasBeenSet)
+                if (!localizationHasBeenSet)
                 {
                     LoadData();
                 }
@@ -215,9 +215,9 @@ namespace SolneNo.Localization
         /// </summary>
         public static List<LanguageData> LoadFromResources(bool forceLoad = false)
         {
-            // Without forceLoad, loaded data is kept once a language has been selected; forcing
-            // rebuilds the list from Resources only.
-            if (forceLoad || !localizationHasBeenSet)
+            // Without forceLoad, data already loaded is kept; forcing rebuilds the list from
+            // Resources only.
+            if (forceLoad || _loadedDatas == null || _loadedDatas.Count == 0)
             {
                 _loadedDatas = new List<LanguageData>();
                 LanguageData[] _loadedLanguageData = Resources.LoadAll<LanguageData>(localizationFolderPath);
@@ -252,9 +252,8 @@ namespace SolneNo.Localization
                 _loadedDatas.Add(newData);
             }
 
-            // A forced reload rebuilds the list from Resources alone, replacing what was added
-            // above.
-            LoadData(true);
+            // Languages are rebuilt from the kept list, including what was added above.
+            LoadData();
             SelectLanguage(language, true);
         }
 
@@ -276,7 +275,7 @@ namespace SolneNo.Localization
                 }
             }
 
-            LoadData(true);
+            LoadData();
             SelectLanguage(language, true);
         }
 
@@ -321,6 +320,7 @@ namespace SolneNo.Localization
                     {
                         foreach (LanguageKeyData keyPair in data.keysData)
                         {
+                            if (id >= keyPair.textsData.Length) continue;
                             if (!_dictionary.ContainsKey(keyPair.key))
                             {
                                 _dictionary.Add(keyPair.key, keyPair.textsData[id]);
@@ -361,7 +361,7 @@ namespace SolneNo.Localization
             if (!localizationHasBeenSet) language = PlayerPrefs.GetString("Language", defualtLanguage);
             string val;
             // Unknown keys return the key itself.
-            return (_dictionary.TryGetValue(key, out val)) ? val : key;
+            return (_dictionary != null && _dictionary.TryGetValue(key, out val)) ? val : key;
         }
         #endregion
     }
