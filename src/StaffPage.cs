@@ -395,6 +395,7 @@ public class StaffPage : SubPage, IRequestCallBack
                     // Assumes userData has already been updated from this response before the
                     // callback runs.
                     _staffItem.active = Singleton<GameDataManager>.Instance.userData.GetStaffSlotId(_staffItem.staffInstnaceData) != -1;
+                    textStaffActiveCount.text = Singleton<GameDataManager>.Instance.userData.dictActiveStaff.Count + "/2";
                     UpdateStaffDetail();
 
                     // The last sub-step of tutorial step 6 finishes once a staff member is put on

@@ -205,6 +205,7 @@ namespace Restaurant.Tests
                 game.Click("StaffItem(Clone)", 1);
                 game.Click("ButtonOnDuty");
                 Assert.Equal(2, game.user.GetStaffSlotId(second));
+                Assert.Equal("2/2", game.Top<StaffPage>().textStaffActiveCount.text);
                 game.Click("ButtonBack");
                 Assert.Equal(2, All<Staff>().Length);
 
