@@ -314,6 +314,7 @@ public class TransactionPage : SubPage, IRequestCallBack
                     Singleton<RestaurantRequest>.Instance.CallAPI("https://game-api.example/api/market/collect-money", paramDict, this);
                 }
             }else if (myUserData.realCoin >= Singleton<GameDataManager>.Instance.marketSlotUnlockCost) {
+                tempItem = null;
                 PopupYesNo popup = PageManager.OpenPopup(PageManager.popupResourcesPath+"PopupYesNo",0.3f) as PopupYesNo;
                 popup.title = Localization.Get("lblUnlockSlot");
                 popup.message = string.Empty;

@@ -143,6 +143,12 @@ namespace Restaurant.Tests
                 Assert.Equal(had - 2, Have(game, item.id));
                 Assert.Equal(MarketSlotData.SlotStatus.kOnSale, Shown(1).status);
 
+                // A purchase offered at another stall and cancelled leaves the unlock an unlock.
+                game.Click("ButtonGlobal");
+                game.Click("friendItemGo(Clone)");
+                game.Click("1");
+                game.Click("ButtonCancel");
+                game.Click("ButtonMyStore");
                 game.Click("3");
                 game.Click("ButtonConfirm");
                 Assert.Equal(MarketSlotData.SlotStatus.kEmpty, Slot(game, 3).status);
