@@ -12,6 +12,7 @@ public class UIRollingCounter : MonoBehaviour
 
     private int result;
     private int jumpTimes;
+    private Coroutine rolling;
 
     private Text text;
     public string textString
@@ -50,6 +51,9 @@ public class UIRollingCounter : MonoBehaviour
     {
         // Does nothing if called before Awake has found the Text.
         if(text != null)
-            StartCoroutine(Roll(start, end, waitTime));
+        {
+            if(rolling != null) StopCoroutine(rolling);
+            rolling = StartCoroutine(Roll(start, end, waitTime));
+        }
     }
 }
