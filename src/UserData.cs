@@ -482,6 +482,7 @@ public class UserData : UserBaseData
 		this.dailyLuckyDrawNum = data.dailyLuckyDrawNum;
 		this.maxTableCount = data.maxTableCount;
 		this.todayFriendMissionCount = data.todayFriendMissionCount;
+		this.friendMissionLimit = data.friendMissionLimit;
 		this.genNextItemNum = data.genNextItemNum;
 		this.genNextItemId = data.genNextItemId;
 		this.facilityProduceCount = data.facilityProduceCount;
@@ -704,13 +705,14 @@ public class UserData : UserBaseData
 
 	public void UpdateFriendData(JSONNode jsonNode)
 	{
-		// Only listFriend is rebuilt here and _dictFriend is left untouched, so GetFriendData can
-		// still return friends that are no longer in the list.
+		// listFriend and _dictFriend are rebuilt together so that GetFriendData matches the list.
 		listFriend.Clear();
+		_dictFriend.Clear();
         foreach (JSONNode node in jsonNode.AsArray)
 		{
 			FriendData data = new FriendData(node);
 			listFriend.Add(data);
+			_dictFriend[data.id] = data;
 		}
 	}
 

@@ -112,6 +112,7 @@ namespace Restaurant.Tests
                 Assert.DoesNotContain("想成為你的好友", game.host.Show());
                 Assert.Equal(FriendData.FriendStatus.kFriend, game.user.listFriend.Single().status);
                 Assert.Equal(b, game.user.listFriend.Single().id.ToString());
+                Assert.Equal(FriendData.FriendStatus.kFriend, game.user.GetFriendData(int.Parse(b)).status);   // the ranking looks friends up there
 
                 As(game, b);
                 game.Click("ButtonMail");
