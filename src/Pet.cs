@@ -133,7 +133,7 @@ public class Pet : IsoGameObject {
         int sortOrder = newX + newY;
         // Tiles nearer the front have a larger x+y and so a lower order; each tile step is 4 units
         // apart. With maxSize 100, tile (3,4) gives 400 - 28 = 372.
-        int uindex = mapController.maxSize * 4 - sortOrder * 4;
+        int uindex = mapController.maxSize * SORTING_GROUP_SPACING - sortOrder * SORTING_GROUP_SPACING;
 
 		sortingGroup.sortingOrder = uindex;
     }

@@ -101,7 +101,7 @@ public class Unit : IsoGameObject
     protected override void SetSortingOrder(int newX, int newY)
     {
         int eachSize = newX + newY;
-        int order = mapController.maxSize * 4 - eachSize * 4;
+        int order = mapController.maxSize * SORTING_GROUP_SPACING - eachSize * SORTING_GROUP_SPACING;
         if (aStatus == AnimationStatus.Sit || aStatus == AnimationStatus.Eat)
             sortingGroup.sortingOrder = 1;
         else

@@ -47,7 +47,7 @@ public class Wall : IsoGameObject
                 int xBuffer = newX == mapController.maxX - 1 ? 1 : 0;
                 int yBuffer = newY == mapController.maxY - 1 ? 1 : 0;
                 int eachSize = newX + oC.x + xBuffer + newY + oC.y + yBuffer;
-                int order = mapController.maxSize * 4 - eachSize * 4 - 3;
+                int order = mapController.maxSize * SORTING_GROUP_SPACING - eachSize * SORTING_GROUP_SPACING - 3;
                 oC.SetSpriteSortingOrder(order);
                 oC.SetSortingLayer(SortingLayerName.Wall);
                 #endregion

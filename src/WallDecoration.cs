@@ -164,7 +164,7 @@ public class WallDecoration : IsoGameObject
                 int eachSize = newX + oC.x + xBuffer + newY + oC.y + yBuffer;
                 // An offset of -1 puts decorations above wallpaper (-2) and walls (-3) on the same
                 // tile.
-                int order = mapController.maxSize * 4 - eachSize * 4 - 1;
+                int order = mapController.maxSize * SORTING_GROUP_SPACING - eachSize * SORTING_GROUP_SPACING - 1;
                 oC.SetSpriteSortingOrder(order);
             }
         }

@@ -28,7 +28,7 @@ public class Wallpaper : WallDecoration
                 int eachSize = newX + oC.x + xBuffer + newY + oC.y + yBuffer;
                 // The -2 offset sits between the wall (-3) and a wall decoration (-1) on the same
                 // tile.
-                int order = mapController.maxSize * 4 - eachSize * 4 - 2;
+                int order = mapController.maxSize * SORTING_GROUP_SPACING - eachSize * SORTING_GROUP_SPACING - 2;
                 oC.SetSpriteSortingOrder(order);
             }
         }
