@@ -130,12 +130,12 @@ public class Pet : IsoGameObject {
     }
 
     protected override void SetSortingOrder(int newX, int newY){
-        int sortOrder = newX + newY;
+        int unitValue = newX + newY;
         // Tiles nearer the front have a larger x+y and so a lower order; each tile step is 4 units
         // apart. With maxSize 100, tile (3,4) gives 400 - 28 = 372.
-        int uindex = mapController.maxSize * SORTING_GROUP_SPACING - sortOrder * SORTING_GROUP_SPACING;
+        int orderValue = mapController.maxSize * SORTING_GROUP_SPACING - unitValue * SORTING_GROUP_SPACING;
 
-		sortingGroup.sortingOrder = uindex;
+		sortingGroup.sortingOrder = orderValue;
     }
 
 	/// <summary>

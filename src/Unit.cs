@@ -100,8 +100,8 @@ public class Unit : IsoGameObject
     /// </summary>
     protected override void SetSortingOrder(int newX, int newY)
     {
-        int eachSize = newX + newY;
-        int order = mapController.maxSize * SORTING_GROUP_SPACING - eachSize * SORTING_GROUP_SPACING;
+        int unitValue = newX + newY;
+        int order = mapController.maxSize * SORTING_GROUP_SPACING - unitValue * SORTING_GROUP_SPACING;
         if (aStatus == AnimationStatus.Sit || aStatus == AnimationStatus.Eat)
             sortingGroup.sortingOrder = 1;
         else

@@ -46,8 +46,8 @@ public class Wall : IsoGameObject
                 // one step further back.
                 int xBuffer = newX == mapController.maxX - 1 ? 1 : 0;
                 int yBuffer = newY == mapController.maxY - 1 ? 1 : 0;
-                int eachSize = newX + oC.x + xBuffer + newY + oC.y + yBuffer;
-                int order = mapController.maxSize * SORTING_GROUP_SPACING - eachSize * SORTING_GROUP_SPACING - 3;
+                int unitValue = newX + oC.x + xBuffer + newY + oC.y + yBuffer;
+                int order = mapController.maxSize * SORTING_GROUP_SPACING - unitValue * SORTING_GROUP_SPACING - 3;
                 oC.SetSpriteSortingOrder(order);
                 oC.SetSortingLayer(SortingLayerName.Wall);
                 #endregion

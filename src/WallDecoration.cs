@@ -161,10 +161,10 @@ public class WallDecoration : IsoGameObject
             {
                 int xBuffer = newX == mapController.maxX - 1 ? 1 : 0;
                 int yBuffer = newY == mapController.maxY - 1 ? 1 : 0;
-                int eachSize = newX + oC.x + xBuffer + newY + oC.y + yBuffer;
+                int unitValue = newX + oC.x + xBuffer + newY + oC.y + yBuffer;
                 // An offset of -1 puts decorations above wallpaper (-2) and walls (-3) on the same
                 // tile.
-                int order = mapController.maxSize * SORTING_GROUP_SPACING - eachSize * SORTING_GROUP_SPACING - 1;
+                int order = mapController.maxSize * SORTING_GROUP_SPACING - unitValue * SORTING_GROUP_SPACING - 1;
                 oC.SetSpriteSortingOrder(order);
             }
         }

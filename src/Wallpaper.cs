@@ -25,10 +25,10 @@ public class Wallpaper : WallDecoration
             {
                 int xBuffer = newX == mapController.maxX - 1 ? 1 : 0;
                 int yBuffer = newY == mapController.maxY - 1 ? 1 : 0;
-                int eachSize = newX + oC.x + xBuffer + newY + oC.y + yBuffer;
+                int unitValue = newX + oC.x + xBuffer + newY + oC.y + yBuffer;
                 // The -2 offset sits between the wall (-3) and a wall decoration (-1) on the same
                 // tile.
-                int order = mapController.maxSize * SORTING_GROUP_SPACING - eachSize * SORTING_GROUP_SPACING - 2;
+                int order = mapController.maxSize * SORTING_GROUP_SPACING - unitValue * SORTING_GROUP_SPACING - 2;
                 oC.SetSpriteSortingOrder(order);
             }
         }
