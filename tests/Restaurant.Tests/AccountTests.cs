@@ -12,7 +12,7 @@ namespace Restaurant.Tests
         static LandingScene.SceneStep Step { get { return UnityEngine.Object.FindObjectOfType<LandingScene>().sceneStep; } }
         static string StoredId { get { return PlayerPrefs.GetString(DorretraSDKConfig.USER_ID_PREF, "-1"); } }
 
-        // J1: the intro video ends by itself or a tap skips it; on the title, a tap skips the title video.
+        // The intro video ends by itself or a tap skips it; on the title, a tap skips the title video.
         [Fact]
         public void TheIntroEndsOrIsSkippedAndTheTitleWaitsForATap()
         {
@@ -61,7 +61,7 @@ namespace Restaurant.Tests
             Assert.Equal(LandingScene.SceneStep.WaitCreateAcPopupAction, Step);
         }
 
-        // J2: cancelling the guest popup returns to the account choice, and no account is made.
+        // Cancelling the guest popup returns to the account choice, and no account is made.
         [Fact]
         public void CancellingTheGuestPopupReturnsToTheAccountChoice()
         {
@@ -80,7 +80,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J3: a stored id the server does not know (data -1) brings the account choice back.
+        // A stored id the server does not know (data -1) brings the account choice back.
         [Fact]
         public void AnUnknownStoredIdShowsTheAccountChoiceAgain()
         {
@@ -99,7 +99,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J4: Facebook on a new device creates an account bound to it; on another device it moves that account there.
+        // Facebook on a new device creates an account bound to it; on another device it moves that account there.
         [Fact]
         public void FacebookCreatesAnAccountAndMovesItToAnotherDevice()
         {
@@ -139,7 +139,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J4: a refused check logs Facebook out and returns to the account choice.
+        // A refused check logs Facebook out and returns to the account choice.
         [Fact]
         public void ARefusedFacebookCheckLogsOutAndReturnsToTheAccountChoice()
         {
@@ -162,7 +162,7 @@ namespace Restaurant.Tests
             finally { Environment.SetEnvironmentVariable("FB_TEST_USER_ID", fbId); }
         }
 
-        // J5: back from the background, the re-login's user is merged into the one the game holds.
+        // Back from the background, the re-login's user is merged into the one the game holds.
         [Fact]
         public void ResumingMergesTheNewDaysUser()
         {
@@ -181,7 +181,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J6: SettingsPage binds Facebook to the guest account; the same Facebook id on another account is a bind error.
+        // SettingsPage binds Facebook to the guest account; the same Facebook id on another account is a bind error.
         [Fact]
         public void SettingsBindsFacebookOnceAndRefusesItForAnotherAccount()
         {
@@ -210,7 +210,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J7: the banner opens NamePage; a new name goes to the server and onto the banner; an empty one cannot be sent.
+        // The banner opens NamePage; a new name goes to the server and onto the banner; an empty one cannot be sent.
         [Fact]
         public void TheBannerRenamesTheRestaurantButNotToNothing()
         {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Restaurant.Tests
 {
-    /// <summary>Building the restaurant (J8-J12): edit mode, buying furniture and decorations, room looks, expanding.</summary>
+    /// <summary>Building the restaurant: edit mode, buying furniture and decorations, room looks, expanding.</summary>
     public class BuildingTests
     {
         // A player who ticked "not today" on the news and the daily login, so the restaurant opens with no page on top.
@@ -35,7 +35,7 @@ namespace Restaurant.Tests
             return UnityEngine.Object.FindObjectsOfType<T>().Single(d => d.GetType() == typeof(T));
         }
 
-        // J8: move and turn the fridge, store the table, take the inventory up and put it back; the next login shows it so.
+        // Move and turn the fridge, store the table, take the inventory up and put it back; the next login shows it so.
         [Fact]
         public void EditModeMovesRotatesAndStoresAndTheServerKeepsTheLayout()
         {
@@ -66,7 +66,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J8: with the fridge in front of the only chair, the table can't be reached and edit mode can't end until it can.
+        // With the fridge in front of the only chair, the table can't be reached and edit mode can't end until it can.
         [Fact]
         public void EditModeEndsOnlyWhileEveryTableCanBeServedAndReached()
         {
@@ -87,7 +87,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J9: the drink machine, placed and dropped, is bought: the server's new instance stands where it was put and the price is paid.
+        // The drink machine, placed and dropped, is bought: the server's new instance stands where it was put and the price is paid.
         [Fact]
         public void AFacilityBoughtFromTheFurniturePageIsPlacedAndPaid()
         {
@@ -107,7 +107,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J9, J10: a kitchen the coins can't pay for leads to the coin shop instead; a fountain at its own limit can't be chosen again.
+        // A kitchen the coins can't pay for leads to the coin shop instead; a fountain at its own limit can't be chosen again.
         [Fact]
         public void FurnitureBeyondTheCoinsOrAtItsOwnLimitIsNotBought()
         {
@@ -136,7 +136,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J10: one of each placeable kind is bought where it is dropped (the table placed by the batch edit), a wallpaper
+        // One of each placeable kind is bought where it is dropped (the table placed by the batch edit), a wallpaper
         // after a yes, into the storeroom; the next login shows them so.
         [Fact]
         public void DecorationsOfEachKindAreBoughtOnTheMapOrAfterAYes()
@@ -185,7 +185,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J11: a wallpaper and a floor tile, bought, fill the room; a banner and a carpet, bought, replace the shown ones;
+        // A wallpaper and a floor tile, bought, fill the room; a banner and a carpet, bought, replace the shown ones;
         // the furniture can still be moved; leaving edit mode keeps them, as the next login shows.
         [Fact]
         public void OwnedWallpaperFloorBannerAndCarpetAreAppliedAndKept()
@@ -218,7 +218,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J12: unlock-room grows the room by one and the Main scene comes back with it; the next size waits for level 4.
+        // Unlock-room grows the room by one and the Main scene comes back with it; the next size waits for level 4.
         [Fact]
         public void TheRoomExpandsAndTheNextSizeWaitsForItsLevel()
         {

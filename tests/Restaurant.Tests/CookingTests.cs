@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Restaurant.Tests
 {
-    // J13-J18: cooking at the salad bar (recipe 1: 2 lettuce -> 3 salads in 10 s) and ordering from the suppliers.
+    // Cooking at the salad bar (recipe 1: 2 lettuce -> 3 salads in 10 s) and ordering from the suppliers.
     public class CookingTests
     {
         const int Lettuce = 10020, Beef = 10001, Salad = 20001;

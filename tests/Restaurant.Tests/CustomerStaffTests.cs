@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Restaurant.Tests
 {
-    // J19-J24: customers, the orders board, the mission visitor, staff candidates, the staff page and staff drops.
+    // Customers, the orders board, the mission visitor, staff candidates, the staff page and staff drops.
     public class CustomerStaffTests
     {
         // In the restaurant, with today's news and daily login already seen.
@@ -44,7 +44,7 @@ namespace Restaurant.Tests
 
         static string Head(Component unit) { return unit.transform.Find("Body/Head").GetComponent<SkeletonAnimation>().skeletonDataAsset.name; }
 
-        // J19: customers take the free chair and are served a dish by the staff on duty; a tap on a tipping customer
+        // Customers take the free chair and are served a dish by the staff on duty; a tap on a tipping customer
         // collects its gem, coin or exp tip, and the server's answer (next gem time, new reward code) comes back.
         [Fact]
         public void CustomersAreServedAndTheirTipsCollected()
@@ -80,7 +80,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J20: an order paid with gems for the missing dishes, one cancelled, and orders served from stock until the
+        // An order paid with gems for the missing dishes, one cancelled, and orders served from stock until the
         // level reached opens the level-up popup.
         [Fact]
         public void OrdersArePaidWithGemsCancelledAndServedFromStock()
@@ -130,7 +130,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J21: the visitor walks in when due; agreed with the dishes in stock, then (none left) with gems, then turned
+        // The visitor walks in when due; agreed with the dishes in stock, then (none left) with gems, then turned
         // away; each time the next visit is set and the visitor walks off.
         [Fact]
         public void TheMissionVisitorIsServedFromStockWithGemsOrSentAway()
@@ -159,7 +159,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J22: the first candidate costs more coins than the player has: Hire opens the redirect and Refuse (confirmed)
+        // The first candidate costs more coins than the player has: Hire opens the redirect and Refuse (confirmed)
         // sends them off; the next one is hired for their gems and joins the staff.
         [Fact]
         public void ACandidateTooDearIsRefusedAndTheNextHired()
@@ -192,7 +192,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J23: the second staff member goes on duty and walks onto the map; the first changes clothes, goes off duty
+        // The second staff member goes on duty and walks onto the map; the first changes clothes, goes off duty
         // and is fired for their sell price; the map then shows only the second.
         [Fact]
         public void StaffGoOnAndOffDutyChangeClothesAndAreFired()
@@ -229,7 +229,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J24: when the drop of the staff on duty is due, a tap collects it into the inventory, the bar counts it once, and the next drop is set.
+        // When the drop of the staff on duty is due, a tap collects it into the inventory, the bar counts it once, and the next drop is set.
         [Fact]
         public void AStaffDropIsCollectedIntoTheInventory()
         {

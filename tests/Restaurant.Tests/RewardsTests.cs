@@ -35,7 +35,7 @@ namespace Restaurant.Tests
             Enter(game);
         }
 
-        // J33: the login mission is done on entering; its claim pays the reward and its card goes to the rack.
+        // The login mission is done on entering; its claim pays the reward and its card goes to the rack.
         [Fact]
         public void AFinishedDailyMissionPaysItsRewardAndItsCardTakesItsPlace()
         {
@@ -55,7 +55,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J35: after the news the daily login page shows today's stamp; it closes once the stamp is down, the day's
+        // After the news the daily login page shows today's stamp; it closes once the stamp is down, the day's
         // reward waits as a gift, and it shows once a day.
         [Fact]
         public void TheDailyLoginPageFollowsTheNewsOnceADay()
@@ -81,7 +81,7 @@ namespace Restaurant.Tests
             }
         }
     
-        // J40: a claim that brings the level up opens PopupLevelUp with the level's rewards and unlocks; ButtonShare
+        // A claim that brings the level up opens PopupLevelUp with the level's rewards and unlocks; ButtonShare
         // posts through the Facebook stand-in.
         [Fact]
         public void LevelUpShowsTheRewardsAndWhatUnlockedAndShares()
@@ -109,7 +109,7 @@ namespace Restaurant.Tests
             }
         }
     
-        // J34: reaching level 2 finishes "Rising Star"; its claim pays two of item 30001, reports the achievement and
+        // Reaching level 2 finishes "Rising Star"; its claim pays two of item 30001, reports the achievement and
         // the next of its kind ("Famous") takes its row.
         [Fact]
         public void AClaimedAchievementPaysAndTheNextOfItsKindTakesItsRow()
@@ -141,7 +141,7 @@ namespace Restaurant.Tests
             game.server.ChangeSeed(s => s["daily_news_arr"] = new JsonArray(actions.Select((ru, i) => (JsonNode)new JsonObject { ["id"] = i + 1, ["bu"] = "", ["ru"] = ru }).ToArray()));
         }
 
-        // J36: one NewsPage per news on entering Main, each banner doing its action; one marked "don't show today"
+        // One NewsPage per news on entering Main, each banner doing its action; one marked "don't show today"
         // stays away on the next start, the others come again.
         [Fact]
         public void NewsBannersRunTheirActionsAndDontShowTodayHolds()
@@ -183,7 +183,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J43: ButtonAds plays an ad; a finished one is rewarded (update-unity-ads: a gift of 50 coins), a skipped one
+        // ButtonAds plays an ad; a finished one is rewarded (update-unity-ads: a gift of 50 coins), a skipped one
         // only says so.
         [Fact]
         public void AFinishedAdIsRewardedAndASkippedOneIsNot()
@@ -203,7 +203,7 @@ namespace Restaurant.Tests
             }
         }
     
-        // J37: the lucky draw page steps through the draws, shows a draw's details, and a confirmed draw costs its price
+        // The lucky draw page steps through the draws, shows a draw's details, and a confirmed draw costs its price
         // and shows the prize card until it is tapped away.
         [Fact]
         public void ALuckyDrawCostsItsPriceAndShowsThePrize()
@@ -232,7 +232,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J37: with fewer gems than the draw costs, nothing is drawn and the player is offered the shop's gem tab.
+        // With fewer gems than the draw costs, nothing is drawn and the player is offered the shop's gem tab.
         [Fact]
         public void TooFewGemsForALuckyDrawLeadToTheShop()
         {
@@ -251,7 +251,7 @@ namespace Restaurant.Tests
             }
         }
     
-        // J38: the day's first spin of the wheel is free, the next ones cost as many gems as spins made; the wheel stops
+        // The day's first spin of the wheel is free, the next ones cost as many gems as spins made; the wheel stops
         // on the slot the server drew and the popup names that prize.
         [Fact]
         public void TheWheelSpinsFreeOnceThenForGemsAndStopsOnTheDrawnSlot()
@@ -283,7 +283,7 @@ namespace Restaurant.Tests
             game.Click("ButtonClose");
         }
     
-        // J42: sound and music switched off in the settings stay off on the next start (the music playing is muted);
+        // Sound and music switched off in the settings stay off on the next start (the music playing is muted);
         // ButtonBack closes.
         [Fact]
         public void SoundAndMusicSettingsAreKeptAcrossStarts()
@@ -310,7 +310,7 @@ namespace Restaurant.Tests
             }
         }
     
-        // J44: every daily mission claimed, closing the page asks for a rating; ButtonConfirm opens the store and the
+        // Every daily mission claimed, closing the page asks for a rating; ButtonConfirm opens the store and the
         // reward (10 gems) comes as a gift. A second claim (a news banner's) is told it was already claimed.
         [Fact]
         public void TheRatingRewardIsGrantedOnceAndASecondClaimIsRefused()
@@ -341,7 +341,7 @@ namespace Restaurant.Tests
             }
         }
     
-        // J45: the shop lists payment_arr's products in their tabs (packages on both); the billing stand-in leaves a
+        // The shop lists payment_arr's products in their tabs (packages on both); the billing stand-in leaves a
         // purchase unpaid and nothing is granted, until the test approves one: the server checks its receipt and grants
         // it, once.
         [Fact]
@@ -373,7 +373,7 @@ namespace Restaurant.Tests
             }
         }
     
-        // J47: tapping the menu board opens the book with one dish per unlocked recipe, to look at only (no order
+        // Tapping the menu board opens the book with one dish per unlocked recipe, to look at only (no order
         // button in one's own restaurant).
         [Fact]
         public void TheMenuBoardOpensTheBookOfTheUnlockedDishes()

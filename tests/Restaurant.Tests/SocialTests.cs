@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Restaurant.Tests
 {
-    // Friends, mail, friend missions, ranking and Facebook invites (J29-J32, J39, J41).
+    // Friends, mail, friend missions, ranking and Facebook invites.
     public class SocialTests
     {
         // The player already saw today's news and sign-in page, so Main opens with nothing over it.

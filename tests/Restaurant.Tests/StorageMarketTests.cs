@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Restaurant.Tests
 {
-    // J25-J28: the car mission, the fridge and inventory expansions, the market.
+    // The car mission, the fridge and inventory expansions, the market.
     public class StorageMarketTests
     {
         // A player who ticked "not today" on the news and the sign-in before (the restaurant opens bare); with "edit",

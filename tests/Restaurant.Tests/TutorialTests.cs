@@ -29,7 +29,7 @@ namespace Restaurant.Tests
             Tap(game, c.name, Object.FindObjectsOfType<Transform>().Where(t => t.name == c.name && t.gameObject.activeInHierarchy).ToList().IndexOf(c.transform));
         }
 
-        // J46: a new user goes through the whole tutorial, each step recorded by the server (tutorial/complete) before the
+        // A new user goes through the whole tutorial, each step recorded by the server (tutorial/complete) before the
         // next shows: the restaurant's name; the shop (a facility and a table placed); the supplier (an order sped up, its
         // courier tapped); the salad bar (a dish sped up and collected); the orders (the tutorial's order served; its exp
         // takes the player to level 2, and closing that popup resumes the tutorial); the lucky draw
@@ -97,7 +97,7 @@ namespace Restaurant.Tests
             }
         }
 
-        // J46: a feature tutorial (LevelUp) shows with the first level-up popup only; closing that popup marks it seen.
+        // A feature tutorial (LevelUp) shows with the first level-up popup only; closing that popup marks it seen.
         [Fact]
         public void TheLevelUpTutorialShowsOnce()
         {
@@ -125,7 +125,7 @@ namespace Restaurant.Tests
 
         static int Seen(TutorialManager.TutorialFeature feature) { return Singleton<TutorialManager>.Instance.GetTutorialFeatureStatus(feature); }
 
-        // J46: each feature tutorial shows the first time its feature opens and not again (kept in PlayerPrefs): the
+        // Each feature tutorial shows the first time its feature opens and not again (kept in PlayerPrefs): the
         // market, the car, the ranking; the friends' page, and its second part on the first visit to a friend's restaurant
         // (the Book there moves it on).
         [Fact]
