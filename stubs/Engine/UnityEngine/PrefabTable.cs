@@ -1,4 +1,4 @@
-// Stand-in for the game's prefabs: which component a placeholder prefab, loaded by name, carries (notes/jobs.md §1).
+// Stand-in for the game's prefabs: which component a placeholder prefab, loaded by name, carries.
 using System;
 using System.Collections.Generic;
 
