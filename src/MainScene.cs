@@ -252,7 +252,7 @@ public class MainScene : MainPage, IRequestCallBack
             rcFridgeCount = transform.Find("ScrollbarFridge/TextLayoutGroup/TextFridgeCount").GetComponent<UIRollingCounter>();
         }
         if (rcInventoryCount == null) {
-            rcInventoryCount = transform.Find("ScrollbarFridge/TextLayoutGroup/TextInventoryCount").GetComponent<UIRollingCounter>();
+            rcInventoryCount = transform.Find("ScrollbarInventory/TextLayoutGroup/TextInventoryCount").GetComponent<UIRollingCounter>();
         }
         if (uiEffectItem == null) {
             uiEffectItem = transform.Find("UIEffectItem").gameObject;
@@ -294,14 +294,16 @@ public class MainScene : MainPage, IRequestCallBack
         }
         bool hasDailyLogin = false;
         // This reads userData directly. If the login request in the else branch above is still
-        // pending, userData here is whatever GameDataManager holds at this point.
-        foreach (var item in Singleton<GameDataManager>.Instance.userData.listDailyLogin) {
-            if (item.show) {
-                int notShowTodayDate = PlayerPrefs.GetInt("DailyLoginNotShowTodayDate_" + item.id.ToString());
-                int notShowToday = PlayerPrefs.GetInt("DailyLoginNotShowToday_" + item.id.ToString());
-                if (notShowTodayDate != DateTime.Now.Day || notShowToday != 1) {
-                    hasDailyLogin = true;
-                    break;
+        // pending, userData may be null, and then no daily login is shown here.
+        if (Singleton<GameDataManager>.Instance.userData != null) {
+            foreach (var item in Singleton<GameDataManager>.Instance.userData.listDailyLogin) {
+                if (item.show) {
+                    int notShowTodayDate = PlayerPrefs.GetInt("DailyLoginNotShowTodayDate_" + item.id.ToString());
+                    int notShowToday = PlayerPrefs.GetInt("DailyLoginNotShowToday_" + item.id.ToString());
+                    if (notShowTodayDate != DateTime.Now.Day || notShowToday != 1) {
+                        hasDailyLogin = true;
+                        break;
+                    }
                 }
             }
         }
@@ -332,7 +334,7 @@ public class MainScene : MainPage, IRequestCallBack
             bool displayed = (notShowTodayDate == DateTime.Now.Day && notShowToday == 1);
             // A news item whose redirect is the "play_ads" action is treated as already displayed
             // when no ad is ready, so it is skipped instead of offering an action that cannot run.
-            if (!displayed && newsData.redirectUrl.StartsWith("action:")) {
+            if (!displayed && !string.IsNullOrEmpty(newsData.redirectUrl) && newsData.redirectUrl.StartsWith("action:")) {
                 string action = newsData.redirectUrl.Replace("action:", string.Empty);
                 switch (action) {
                     case "play_ads":

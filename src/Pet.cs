@@ -62,6 +62,9 @@ public class Pet : IsoGameObject {
         Init(_x, _y);
 
         skeletonAnimation.skeletonDataAsset = Singleton<AssetManager>.Instance.LoadFromAssetBundle("spinedata", "Pet" + _petId.ToString("000") + "_SkeletonData", typeof(SkeletonDataAsset)) as SkeletonDataAsset;
+        skeletonAnimation.Initialize(true);
+        animationState = skeletonAnimation.AnimationState;
+        animationState.Complete += CompleteEvent;
 
 		SetSortingOrder(_x, _y);
     }
@@ -127,12 +130,12 @@ public class Pet : IsoGameObject {
     }
 
     protected override void SetSortingOrder(int newX, int newY){
-        int sortOrder = newX + newY;
+        int unitValue = newX + newY;
         // Tiles nearer the front have a larger x+y and so a lower order; each tile step is 4 units
         // apart. With maxSize 100, tile (3,4) gives 400 - 28 = 372.
-        int uindex = mapController.maxSize * 4 - sortOrder * 4;
+        int orderValue = mapController.maxSize * SORTING_GROUP_SPACING - unitValue * SORTING_GROUP_SPACING;
 
-		sortingGroup.sortingOrder = uindex;
+		sortingGroup.sortingOrder = orderValue;
     }
 
 	/// <summary>
@@ -151,6 +154,9 @@ public class Pet : IsoGameObject {
 			break;
 			case PetAnimationStatus.Walk:
                 
+                if (playClickAnimation){
+                    return;
+                }
                 StartWalk();
 			break;
 			case PetAnimationStatus.OnGround:

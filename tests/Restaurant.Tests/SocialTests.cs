@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Restaurant.Tests
 {
-    // Friends, mail, friend missions, ranking and Facebook invites (J29-J32, J39, J41).
+    // Friends, mail, friend missions, ranking and Facebook invites.
     public class SocialTests
     {
         // The player already saw today's news and sign-in page, so Main opens with nothing over it.
@@ -112,6 +112,7 @@ namespace Restaurant.Tests
                 Assert.DoesNotContain("想成為你的好友", game.host.Show());
                 Assert.Equal(FriendData.FriendStatus.kFriend, game.user.listFriend.Single().status);
                 Assert.Equal(b, game.user.listFriend.Single().id.ToString());
+                Assert.Equal(FriendData.FriendStatus.kFriend, game.user.GetFriendData(int.Parse(b)).status);   // the ranking looks friends up there
 
                 As(game, b);
                 game.Click("ButtonMail");
