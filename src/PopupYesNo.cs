@@ -99,8 +99,6 @@ public class PopupYesNo : PopupPage
         }
         if (imagePriceType == null)
         {
-            // This search and the imageCurrencyMessage one start from the popup root, so the full
-            // paths are looked up beneath it.
             imagePriceType = this.transform.Find("ImageBg/HLayoutButton/ButtonConfirm/PriceContent/Image").GetComponent<Image>();
         }
         if (textCurrencyBeforeCost == null)
