@@ -166,12 +166,12 @@ public class MissionPage : SubPage, IRequestCallBack
 				Singleton<TutorialManager>.Instance.FinishTutorialStep (4);
 				ClosePage (PageTransitionAniType.PlayTogether);
 			} else {
-				// With every item in stock, serving is sent with user_real_coin as 0. Otherwise a
+				// With every item in stock, serving is sent with use_real_coin as 0. Otherwise a
 				// popup offers to pay premium currency at the cost from Formula.
 				if (missionItem.canServe) {
 					Dictionary<string,string> postData = new Dictionary<string, string> ();
 					postData.Add ("mission_id", missionItem.missionData.id.ToString ());
-					postData.Add ("user_real_coin", "0");
+					postData.Add ("use_real_coin", "0");
 					Singleton<RestaurantRequest>.Instance.CallAPI ("https://restaurant.example/api/mission/complete", postData, this, displayRequestingMessage: true, displayApiErrorPopup: true, displayNetworkErrorPopup: true);
 				} else {
 					PopupYesNo popup = PageManager.OpenPopup (PageManager.popupResourcesPath + "PopupYesNo") as PopupYesNo;

@@ -18,7 +18,7 @@ namespace GameServer
                 if (!c.Due(J.D(m["sa"]))) throw new Refuse(Err.NotReady, "order not open yet");
                 Dictionary<long, long> need = new Dictionary<long, long>();
                 for (int k = 1; k <= 6; k++) if (m["ii" + k] != null && J.L(m["a" + k]) > 0) need[J.L(m["ii" + k])] = J.L(m["a" + k]);
-                bool rc = (c.Has("use_real_coin") ? c.Int("use_real_coin") : c.Int("user_real_coin", 0)) == 1;
+                bool rc = c.Int("use_real_coin") == 1;
                 Serve(c, need, rc);
                 string tier = J.L(m["te"]) > elapsed ? "e" : J.L(m["tg"]) > elapsed ? "g" : "";
                 AddCurrency(c, 1, J.L(m["rc" + tier]));
