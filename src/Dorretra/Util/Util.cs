@@ -310,10 +310,9 @@ namespace Dorretra.Util
 			double totalSeconds = System.Math.Abs (CalcTimeDifferent (endAt));
 			TimeSpan t = TimeSpan.FromSeconds (totalSeconds);
 			if (t.Days > 0) {
-				// Hours are not passed; the localized format decides which fields appear.
-				return string.Format (SolneNo.Localization.Localization.Get ("lblRemainTime1"), t.Days, t.Minutes.ToString ("00"), t.Seconds.ToString ("00"));
+				return string.Format (SolneNo.Localization.Localization.Get ("lblRemainTime1"), t.Days, t.Hours.ToString ("00"), t.Minutes.ToString ("00"), t.Seconds.ToString ("00"));
 			} else {
-				return string.Format (SolneNo.Localization.Localization.Get ("lblRemainTime2"), t.Minutes.ToString ("00"), t.Seconds.ToString ("00"));
+				return string.Format (SolneNo.Localization.Localization.Get ("lblRemainTime2"), t.Hours.ToString ("00"), t.Minutes.ToString ("00"), t.Seconds.ToString ("00"));
 			}
 		}
 
