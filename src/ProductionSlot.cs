@@ -193,9 +193,9 @@ public class ProductionSlot : MonoBehaviour
 			if(remainTime > 0)
 			{
 				imageCountDown.fillAmount = (float)remainTime / productionData.duration;
-                // The seconds are shown as a time of day, so 3600 or more switches to "hh:mm:ss";
+                // The seconds are shown as a time of day, so 3600 or more switches to "HH:mm:ss";
                 // a value of 24 hours or more would wrap around.
-                textRemainTime.text = new System.DateTime(System.TimeSpan.FromSeconds(remainTime).Ticks).ToString(remainTime >= 3600 ? "hh:mm:ss" : "mm:ss");
+                textRemainTime.text = new System.DateTime(System.TimeSpan.FromSeconds(remainTime).Ticks).ToString(remainTime >= 3600 ? "HH:mm:ss" : "mm:ss");
 				// One cost unit per started 300 seconds, with at least 1: 301 s gives 2, 300 s
 				// gives 1.
 				int cost = (int)Mathf.Ceil((float)remainTime / 300f);
@@ -268,7 +268,7 @@ public class ProductionSlot : MonoBehaviour
 					textRemainTime.gameObject.SetActive(true);
 					countDownContent.gameObject.SetActive(true);
 					imageInstantCompletePrice.gameObject.SetActive(true);
-					textRemainTime.text = new System.DateTime(System.TimeSpan.FromSeconds(remainTime).Ticks).ToString(remainTime >= 3600 ? "hh:mm:ss" : "mm:ss");
+					textRemainTime.text = new System.DateTime(System.TimeSpan.FromSeconds(remainTime).Ticks).ToString(remainTime >= 3600 ? "HH:mm:ss" : "mm:ss");
 					imageCountDown.fillAmount = (float)remainTime / productionData.duration;
 					int cost = (int)Mathf.Ceil((float)remainTime / 300f);
 					textInstantCompleteCost.text = cost > 0 ? cost.ToString() : "1";
